@@ -1,0 +1,64 @@
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.EventSystems;
+
+
+/// <summary>
+/// 説明文ボタンイベント
+/// </summary>
+public class ChangeExplanatoryTextButtonEvent : MonoBehaviour
+	, IPointerClickHandler
+	, ISubmitHandler
+
+	, IMoveHandler
+	, IPointerDownHandler
+	, IPointerUpHandler
+	, IPointerEnterHandler
+	, IPointerExitHandler
+
+	, ISelectHandler
+	, IDeselectHandler
+{
+	[SerializeField]
+	private Image targetImage;
+	[SerializeField]
+	private Sprite sprite;
+
+	public void OnPointerClick(PointerEventData eventData)
+	{
+	}
+
+	public void OnSubmit(BaseEventData eventData)
+	{
+	}
+
+	public void OnDeselect(BaseEventData eventData)
+	{
+	}
+
+	public void OnMove(AxisEventData eventData)
+	{
+	}
+
+	public void OnPointerDown(PointerEventData eventData)
+	{
+	}
+
+	public void OnPointerEnter(PointerEventData eventData)
+	{
+	}
+
+	public void OnPointerExit(PointerEventData eventData)
+	{
+	}
+
+	public void OnPointerUp(PointerEventData eventData)
+	{
+	}
+
+	public void OnSelect(BaseEventData eventData)
+	{
+		targetImage.sprite = sprite;
+		targetImage.SetNativeSize();
+	}
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.EventSystems;
+
+public class PushAction : MonoBehaviour
+{
+	void Start()
+	{
+	}
+
+	void Update()
+	{
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class CommonObjectOnOff : MonoBehaviour {
+
+    public void ObjectOnOff( GameObject obj )
+    {
+        obj.SetActive(!obj.activeSelf);
+    }
+}

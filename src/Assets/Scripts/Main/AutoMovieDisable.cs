@@ -1,0 +1,16 @@
+using UnityEngine;
+
+public class AutoMovieDisable : MonoBehaviour
+{
+
+    public CommonUI commonui;
+
+    void OnEnable()
+    {
+        if (commonui != null)
+        {
+            commonui.automovie = false;
+        }
+    }
+
+}

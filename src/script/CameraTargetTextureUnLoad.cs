@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class CameraTargetTextureUnLoad : MonoBehaviour
+{
+    void OnDestroy()
+    {
+        GetComponent<Camera>().targetTexture = null;
+    }
+}
