@@ -75,6 +75,15 @@ namespace UnityEngine
             return null;
         }
 
+        /// <summary>Every live object of the type, active or not (the host's look-up).</summary>
+        public static T[] FindObjectsOfTypeAll<T>() where T : Object
+        {
+            List<T> list = new List<T>();
+            foreach (GameObject go in UnityHost.LiveObjects())
+                foreach (Component c in go.components) if (c is T t) list.Add(t);
+            return list.ToArray();
+        }
+
         static Object CloneObject(Object original, Transform parent, bool worldPositionStays)
         {
             if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");

@@ -280,7 +280,12 @@ namespace UnityEngine
         internal static Object AssetPlaceholder(Type type, string path)
         {
             string name = Path.GetFileName(path);
-            if (type == typeof(GameObject)) return UnityHost.AssetPlaceholder(name);
+            if (type == typeof(GameObject))
+            {
+                GameObject prefab = UnityHost.AssetPlaceholder(name);
+                UnityHost.BuildPrefab(path, prefab);
+                return prefab;
+            }
             if (typeof(Component).IsAssignableFrom(type)) return UnityHost.AssetPlaceholder(name).GetComponent(type);
             if (type.IsAbstract) return null;
             Object o = (Object)Activator.CreateInstance(type, true);

@@ -52,6 +52,14 @@ namespace UnityEngine
             Input.Clear();
         }
 
+        static readonly Dictionary<string, Action<GameObject>> prefabTable = new Dictionary<string, Action<GameObject>>();
+        /// <summary>A prefab that doesn't ship: its placeholder gets these components when Resources first loads it.</summary>
+        public static void RegisterPrefab(string path, Action<GameObject> build) { prefabTable[path] = build; }
+        internal static void BuildPrefab(string path, GameObject placeholder)
+        {
+            if (prefabTable.TryGetValue(path, out Action<GameObject> build)) Guard(() => build(placeholder));
+        }
+
         /// <summary>A scene of the scene table: builds its root objects with SceneObject.</summary>
         public static void RegisterScene(string name, Action build) { sceneTable[name] = build; }
         public static bool HasScene(string name) { return sceneTable.ContainsKey(name); }
@@ -149,17 +157,10 @@ namespace UnityEngine
         {
             string key = type.FullName + "::" + name;
             if (methodCache.TryGetValue(key, out MethodInfo m)) return m;
-            for (Type t = type; t != null && t.Assembly != typeof(UnityHost).Assembly; t = t.BaseType)
+            for (Type t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
             {
                 m = t.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
                 if (m != null) break;
-            }
-            if (m == null)
-            {
-                // the UI stand-ins' own messages (UIBehaviour's virtuals)
-                m = type.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
-                if (m != null && m.DeclaringType == typeof(MonoBehaviour)) m = null;
-                if (m != null && m.DeclaringType.Assembly == typeof(UnityHost).Assembly && !m.IsVirtual) m = null;
             }
             methodCache[key] = m;
             return m;
@@ -307,7 +308,7 @@ namespace UnityEngine
 
         internal static void ComponentAdded(Component c)
         {
-            if (!(c is MonoBehaviour mb)) return;
+            if (!(c is MonoBehaviour mb) || c.gameObject.isAsset) return;
             behaviours.Add(mb);
             if (building != null || !c.gameObject.activeInHierarchy) return;
             Awaken(mb);

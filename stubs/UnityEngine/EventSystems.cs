@@ -1,0 +1,125 @@
+// Stand-in for the Unity engine (UnityEngine.EventSystems): the event system, its event data and handler interfaces.
+// The input module's part is small: Submit/Cancel/axis presses fed by the host reach the selected object.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.EventSystems
+{
+    public interface IEventSystemHandler { }
+    public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
+    public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
+    public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
+    public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
+    public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
+    public interface ISelectHandler : IEventSystemHandler { void OnSelect(BaseEventData eventData); }
+    public interface IDeselectHandler : IEventSystemHandler { void OnDeselect(BaseEventData eventData); }
+    public interface IMoveHandler : IEventSystemHandler { void OnMove(AxisEventData eventData); }
+    public interface ISubmitHandler : IEventSystemHandler { void OnSubmit(BaseEventData eventData); }
+    public interface ICancelHandler : IEventSystemHandler { void OnCancel(BaseEventData eventData); }
+    public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
+    public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
+    public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
+
+    public enum MoveDirection { Left = 0, Up = 1, Right = 2, Down = 3, None = 4 }
+
+    public class BaseEventData
+    {
+        public BaseEventData(EventSystem eventSystem) { }
+        public bool used { get; private set; }
+        public void Use() { used = true; }
+        public GameObject selectedObject { get { return EventSystem.current != null ? EventSystem.current.currentSelectedGameObject : null; } }
+    }
+
+    public class PointerEventData : BaseEventData
+    {
+        public enum InputButton { Left = 0, Right = 1, Middle = 2 }
+        public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
+        public Vector2 position { get; set; }
+        public Vector2 pressPosition { get; set; }
+        public Vector2 delta { get; set; }
+        public int clickCount { get; set; } = 1;
+        public InputButton button { get; set; }
+        public GameObject pointerPress { get; set; }
+    }
+
+    public class AxisEventData : BaseEventData
+    {
+        public AxisEventData(EventSystem eventSystem) : base(eventSystem) { }
+        public MoveDirection moveDir { get; set; } = MoveDirection.None;
+        public Vector2 moveVector { get; set; }
+    }
+
+    public class UIBehaviour : MonoBehaviour
+    {
+        protected virtual void Awake() { }
+        protected virtual void OnEnable() { }
+        protected virtual void Start() { }
+        protected virtual void OnDisable() { }
+        protected virtual void OnDestroy() { }
+        public virtual bool IsActive() { return isActiveAndEnabled; }
+    }
+
+    public static class ExecuteEvents
+    {
+        /// <summary>Calls the handlers of type T on the object, or on its nearest parent that has one.</summary>
+        public static GameObject ExecuteHierarchy<T>(GameObject root, Action<T> handler) where T : IEventSystemHandler
+        {
+            for (Transform t = root != null ? root.transform : null; t != null; t = t.parent)
+            {
+                List<T> found = new List<T>();
+                foreach (Component c in t.gameObject.components.ToArray())
+                    if (c is T h && (!(c is Behaviour b) || b.isActiveAndEnabled)) found.Add(h);
+                if (found.Count == 0) continue;
+                foreach (T h in found) UnityHost.Guard(() => handler(h));
+                return t.gameObject;
+            }
+            return null;
+        }
+    }
+
+    public class EventSystem : UIBehaviour
+    {
+        static EventSystem currentSystem;
+        GameObject selected;
+
+        public static EventSystem current
+        {
+            get { return currentSystem != null && !currentSystem.destroyed ? currentSystem : null; }
+            set { currentSystem = value; }
+        }
+
+        public GameObject currentSelectedGameObject { get { return selected != null ? selected : null; } }
+        public GameObject firstSelectedGameObject { get; set; }
+        public bool sendNavigationEvents { get; set; } = true;
+
+        protected override void OnEnable() { if (current == null) current = this; }
+        protected override void OnDisable() { if (current == this) current = null; }
+
+        public void SetSelectedGameObject(GameObject selected) { SetSelectedGameObject(selected, new BaseEventData(this)); }
+        public void SetSelectedGameObject(GameObject selected, BaseEventData pointer)
+        {
+            if (this.selected == selected) return;
+            GameObject old = this.selected;
+            this.selected = selected;
+            if (old != null) ExecuteEvents.ExecuteHierarchy<IDeselectHandler>(old, h => h.OnDeselect(pointer));
+            if (selected != null) ExecuteEvents.ExecuteHierarchy<ISelectHandler>(selected, h => h.OnSelect(pointer));
+        }
+
+        // The standalone input module's part: navigation keys, Submit and Cancel go to the selected object.
+        protected virtual void Update()
+        {
+            if (current != this || !sendNavigationEvents) return;
+            if (selected == null && firstSelectedGameObject != null && Input.GetAxisRaw("Vertical") != 0) SetSelectedGameObject(firstSelectedGameObject);
+            if (selected == null) return;
+            float h = Input.GetAxisRaw("Horizontal"), v = Input.GetAxisRaw("Vertical");
+            if (h != 0 || v != 0)
+            {
+                AxisEventData axis = new AxisEventData(this) { moveVector = new Vector2(h, v) };
+                axis.moveDir = Math.Abs(h) > Math.Abs(v) ? (h > 0 ? MoveDirection.Right : MoveDirection.Left) : (v > 0 ? MoveDirection.Up : MoveDirection.Down);
+                ExecuteEvents.ExecuteHierarchy<IMoveHandler>(selected, x => x.OnMove(axis));
+            }
+            if (Input.GetButtonDown("Submit")) ExecuteEvents.ExecuteHierarchy<ISubmitHandler>(selected, x => x.OnSubmit(new BaseEventData(this)));
+            if (Input.GetButtonDown("Cancel")) ExecuteEvents.ExecuteHierarchy<ICancelHandler>(selected, x => x.OnCancel(new BaseEventData(this)));
+        }
+    }
+}

@@ -1,0 +1,426 @@
+// Stand-in for the Unity engine (UnityEngine.UI): the uGUI components the game uses, keeping their state
+// (text, sprite, colour, values) and raising their events as a user's clicks, drags and edits would. Nothing is drawn.
+using System;
+using System.Collections.Generic;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    [RequireComponent(typeof(RectTransform))]
+    public abstract class Graphic : UIBehaviour
+    {
+        public virtual Color color { get; set; } = Color.white;
+        public bool raycastTarget { get; set; } = true;
+        public virtual Material material { get; set; }
+        public RectTransform rectTransform { get { return transform as RectTransform; } }
+        public virtual void SetNativeSize() { }
+        public virtual void SetAllDirty() { }
+    }
+
+    public abstract class MaskableGraphic : Graphic { }
+
+    public class Image : MaskableGraphic
+    {
+        public enum Type { Simple = 0, Sliced = 1, Tiled = 2, Filled = 3 }
+        public Sprite sprite { get; set; }
+        public Sprite overrideSprite { get { return sprite; } set { sprite = value; } }
+        public bool preserveAspect { get; set; }
+        public float fillAmount { get; set; } = 1f;
+        public Type type { get; set; }
+        public override void SetNativeSize()
+        {
+            if (sprite != null && rectTransform != null) rectTransform.sizeDelta = new Vector2(sprite.rect.width, sprite.rect.height);
+        }
+    }
+
+    public class RawImage : MaskableGraphic
+    {
+        public Texture texture { get; set; }
+        public Rect uvRect { get; set; } = new Rect(0, 0, 1, 1);
+        public override void SetNativeSize()
+        {
+            if (texture != null && rectTransform != null) rectTransform.sizeDelta = new Vector2(texture.width, texture.height);
+        }
+    }
+
+    public class Text : MaskableGraphic
+    {
+        string content = string.Empty;
+        public virtual string text
+        {
+            get { return content; }
+            set { content = value ?? string.Empty; }
+        }
+        public Font font { get; set; }
+        public int fontSize { get; set; } = 14;
+        public TextAnchor alignment { get; set; }
+        public bool supportRichText { get; set; } = true;
+        public float lineSpacing { get; set; } = 1f;
+
+        // No font is rendered here: each character takes fontSize in width, each line 1.2 * fontSize in height.
+        public float preferredWidth
+        {
+            get
+            {
+                int longest = 0;
+                foreach (string line in content.Split('\n')) longest = Math.Max(longest, line.Length);
+                return longest * fontSize;
+            }
+        }
+        public float preferredHeight { get { return content.Split('\n').Length * fontSize * 1.2f * lineSpacing; } }
+    }
+
+    public enum TextAnchor { UpperLeft = 0, UpperCenter = 1, UpperRight = 2, MiddleLeft = 3, MiddleCenter = 4, MiddleRight = 5, LowerLeft = 6, LowerCenter = 7, LowerRight = 8 }
+
+    public struct ColorBlock
+    {
+        public Color normalColor { get; set; }
+        public Color highlightedColor { get; set; }
+        public Color pressedColor { get; set; }
+        public Color disabledColor { get; set; }
+        public float colorMultiplier { get; set; }
+        public static ColorBlock defaultColorBlock
+        {
+            get { return new ColorBlock { normalColor = Color.white, highlightedColor = Color.white, pressedColor = Color.white, disabledColor = new Color(0.78f, 0.78f, 0.78f, 0.5f), colorMultiplier = 1f }; }
+        }
+    }
+
+    public struct SpriteState
+    {
+        public Sprite highlightedSprite { get; set; }
+        public Sprite pressedSprite { get; set; }
+        public Sprite selectedSprite { get; set; }
+        public Sprite disabledSprite { get; set; }
+    }
+
+    public class Selectable : UIBehaviour, IMoveHandler, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, ISelectHandler, IDeselectHandler
+    {
+        public enum Transition { None = 0, ColorTint = 1, SpriteSwap = 2, Animation = 3 }
+        bool isInteractable = true;
+        public bool interactable { get { return isInteractable; } set { isInteractable = value; } }
+        public ColorBlock colors { get; set; } = ColorBlock.defaultColorBlock;
+        public SpriteState spriteState { get; set; }
+        public Transition transition { get; set; } = Transition.ColorTint;
+        public Graphic targetGraphic { get; set; }
+        public Image image { get { return targetGraphic as Image; } set { targetGraphic = value; } }
+        protected bool isPointerInside { get; private set; }
+        protected bool isPointerDown { get; private set; }
+
+        public override bool IsActive() { return base.IsActive(); }
+        public virtual bool IsInteractable() { return isInteractable; }
+        public virtual void Select()
+        {
+            if (EventSystem.current != null) EventSystem.current.SetSelectedGameObject(gameObject);
+        }
+        public virtual void OnMove(AxisEventData eventData) { }
+        public virtual void OnPointerDown(PointerEventData eventData)
+        {
+            isPointerDown = true;
+            if (IsInteractable() && EventSystem.current != null) EventSystem.current.SetSelectedGameObject(gameObject, eventData);
+        }
+        public virtual void OnPointerUp(PointerEventData eventData) { isPointerDown = false; }
+        public virtual void OnPointerEnter(PointerEventData eventData) { isPointerInside = true; }
+        public virtual void OnPointerExit(PointerEventData eventData) { isPointerInside = false; }
+        public virtual void OnSelect(BaseEventData eventData) { }
+        public virtual void OnDeselect(BaseEventData eventData) { }
+    }
+
+    public class Button : Selectable, IPointerClickHandler, ISubmitHandler
+    {
+        [Serializable] public class ButtonClickedEvent : UnityEvent { }
+        ButtonClickedEvent clicked = new ButtonClickedEvent();
+        public ButtonClickedEvent onClick { get { return clicked; } set { clicked = value; } }
+
+        void Press()
+        {
+            if (!IsActive() || !IsInteractable()) return;
+            clicked.Invoke();
+        }
+        public virtual void OnPointerClick(PointerEventData eventData) { Press(); }
+        public virtual void OnSubmit(BaseEventData eventData) { Press(); }
+    }
+
+    public class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
+    {
+        [Serializable] public class ToggleEvent : UnityEvent<bool> { }
+        bool on;
+        public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
+        public ToggleGroup group { get; set; }
+        public bool isOn
+        {
+            get { return on; }
+            set
+            {
+                if (on == value) return;
+                on = value;
+                if (on && group != null) group.NotifyToggleOn(this);
+                onValueChanged.Invoke(on);
+            }
+        }
+        public virtual void OnPointerClick(PointerEventData eventData) { if (IsActive() && IsInteractable()) isOn = !isOn; }
+        public virtual void OnSubmit(BaseEventData eventData) { if (IsActive() && IsInteractable()) isOn = !isOn; }
+    }
+
+    public class ToggleGroup : UIBehaviour
+    {
+        readonly List<Toggle> toggles = new List<Toggle>();
+        internal void NotifyToggleOn(Toggle toggle)
+        {
+            if (!toggles.Contains(toggle)) toggles.Add(toggle);
+            foreach (Toggle t in toggles.ToArray()) if (t != toggle) t.isOn = false;
+        }
+    }
+
+    public class Slider : Selectable
+    {
+        [Serializable] public class SliderEvent : UnityEvent<float> { }
+        float current;
+        public SliderEvent onValueChanged { get; set; } = new SliderEvent();
+        public float minValue { get; set; } = 0f;
+        public float maxValue { get; set; } = 1f;
+        public bool wholeNumbers { get; set; }
+        public float normalizedValue
+        {
+            get { return maxValue == minValue ? 0f : (value - minValue) / (maxValue - minValue); }
+            set { this.value = minValue + (maxValue - minValue) * value; }
+        }
+        public virtual float value
+        {
+            get { return current; }
+            set
+            {
+                float v = Mathf.Clamp(value, minValue, maxValue);
+                if (wholeNumbers) v = (float)Math.Round(v);
+                if (v == current) return;
+                current = v;
+                onValueChanged.Invoke(current);
+            }
+        }
+    }
+
+    public class Scrollbar : Selectable
+    {
+        [Serializable] public class ScrollEvent : UnityEvent<float> { }
+        float current;
+        public ScrollEvent onValueChanged { get; set; } = new ScrollEvent();
+        public float size { get; set; } = 0.2f;
+        public float value
+        {
+            get { return current; }
+            set
+            {
+                float v = Mathf.Clamp01(value);
+                if (v == current) return;
+                current = v;
+                onValueChanged.Invoke(current);
+            }
+        }
+    }
+
+    public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
+    {
+        public enum MovementType { Unrestricted = 0, Elastic = 1, Clamped = 2 }
+        public enum ScrollbarVisibility { Permanent = 0, AutoHide = 1, AutoHideAndExpandViewport = 2 }
+        [Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
+        Vector2 normalized = new Vector2(0f, 1f);
+        public RectTransform content { get; set; }
+        public RectTransform viewport { get; set; }
+        public bool horizontal { get; set; } = true;
+        public bool vertical { get; set; } = true;
+        public MovementType movementType { get; set; } = MovementType.Elastic;
+        public Scrollbar horizontalScrollbar { get; set; }
+        public Scrollbar verticalScrollbar { get; set; }
+        public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
+        public Vector2 normalizedPosition { get { return normalized; } set { SetNormalized(value); } }
+        public float horizontalNormalizedPosition { get { return normalized.x; } set { SetNormalized(new Vector2(value, normalized.y)); } }
+        public float verticalNormalizedPosition { get { return normalized.y; } set { SetNormalized(new Vector2(normalized.x, value)); } }
+        void SetNormalized(Vector2 v)
+        {
+            if (movementType == MovementType.Clamped) v = new Vector2(Mathf.Clamp01(v.x), Mathf.Clamp01(v.y));
+            if (v == normalized) return;
+            normalized = v;
+            if (horizontalScrollbar != null) horizontalScrollbar.value = v.x;
+            if (verticalScrollbar != null) verticalScrollbar.value = v.y;
+            onValueChanged.Invoke(v);
+        }
+        public virtual void SetLayoutHorizontal() { }
+        public virtual void SetLayoutVertical() { }
+        public virtual void OnBeginDrag(PointerEventData eventData) { }
+        public virtual void OnDrag(PointerEventData eventData)
+        {
+            RectTransform vp = viewport ?? transform as RectTransform;
+            if (content == null || vp == null) return;
+            float range = content.sizeDelta.y - vp.sizeDelta.y;
+            if (vertical && range > 0) verticalNormalizedPosition -= eventData.delta.y / range;
+        }
+        public virtual void OnEndDrag(PointerEventData eventData) { }
+    }
+
+    public class InputField : Selectable, IPointerClickHandler, ISubmitHandler
+    {
+        public enum ContentType { Standard = 0, Autocorrected = 1, IntegerNumber = 2, DecimalNumber = 3, Alphanumeric = 4, Name = 5, EmailAddress = 6, Password = 7, Pin = 8, Custom = 9 }
+        public enum LineType { SingleLine = 0, MultiLineSubmit = 1, MultiLineNewline = 2 }
+        [Serializable] public class SubmitEvent : UnityEvent<string> { }
+        [Serializable] public class OnChangeEvent : UnityEvent<string> { }
+        string content = string.Empty;
+        bool focused;
+        int caret;
+
+        public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
+        public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
+        public Text textComponent { get; set; }
+        public Graphic placeholder { get; set; }
+        public int characterLimit { get; set; }
+        public ContentType contentType { get; set; }
+        public LineType lineType { get; set; }
+        public bool readOnly { get; set; }
+        public bool isFocused { get { return focused; } }
+        public int caretPosition { get { return caret; } set { caret = Mathf.Clamp(value, 0, content.Length); } }
+
+        public string text
+        {
+            get { return content; }
+            set
+            {
+                string v = value ?? string.Empty;
+                if (characterLimit > 0 && v.Length > characterLimit) v = v.Substring(0, characterLimit);
+                if (v == content) return;
+                content = v;
+                caret = Math.Min(caret, content.Length);
+                UpdateLabel();
+                onValueChanged.Invoke(content);
+            }
+        }
+
+        /// <summary>What typing and confirming a text does (the host's "type" command).</summary>
+        public void TypeAndEndEdit(string value)
+        {
+            ActivateInputField();
+            text = value;
+            caret = content.Length;
+            DeactivateInputField();
+            onEndEdit.Invoke(content);
+        }
+
+        public void ActivateInputField() { focused = true; }
+        public void DeactivateInputField() { focused = false; }
+        protected void UpdateLabel()
+        {
+            if (textComponent != null) textComponent.text = contentType == ContentType.Password ? new string('*', content.Length) : content;
+        }
+        protected override void Start() { base.Start(); UpdateLabel(); }
+        protected virtual void LateUpdate() { }
+        public virtual void OnPointerClick(PointerEventData eventData) { ActivateInputField(); }
+        public virtual void OnSubmit(BaseEventData eventData) { ActivateInputField(); }
+        public override void OnDeselect(BaseEventData eventData) { DeactivateInputField(); base.OnDeselect(eventData); }
+        public override void OnPointerDown(PointerEventData eventData) { base.OnPointerDown(eventData); }
+    }
+
+    public class Dropdown : Selectable, IPointerClickHandler, ISubmitHandler
+    {
+        public class OptionData
+        {
+            public OptionData() { }
+            public OptionData(string text) { this.text = text; }
+            public string text { get; set; }
+            public Sprite image { get; set; }
+        }
+        [Serializable] public class DropdownEvent : UnityEvent<int> { }
+        int current;
+        public List<OptionData> options { get; set; } = new List<OptionData>();
+        public Text captionText { get; set; }
+        public DropdownEvent onValueChanged { get; set; } = new DropdownEvent();
+        public int value
+        {
+            get { return current; }
+            set
+            {
+                int v = options.Count == 0 ? 0 : Mathf.Clamp(value, 0, options.Count - 1);
+                if (v == current) return;
+                current = v;
+                RefreshShownValue();
+                onValueChanged.Invoke(current);
+            }
+        }
+        public void AddOptions(List<string> texts) { foreach (string t in texts) options.Add(new OptionData(t)); RefreshShownValue(); }
+        public void AddOptions(List<OptionData> list) { options.AddRange(list); RefreshShownValue(); }
+        public void ClearOptions() { options.Clear(); current = 0; RefreshShownValue(); }
+        public void RefreshShownValue()
+        {
+            if (captionText != null) captionText.text = current < options.Count ? options[current].text : string.Empty;
+        }
+        public virtual void OnPointerClick(PointerEventData eventData) { }
+        public virtual void OnSubmit(BaseEventData eventData) { }
+    }
+
+    public class CanvasScaler : UIBehaviour
+    {
+        public enum ScaleMode { ConstantPixelSize = 0, ScaleWithScreenSize = 1, ConstantPhysicalSize = 2 }
+        public Vector2 referenceResolution { get; set; } = new Vector2(800, 600);
+        public ScaleMode uiScaleMode { get; set; }
+        public float matchWidthOrHeight { get; set; }
+    }
+
+    public class ContentSizeFitter : UIBehaviour
+    {
+        public enum FitMode { Unconstrained = 0, MinSize = 1, PreferredSize = 2 }
+        public FitMode horizontalFit { get; set; }
+        public FitMode verticalFit { get; set; }
+        RectTransform rect { get { return transform as RectTransform; } }
+        // A fitter sizes its object to the preferred size of its Text (the only layout element the game fits).
+        public virtual void SetLayoutHorizontal()
+        {
+            Text t = FitText();
+            if (horizontalFit == FitMode.PreferredSize && t != null) rect.sizeDelta = new Vector2(t.preferredWidth, rect.sizeDelta.y);
+        }
+        public virtual void SetLayoutVertical()
+        {
+            Text t = FitText();
+            if (verticalFit == FitMode.PreferredSize && t != null) rect.sizeDelta = new Vector2(rect.sizeDelta.x, t.preferredHeight);
+        }
+        Text FitText()
+        {
+            foreach (Component c in gameObject.components) if (c is Text t) return t;
+            return null;
+        }
+    }
+
+    public class Mask : UIBehaviour
+    {
+        public bool showMaskGraphic { get; set; } = true;
+    }
+
+    public struct UIVertex
+    {
+        public Vector3 position;
+        public Color color;
+        public Vector2 uv0;
+    }
+
+    public class VertexHelper : IDisposable
+    {
+        readonly List<UIVertex> stream = new List<UIVertex>();
+        public int currentVertCount { get { return stream.Count; } }
+        public void Clear() { stream.Clear(); }
+        public void GetUIVertexStream(List<UIVertex> output) { output.Clear(); output.AddRange(stream); }
+        public void AddUIVertexTriangleStream(List<UIVertex> verts) { stream.AddRange(verts); }
+        public void Dispose() { }
+    }
+
+    public interface IMeshModifier
+    {
+        void ModifyMesh(Mesh mesh);
+        void ModifyMesh(VertexHelper verts);
+    }
+}
+
+namespace UnityEngine
+{
+    public class CanvasGroup : Behaviour
+    {
+        public float alpha { get; set; } = 1f;
+        public bool blocksRaycasts { get; set; } = true;
+        public bool interactable { get; set; } = true;
+    }
+}
