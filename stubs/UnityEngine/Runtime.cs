@@ -244,6 +244,9 @@ namespace UnityEngine
 
         /// <summary>The folder holding the shipped Resources/ files.</summary>
         public static string Root = Path.Combine(AppContext.BaseDirectory, "Resources");
+        /// <summary>What an untyped Load(path) of an asset that doesn't ship is, where it isn't a GameObject
+        /// (the host names these, e.g. "NewAudioMixer" -> UnityEngine.Audio.AudioMixer).</summary>
+        public static readonly Dictionary<string, Type> AssetTypes = new Dictionary<string, Type>();
 
         internal static void ClearCache() { cache.Clear(); }
 
@@ -269,7 +272,7 @@ namespace UnityEngine
                 return new TextAsset(File.ReadAllBytes(file)) { name = Path.GetFileName(path) };
             }
             if (file != null) return null;
-            if (type == typeof(Object)) type = typeof(GameObject);
+            if (type == typeof(Object)) type = AssetTypes.TryGetValue(path, out Type named) ? named : typeof(GameObject);
             string key = type.FullName + ":" + path;
             if (cache.TryGetValue(key, out Object cached) && cached) return cached;
             Object made = AssetPlaceholder(type, path);
