@@ -55,6 +55,8 @@ public class WebPreViewScript : MonoBehaviour
         ServerAndLocalAndBuildIn = 0x01,
         LocalAndBuildIn = 0x02,
         BuildIn = 0x03,
+        //▼呼び出し側の別名（いずれもサーバーのみから読み込む）
+        Server = AllServer, ServerOnly = AllServer, WebPre = AllServer,
     }
     public static PreViewMode preViewMode = PreViewMode.BuildIn;
 

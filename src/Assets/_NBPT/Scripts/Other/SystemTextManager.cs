@@ -171,7 +171,7 @@ public class SystemTextManager : MonoBehaviour
         systemTextJson = LitJson.JsonMapper.ToObject<SystemTextJson>(textAsset.text);
     }
 
-    public static string TextReplace(string text, string target, string[] strArray)
+    public static string TextReplace(string text, string target, params string[] strArray)
     {
         string tuluText = text;
         string sentensu1 = string.Empty;

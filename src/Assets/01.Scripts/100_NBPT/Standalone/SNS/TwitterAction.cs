@@ -66,7 +66,7 @@ public class TwitterAction : MonoBehaviour {
 			isShoot = true;
 
 			//スクリーンショットを撮る
-			ScreenCapture.CaptureScreenshot("Screenshot.png");
+			UnityEngine.ScreenCapture.CaptureScreenshot("Screenshot.png");
 			Debug.Log("Screenshot location=" + Application.persistentDataPath + "/Screenshot.png");
 
 			//画像のパスを格納

@@ -1,0 +1,44 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+// タイトル画面をタップしたらフェードアウトして次のシーンへ（Stopoverで読み込み）
+public class TitlePushStart2 : MonoBehaviour
+{
+    public string nextScene = "ChangeName";
+    [SerializeField]
+    AlphaMotion alphaMotion;
+    bool isPushed;
+
+    public void PushStart()
+    {
+        if (isPushed)
+        {
+            return;
+        }
+        isPushed = true;
+        AudioManager.Instance.PlaySysSEStart("sysse_ok");
+        // 何も動かさないAlphaMotionは終わらないので使わない
+        if (alphaMotion != null && !(alphaMotion._canvasgroup || alphaMotion._image))
+        {
+            alphaMotion = null;
+        }
+        if (alphaMotion != null)
+        {
+            alphaMotion.InitAlphaUpdate();
+            alphaMotion.motiontype = MotionType.FADE_OUT;
+            alphaMotion.OnEnable();
+        }
+    }
+
+    void Update()
+    {
+        // フェードアウトの終了を待ってシーン遷移
+        if (isPushed && (alphaMotion == null || alphaMotion.GetAnimationEnd()))
+        {
+            enabled = false;
+            Stopover.nextScene = nextScene;
+            Stopover.nowloading = true;
+            SceneManager.LoadScene("Stopover");
+        }
+    }
+}
