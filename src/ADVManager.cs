@@ -10,17 +10,9 @@ using Stopwatch = System.Diagnostics.Stopwatch;
 public partial class ADVManager : MonoBehaviour
 {
   #region フィールド
-  [SerializeField]
-  private GameObject _UITransition;
-  private GameObject[] CharaObjects;
-  private GameObject[] CharaFaceObjects;
   public static bool enterkey = false;
   public static bool skip = false;
-  [SerializeField]
-  private Material imageMaterial;
-  private Dictionary<string, List<List<string>>> CharaDic;
-  private Dictionary<string, string[]> CharaStateDic;
-  public static List<string> CharaList;
+  public static List<string> CharaList = new List<string>();
   public static bool universal = false;
   public static bool isAllImageDelete = false;
   public static bool _config = false;

@@ -95,10 +95,8 @@ public partial class ADVManager : MonoBehaviour
 	private string showcharaname;
 	public static string talkobjname;
 	public static bool lipSync;
-	public static bool enterkey;
 	private bool checkenterbreak;
 	private bool longpress;
-	public static bool skip;
 	public static bool forceskip;
 	public static bool auto;
 	private string skipCheckStr;

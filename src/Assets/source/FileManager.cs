@@ -193,7 +193,7 @@ public class FileManager : MonoBehaviour
 
 	/// <returns>The pre load data.</returns>
 	/// <param name="path">Path.</param>
-	public IEnumerator PreLoadData(string path)
+	public IEnumerator PreLoadData(string path, object unused1 = null, object unused2 = null)
 	{
 		while (!preload) {
 			yield return 0;

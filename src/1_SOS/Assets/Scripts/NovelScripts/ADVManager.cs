@@ -725,7 +725,7 @@ public partial class ADVManager : MonoBehaviour
 	/// <summary>
 	/// バストアップキャラオブジェクトを作成、もしくは前にいたオブジェクトを取得。
 	/// </summary>
-	private GameObject GetAndInstantiateBustUpObject(int i, float startposx, float startposy, GameObject prefab, bool preload, bool ischangediff = false)
+	private GameObject GetAndInstantiateBustUpObject(int i, float startposx, float startposy, GameObject prefab, bool preload = false, bool ischangediff = false)
 	{
 		GameObject ChaRa = null;
 		if (CharaObjects[i] == null)
@@ -799,7 +799,7 @@ public partial class ADVManager : MonoBehaviour
 	/// <summary>
 	/// 顔だけのオブジェクトを作成、もしくは前にいたオブジェクトを取得。
 	/// </summary>
-	private GameObject GetAndInstantiateFaceObject(int i, GameObject prefab, bool preload, bool ischangediff = false)
+	private GameObject GetAndInstantiateFaceObject(int i, GameObject prefab, bool preload = false, bool ischangediff = false)
 	{
 		GameObject CharaFace = null;
 
