@@ -6,6 +6,7 @@
 // counts and deletes from it. Answer/Reset/Requests are the tests' own hooks; nothing in src/ calls them.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -124,10 +125,12 @@ public static class GameServer
                 string file = Path.Combine(ApiFolder, endpoint.Replace('/', Path.DirectorySeparatorChar) + ".json");
                 if (json == null && File.Exists(file)) json = File.ReadAllText(file);
                 if (json == null) { status = 404; json = "{\"errors\":\"not found\"}"; }
-                // "{{field|default}}" inside a JSON string echoes what the game posted (e.g. the scenarioID it asked for)
+                // "{{field|default}}" inside a JSON string echoes what the game posted (e.g. the scenarioID it asked for);
+                // "{{now}}" is the current time in UTC as PHP's DateTime writes it (time/get)
                 json = Regex.Replace(json, "\\{\\{(\\w+)(?:\\|([^}]*))?\\}\\}", t =>
                 {
-                    string quoted = JsonConvert.ToString(form.TryGetValue(t.Groups[1].Value, out string v) ? v : t.Groups[2].Value);
+                    string quoted = JsonConvert.ToString(t.Groups[1].Value == "now" ? DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss.ffffff", CultureInfo.InvariantCulture)
+                        : form.TryGetValue(t.Groups[1].Value, out string v) ? v : t.Groups[2].Value);
                     return quoted.Substring(1, quoted.Length - 2);
                 });
                 body = Encoding.UTF8.GetBytes(json);
