@@ -3,6 +3,10 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
+namespace NBPT.Tests;
+
+using Assert = Xunit.Assert;
+
 // The small components, attached as a scene attaches them, run by the host's frames.
 public class ComponentTests : GameTest
 {
