@@ -1,4 +1,4 @@
-// The start: does the engine host's part. Sets the data folder, registers the scene table, calls the
+// The start: does the engine host's part. Starts the game server stand-in (NBPT_SERVER), sets the data folder, registers the scene table, calls the
 // [RuntimeInitializeOnLoadMethod] methods (Startup.RuntimeInit loads the first scene), then runs frames
 // and reads the player's commands from stdin (README).
 using System;
@@ -30,9 +30,27 @@ public static class Program
     /// <summary>What the engine does when the game starts: the data folder, the scene table, the init methods.</summary>
     public static void Start(string dataFolder)
     {
+        string server = GameServer.Start(dataFolder);
+        if (Environment.GetEnvironmentVariable("NBPT_SERVER") == null) Environment.SetEnvironmentVariable("NBPT_SERVER", server);
         UnityHost.Reset(dataFolder);
+        SeedDownloads(dataFolder);
         SceneTable.Register();
         UnityHost.RunInitializeOnLoadMethods(Assembly.Load("NBPT"));
+    }
+
+    /// <summary>
+    /// What the game's download (its Download scene, not in this code) leaves in the data folder: the asset bundles,
+    /// under the names the game looks for. Each folder of AssetBundles/ becomes one bundle (a zip, as the stand-in reads them).
+    /// </summary>
+    static void SeedDownloads(string dataFolder)
+    {
+        string target = System.IO.Path.Combine(dataFolder, "AssetBundles");
+        Directory.CreateDirectory(target);
+        foreach (string dir in Directory.GetDirectories(System.IO.Path.Combine(AppContext.BaseDirectory, "AssetBundles")))
+        {
+            string bundle = System.IO.Path.Combine(target, Encrypt_Decrypt.EncryptionString(System.IO.Path.GetFileName(dir)));
+            if (!File.Exists(bundle)) System.IO.Compression.ZipFile.CreateFromDirectory(dir, bundle);
+        }
     }
 
     /// <summary>Runs one command of the player and returns what it prints.</summary>
@@ -90,10 +108,14 @@ public static class Program
     {
         GameObject go = Find(name);
         if (go == null) return "no active object " + name + "\n";
-        PointerEventData data = new PointerEventData(EventSystem.current);
-        if (ExecuteEvents.ExecuteHierarchy<IPointerClickHandler>(go, h => h.OnPointerClick(data)) == null)
-            return "nothing on " + name + " answers a click\n";
-        return string.Empty;
+        // a tap: the pointer enters, goes down, comes up (a click) and leaves
+        PointerEventData data = new PointerEventData(EventSystem.current) { position = Input.mousePosition, pressPosition = Input.mousePosition };
+        ExecuteEvents.ExecuteHierarchy<IPointerEnterHandler>(go, h => h.OnPointerEnter(data));
+        ExecuteEvents.ExecuteHierarchy<IPointerDownHandler>(go, h => h.OnPointerDown(data));
+        ExecuteEvents.ExecuteHierarchy<IPointerUpHandler>(go, h => h.OnPointerUp(data));
+        GameObject clicked = ExecuteEvents.ExecuteHierarchy<IPointerClickHandler>(go, h => h.OnPointerClick(data));
+        ExecuteEvents.ExecuteHierarchy<IPointerExitHandler>(go, h => h.OnPointerExit(data));
+        return clicked == null ? "nothing on " + name + " answers a click\n" : string.Empty;
     }
 
     static string Call(string target, string arg)

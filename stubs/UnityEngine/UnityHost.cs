@@ -449,9 +449,6 @@ namespace UnityEngine
             finally { building = null; loadingScene = before; }
             foreach (GameObject go in made)
                 foreach (Component c in go.components.ToArray())
-                    if (c is MonoBehaviour mb && !mb.destroyed) FillSerializedFields(mb, 1);
-            foreach (GameObject go in made)
-                foreach (Component c in go.components.ToArray())
                     if (c is MonoBehaviour mb && !mb.destroyed && go.activeInHierarchy) Awaken(mb);
             SceneManager.RaiseSceneLoaded(scene, mode);
         }

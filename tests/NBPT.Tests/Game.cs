@@ -1,11 +1,13 @@
 using System;
 using System.IO;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// Starts the game as the player does, in a fresh temp data folder, with the engine stand-in's frames.
+// Runs the game as the player does: the game server stand-in, a fresh temp data folder, the scene table,
+// Startup.RuntimeInit, then frames; presses and reads the screen through the player's own commands.
 public abstract class GameTest : IDisposable
 {
     protected readonly string dataFolder = Path.Combine(Path.GetTempPath(), "nbpt-test-" + Guid.NewGuid().ToString("N"));
@@ -13,21 +15,50 @@ public abstract class GameTest : IDisposable
     protected GameTest()
     {
         UnityHost.Log = s => { };
+        GameServer.Reset();
         UnityHost.Reset(dataFolder);
         SceneTable.Register();
     }
+
+    /// <summary>Starts the game as `dotnet run --project player` does (a restart keeps the data folder).</summary>
+    protected void StartGame() { Program.Start(dataFolder); }
 
     /// <summary>A scene built as the scene table builds one, loaded and run for a frame.</summary>
     protected void LoadScene(string name, Action build)
     {
         UnityHost.RegisterScene(name, build);
-        UnityEngine.SceneManagement.SceneManager.LoadScene(name);
+        SceneManager.LoadScene(name);
         UnityHost.Frame();
+    }
+
+    protected static string Scene { get { return SceneManager.GetActiveScene().name; } }
+
+    /// <summary>Runs frames until the scene is active; fails with what the screen shows if it never comes.</summary>
+    protected static void RunUntilScene(string name, int maxFrames = 3000)
+    {
+        Xunit.Assert.True(UnityHost.RunUntil(() => Scene == name, maxFrames), "scene " + name + " never came; screen:\n" + Show() + Errors());
+    }
+
+    protected static void RunUntil(Func<bool> condition, string what, int maxFrames = 3000)
+    {
+        Xunit.Assert.True(UnityHost.RunUntil(condition, maxFrames), what + "; screen:\n" + Show() + Errors());
+    }
+
+    protected static string Show() { return Program.Command("show"); }
+    protected static string Command(string line) { return Program.Command(line); }
+    protected static void Click(string name) { Xunit.Assert.Equal(string.Empty, Program.Command("click " + name)); }
+
+    static string Errors()
+    {
+        string s = string.Empty;
+        foreach (Exception e in UnityHost.Exceptions) s += "\n" + e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace;
+        return s;
     }
 
     public virtual void Dispose()
     {
         UnityHost.Reset(dataFolder);
+        GameServer.Reset();
         try { Directory.Delete(dataFolder, true); } catch (IOException) { }
     }
 }
