@@ -350,8 +350,32 @@ namespace UnityEngine.UI
         {
             if (captionText != null) captionText.text = current < options.Count ? options[current].text : string.Empty;
         }
-        public virtual void OnPointerClick(PointerEventData eventData) { }
-        public virtual void OnSubmit(BaseEventData eventData) { }
+        public virtual void OnPointerClick(PointerEventData eventData) { Show(); }
+        public virtual void OnSubmit(BaseEventData eventData) { Show(); }
+        // a tap opens the list: a child "Dropdown List" with one button "Item i: text" per option; a tap on one picks it
+        public void Show()
+        {
+            if (!IsActive() || !IsInteractable() || List() != null) return;
+            GameObject list = new GameObject("Dropdown List");
+            list.transform.SetParent(transform, false);
+            for (int i = 0; i < options.Count; i++)
+            {
+                int index = i;
+                GameObject item = new GameObject("Item " + i + ": " + options[i].text, typeof(Button));
+                item.transform.SetParent(list.transform, false);
+                item.GetComponent<Button>().onClick.AddListener(() => { value = index; Hide(); });
+            }
+        }
+        public void Hide()
+        {
+            GameObject list = List();
+            if (list != null) Destroy(list);
+        }
+        GameObject List()
+        {
+            for (int i = 0; i < transform.childCount; i++) if (transform.GetChild(i).name == "Dropdown List") return transform.GetChild(i).gameObject;
+            return null;
+        }
     }
 
     public class CanvasScaler : UIBehaviour
