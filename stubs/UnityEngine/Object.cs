@@ -137,8 +137,9 @@ namespace UnityEngine
         {
             get
             {
-                if (destroyed || isAsset) return false;
-                for (Transform t = transform; t != null; t = t.parent) if (!t.gameObject.activeSelfFlag) return false;
+                if (destroyed) return false;
+                // a prefab's children (made under an asset placeholder) are part of the asset: they run nothing
+                for (Transform t = transform; t != null; t = t.parent) if (!t.gameObject.activeSelfFlag || t.gameObject.isAsset) return false;
                 return true;
             }
         }

@@ -45,7 +45,7 @@ public class MyDataManager : MonoBehaviour {
             {
                 Debug.Log("NBPTMainSystem.mydata[j].charaID : " + NBPTMainSystem.mydata[j].charaID);
 
-                for (int k = 0; k < NBPTMainSystem.characterGet.characters.Length; ++k)
+                for (int k = 1; k < NBPTMainSystem.characterGet.characters.Length; ++k)
                 {
                     if (NBPTMainSystem.mydata[j].charaID == NBPTMainSystem.characterGet.characters[k].characterID)
                     {

@@ -143,12 +143,12 @@ public class TwitterAction : MonoBehaviour {
 		// Wait for download to complete
 		while (!www.isDone) {}
 
-		string fileNa = Application.persistentDataPath + outputFile;
+		string fileNa = Application.persistentDataPath + "/" + outputFile;
 
 		System.IO.File.WriteAllBytes(fileNa, www.bytes);
 
 		//おまじない
-		fileNa = "file://" + Application.persistentDataPath + outputFile;
+		fileNa = "file://" + Application.persistentDataPath + "/" + outputFile;
 
 		//データを送信
 		Twitter.Compose (session, fileNa, shareTitle, shareTag,
