@@ -137,7 +137,7 @@ public class VoiceAlbum : MonoBehaviour
                 form.AddField("voiceID", voiceData.voiceID);
                 form.AddField("lang", Config.GetLanguage().Split('_')[1]);
 
-                coroutine = MyWebRequest.Post("/user/albumvoice/listen", MyWebRequest.ErrorDialogType.YESNO, form);
+                coroutine = MyWebRequest.Post("user/albumvoice/listen", MyWebRequest.ErrorDialogType.YESNO, form);
                 yield return StartCoroutine(coroutine);
                 if ((bool)coroutine.Current == false)
                 {

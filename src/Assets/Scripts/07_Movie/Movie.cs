@@ -26,6 +26,7 @@ public class Movie : MonoBehaviour
         string movieName = "_kbo_op.mp4";
 
         Handheld.PlayFullScreenMovie(movieName, Color.black, FullScreenMovieControlMode.CancelOnInput);
+        ADVManager.AlreadyRead_Movie[System.IO.Path.GetFileNameWithoutExtension(movieName)] = 1;
     }
 
     private void OnDestroy()
