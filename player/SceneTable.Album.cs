@@ -10,6 +10,9 @@ public static partial class SceneTable
 
     static partial void AlbumScenes()
     {
+        // the persistent EventSystem (Startup instantiates it) carries the EventSystem that the pad rooms select with
+        UnityHost.RegisterPrefab("Prefab/EventSystem", go => go.AddComponent<UnityEngine.EventSystems.EventSystem>());
+
         Scene("ScenarioAlbum", () =>
         {
             ScenarioAlbunManager album = AlbumObject<ScenarioAlbunManager>("Canvas/ScenarioAlbum");
@@ -46,6 +49,7 @@ public static partial class SceneTable
             Button(cg.CGView, cg.CGHide);
             cg.CGView.SetActive(false);
             AlbumTabs("Canvas/TAB1", albumCharas).cgmode = cg;
+            UnityHost.SceneObject("ChangeSceneAsync", typeof(ChangeSceneAsync));
             UnityHost.SceneObject("Prefabs").SetActive(false);
         });
 
@@ -59,6 +63,7 @@ public static partial class SceneTable
             voice.voice_frame_prefab = AlbumFrame("Prefabs/VoiceFrame");
             voice.voice_frame_unhave_prefab = AlbumFrame("Prefabs/VoiceFrameUnhave");
             voice.commingSoonText = UnityHost.SceneObject("Canvas/CommingSoonText", typeof(Text)).GetComponent<Text>();
+            UnityHost.SceneObject("ChangeSceneAsync", typeof(ChangeSceneAsync));
             UnityHost.SceneObject("Prefabs").SetActive(false);
         });
 
@@ -183,7 +188,7 @@ public static partial class SceneTable
         for (int i = 0; i < names.Length; i++)
         {
             int no = i;
-            TabManager.Tab tab = new TabManager.Tab { ON = UnityHost.SceneObject(path + "/" + names[i] + "On"), OFF = UnityHost.SceneObject(path + "/" + names[i], typeof(Button)), Icon = UnityHost.SceneObject(path + "/" + names[i] + "/New") };
+            TabManager.Tab tab = new TabManager.Tab { ON = UnityHost.SceneObject(path + "/" + names[i] + "On"), OFF = UnityHost.SceneObject(path + "/" + names[i], typeof(Button)), Icon = UnityHost.SceneObject(path + "/" + names[i] + "New") };
             Button(tab.OFF, () => tabs.ChangeTab(no));
             tabs.tabList.Add(tab);
         }
@@ -203,8 +208,13 @@ public static partial class SceneTable
     /// <summary>A CommonUI panel (Show stays; Hide changes scene to nextscene once its fade has ended).</summary>
     static CommonUI AlbumCommonUI(string path, string nextscene)
     {
-        CommonUI ui = AlbumObject<CommonUI>(path, typeof(AlphaMotion));
-        if (nextscene != null) { ui.nextscene = nextscene; ui.changescene = true; ui.gameObject.SetActive(false); }
+        CommonUI ui = AlbumObject<CommonUI>(path, typeof(CanvasGroup), typeof(AlphaMotion));
+        if (nextscene == null) return ui;
+        ui.nextscene = nextscene; ui.changescene = true;
+        ui.GetComponent<CanvasGroup>().alpha = 0f;           // Hide: a cover that fades in, then the scene changes
+        AlphaMotion fade = ui.GetComponent<AlphaMotion>();
+        fade.motiontype = 1; fade._canvasgroup = true; fade.addalpha = 0.1f;
+        ui.gameObject.SetActive(false);
         return ui;
     }
 
