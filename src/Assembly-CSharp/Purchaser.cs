@@ -76,6 +76,21 @@ public class Purchaser : MonoBehaviour, IStoreListener
         return controller != null && extensions != null;
     }
 
+    /// <summary>
+    /// 購入 (ダイヤ購入画面の商品ボタン) : 結果は ProcessPurchase / OnPurchaseFailed に来る
+    /// </summary>
+    public void BuyProductID(string productId)
+    {
+        Product product = IsInitialized() ? controller.products.WithID(productId) : null;
+        if (product != null && product.availableToPurchase)
+        {
+            controller.InitiatePurchase(product);
+            return;
+        }
+        Debug.Log("BuyProductID: FAIL. Not purchasing product, either is not found or is not available for purchase");
+        PurchaseManager.isPurchaseFailed = true;
+    }
+
     public Product[] GetPendingProducts()
     {
         return pendingProducts.ToArray();
