@@ -79,6 +79,65 @@ public static partial class SceneTable
             Button(UnityHost.SceneObject("Canvas/MiniGameResult/BackButton"), () => r.changeSceneAsync.LoadSceneAsync("MiniGame"));
             ShopSettle();
         });
+        Scene("StressCheckTop", () =>
+        {
+            StressCheckManager s = ShopAdd<StressCheckManager>("Canvas/StressCheck");
+            s.changeSceneAsync = ShopChangeScene();
+            s.categoryButtons = Children<Button>(UnityHost.SceneObject("Canvas/StressCheck/Category"), "A", "B", "C", "All");
+            s.buttonImages = new GameObject[4];
+            for (int i = 0; i < 4; i++) { int no = i; s.buttonImages[i] = s.categoryButtons[i].transform.Find("ON").gameObject; Button(s.categoryButtons[i].gameObject, () => s.SetCategory(no)); }
+            s.startButton = UnityHost.SceneObject("Canvas/StressCheck/StartButton").GetComponent<Button>();
+            Button(s.startButton.gameObject, s.CheckStart);
+            Button(UnityHost.SceneObject("Canvas/StressCheck/HistoryButton"), s.CheckHistory);
+            Button(UnityHost.SceneObject("Canvas/StressCheck/NoImplementButton"), s.NoImplement);
+            s.historyPOP = UnityHost.SceneObject("Canvas/HistoryPOPUP");
+            s.TabBUttons = Children<Button>(s.historyPOP, "Tab1", "Tab2", "Tab3");
+            s.historyDateTexts = Children<Text>(s.historyPOP, "Tab1/Date", "Tab2/Date", "Tab3/Date");
+            s.TabOnImages = new GameObject[3];
+            for (int i = 0; i < 3; i++) { int no = i; s.TabOnImages[i] = s.TabBUttons[i].transform.Find("ON").gameObject; Button(s.TabBUttons[i].gameObject, () => s.SetHistory(no)); }
+            s.scrollRect = UnityHost.SceneObject("Canvas/HistoryPOPUP/Scroll").GetComponent<ScrollRect>();
+            s.contentSizeFitter = UnityHost.SceneObject("Canvas/HistoryPOPUP/Scroll/Content").GetComponent<ContentSizeFitter>();
+            s.historyText = ShopText("Canvas/HistoryPOPUP/Scroll/Content/Result");
+            s.memoText = ShopText("Canvas/HistoryPOPUP/Scroll/Content/Memo");
+            s.inputField = UnityHost.SceneObject("Canvas/HistoryPOPUP/MemoInput").GetComponent<InputField>();
+            s.inputField.onValueChanged.AddListener(t => s.SetMemoText(s.inputField));
+            s.inputField.onEndEdit.AddListener(t => s.SendMemoText(s.inputField));
+            ShopPopup(s.historyPOP);
+            ShopSettle();
+        });
+
+        Scene("StressCheckMain", () =>
+        {
+            StressCheckMain m = ShopAdd<StressCheckMain>("Canvas/StressCheckMain");
+            m.changeSceneAsync = ShopChangeScene();
+            m.gaugeMaskScript = ShopAdd<GaugeMaskScript>("Canvas/StressCheckMain/Gauge");
+            m.gaugeMaskScript_arrow = ShopAdd<GaugeMaskScript>("Canvas/StressCheckMain/GaugeArrow");
+            m.questionText = ShopText("Canvas/StressCheckMain/Question");
+            GameObject answers = UnityHost.SceneObject("Canvas/StressCheckMain/Answers");
+            m.answerButtons = Children<Button>(answers, "Answer1", "Answer2", "Answer3", "Answer4");
+            m.answerTexts = Children<Text>(answers, "Answer1/Text", "Answer2/Text", "Answer3/Text", "Answer4/Text");
+            m.answerTexts_Select = Children<Text>(answers, "Answer1/Select/Text", "Answer2/Select/Text", "Answer3/Select/Text", "Answer4/Select/Text");
+            m.selectImageObjects = new GameObject[4];
+            for (int i = 0; i < 4; i++) { int no = i; m.selectImageObjects[i] = m.answerButtons[i].transform.Find("Select").gameObject; Button(m.answerButtons[i].gameObject, () => m.Answer(no)); }
+            m.back = UnityHost.SceneObject("Canvas/StressCheckMain/BackButton").GetComponent<Button>();
+            m.next = UnityHost.SceneObject("Canvas/StressCheckMain/NextButton").GetComponent<Button>();
+            Button(m.back.gameObject, m.Back);
+            Button(m.next.gameObject, m.Next);
+            ShopSettle();
+        });
+
+        Scene("StressCheckResult", () =>
+        {
+            ChangeSceneAsync change = ShopChangeScene();
+            StressCheckResult r = ShopAdd<StressCheckResult>("Canvas/StressCheckResult");
+            r.resultText = ShopText("Canvas/StressCheckResult/Result");
+            r.memoText = ShopText("Canvas/StressCheckResult/Memo");
+            InputField input = UnityHost.SceneObject("Canvas/StressCheckResult/MemoInput").GetComponent<InputField>();
+            input.onValueChanged.AddListener(t => r.SetMemoText(input));
+            input.onEndEdit.AddListener(t => r.SendMemoText(input));
+            Button(UnityHost.SceneObject("Canvas/StressCheckResult/BackButton"), () => change.LoadSceneAsync("StressCheckTop"));
+            ShopSettle();
+        });
     }
 
     static ChangeSceneAsync ShopChangeScene()

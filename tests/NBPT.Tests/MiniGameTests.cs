@@ -76,4 +76,52 @@ public class MiniGameTests : ShopGame
         NBPTMainSystem.SetMiniGameGaugeResetNextTime();
         Assert.Equal(5, NBPTMainSystem.MiniGameGaugeGet());
     }
+
+    [Xunit.Fact]
+    public void StressCheckGoesFromConsentToResultAndHistory()
+    {
+        Open("StressCheckTop");
+        Assert.Equal(1, Count("user/check/incentive"));
+        Click("A");
+        Click("StartButton");
+        UnityHost.Frames(2);
+        Assert.Contains("個人情報の取扱い", Show());
+        Click("NoButton");
+        UnityHost.Frames(2);
+        Assert.Equal(0, Count("user/check/start"));
+        Click("StartButton");
+        UnityHost.Frames(2);
+        Click("YesButton");
+        RunUntilScene("StressCheckMain");
+        Assert.Equal(1, PlayerPrefs.GetInt("nbpt_mental_privacy_policy"));
+        Assert.Equal("A", Posted("user/check/start", "category"));
+        UnityHost.Frames(5);
+        Assert.Contains("Question: \"あなたの仕事について\\n非常にたくさんの仕事をしなければならない\"", Show());
+        Click("Answer3");
+        for (int i = 0; i < 8; i++) Click("NextButton");
+        RunUntilScene("StressCheckResult");
+        Assert.Contains("3", Posted("user/check/finish", "answerA"));
+        UnityHost.Frames(5);
+        Click("CloseButton");
+        UnityHost.Frames(2);
+        Assert.Contains("ハートを10個獲得しました", Show());
+        Click("CloseButton");
+        Assert.Contains("Result: \"大きな問題はありません。", Show());
+        Command("type MemoInput tired today");
+        RunUntil(() => Count("user/check/memo/add") == 1, "the memo was never sent");
+        Assert.Equal("tired today", Posted("user/check/memo/add", "memo"));
+        Assert.Equal("1", Posted("user/check/memo/add", "id"));
+
+        // the history shows the check with the memo the server kept
+        string history = System.IO.File.ReadAllText(System.IO.Path.Combine(GameServer.ApiFolder, "user", "check", "get.json"));
+        GameServer.Answer("user/check/get", history.Replace("\"memo\": \"\"", "\"memo\": \"tired today\""));
+        UnityHost.Frames(5);
+        Click("BackButton");
+        RunUntilScene("StressCheckTop");
+        UnityHost.Frames(5);
+        Click("HistoryButton");
+        RunUntil(() => GameObject.Find("Canvas/HistoryPOPUP") != null, "no history");
+        Assert.Contains("Tab1/Date: \"4 / 1\"", Show());
+        Assert.Contains("Content/Memo: \"tired today\"", Show());
+    }
 }
