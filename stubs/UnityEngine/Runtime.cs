@@ -198,6 +198,7 @@ namespace UnityEngine
 
     public class RenderTexture : Texture
     {
+        internal RenderTexture() { } // a scene's blank placeholder
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format) { this.width = width; this.height = height; }
         public bool Create() { return true; }
         public void Release() { }

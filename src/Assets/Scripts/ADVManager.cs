@@ -706,6 +706,7 @@ public partial class ADVManager : MonoBehaviour
 	{
 		if (NBPTMainSystem.isEventStoryPlay && NBPTMainSystem.eventScenarioStart != null)
         {
+			scenario = NBPTMainSystem.eventScenarioStart.eventScenarioID;
 			string scenarioText = ConvertJsonScenarioText(NBPTMainSystem.eventScenarioStart);
 			using (StringReader sr = new StringReader(scenarioText))
 			{
@@ -715,6 +716,7 @@ public partial class ADVManager : MonoBehaviour
 		}
 		else if (NBPTMainSystem.isSideStoryPlay && NBPTMainSystem.sideStoryStart != null)
 		{
+			scenario = NBPTMainSystem.sideStoryStart.sideStoryID;
 			string scenarioText = ConvertJsonScenarioText(NBPTMainSystem.sideStoryStart);
 			using (StringReader sr = new StringReader(scenarioText))
 			{
@@ -724,6 +726,7 @@ public partial class ADVManager : MonoBehaviour
 		}
 		else if(NBPTMainSystem.scenarioStart != null)
 		{
+			scenario = NBPTMainSystem.scenarioStart.scenarioID;
 			string scenarioText = ConvertJsonScenarioText(NBPTMainSystem.scenarioStart);
 			using (StringReader sr = new StringReader(scenarioText))
 			{

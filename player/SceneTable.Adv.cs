@@ -1,0 +1,112 @@
+// The scene table's part for the scenario engine: Main (ADVManager plays a scenario) and ScriptWorkTitle (the local-file launch).
+using System;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+public static partial class SceneTable
+{
+    static partial void AdvScenes()
+    {
+        // the system menu panel (Prefab/SystemMenuPanel): its close button hands input back to the scenario
+        Action<GameObject> menu = go =>
+        {
+            SystemMenu m = go.AddComponent<SystemMenu>();
+            Button(UnityHost.Placeholder("CloseButton", 0, go.transform), m.SystemMenuHide);
+        };
+        UnityHost.RegisterPrefab("Prefab/SystemMenuPanel", menu);
+        UnityHost.RegisterPrefab("Prefab/SystemMenuPanel_ReplayMode", menu);
+
+        Scene("Main", () =>
+        {
+            ADVManager adv = UnityHost.SceneObject("ADVManager", typeof(ADVManager)).GetComponent<ADVManager>();
+            GameObject canvas = UnityHost.SceneObject("Canvas", typeof(CanvasScaler), typeof(CanvasGroup));
+            Set(adv, "_canvasobj", canvas);
+            foreach (string image in new[] { "bgimage_prev", "bgimage", "cgimage_prev", "cgimage", "efimage_prev", "efimage" })
+                Set(adv, image, UnityHost.SceneObject("Canvas/BG/" + image, typeof(Image)).GetComponent<Image>());
+            Set(adv, "_CharaLayer", UnityHost.SceneObject("Canvas/CharaLayer"));
+            Set(adv, "_CharaLayer_PreLoad", UnityHost.SceneObject("Canvas/CharaLayer_PreLoad"));
+            Set(adv, "_windowCharaLayer", UnityHost.SceneObject("Canvas/WindowCharaLayer"));
+            Set(adv, "_CharaRenderer", UnityHost.SceneObject("CharaRenderer"));
+            Set(adv, "_UITransition", UnityHost.SceneObject("UITransition/Effect").transform.parent.gameObject);
+
+            // the message window: name plate, message, the wait mark (MessageWindow shows and hides its children)
+            GameObject window = UnityHost.SceneObject("Canvas/MessageWindow", typeof(MessageWindow), typeof(CanvasGroup));
+            Set(adv, "messageui", window);
+            Set(adv, "messagescript", window.GetComponent<MessageWindow>());
+            Set(adv, "messageCanvasGroup", window.GetComponent<CanvasGroup>());
+            Set(adv, "nameplate", UnityHost.SceneObject("Canvas/MessageWindow/NamePlate"));
+            Set(adv, "charaname", UnityHost.SceneObject("Canvas/MessageWindow/NamePlate/Name", typeof(Text)).GetComponent<Text>());
+            Set(adv, "maintext", UnityHost.SceneObject("Canvas/MessageWindow/Message", typeof(Text)).GetComponent<Text>());
+            Set(adv, "messagewait", UnityHost.SceneObject("Canvas/MessageWindow/MessageWait"));
+            GameObject autoskip = UnityHost.SceneObject("Canvas/AutoSkip", typeof(AutoSkip));
+            UnityHost.SceneObject("Canvas/AutoSkip/Text", typeof(Text));
+            autoskip.SetActive(false);
+            Set(adv, "autoskipscript", autoskip.GetComponent<AutoSkip>());
+
+            // a tap anywhere advances the text; holding it down is the long press (ButtonTapEvent)
+            GameObject tap = UnityHost.SceneObject("Canvas/TapButton", typeof(Button), typeof(ButtonTapEvent));
+            AdvWire(tap.GetComponent<ButtonTapEvent>(), "advManager", adv);
+            Set(tap.GetComponent<ButtonTapEvent>(), "titlePushStart", null);
+            Set(tap.GetComponent<ButtonTapEvent>(), "titlePushStart2", null);
+            adv.tapButton = tap.GetComponent<Button>();
+            Button(UnityHost.SceneObject("Canvas/Menu/SkipButton"), () => adv.CheckSkip(true));
+            Button(UnityHost.SceneObject("Canvas/Menu/AutoButton"), () => adv.CheckAuto(true));
+            Button(UnityHost.SceneObject("Canvas/Menu/BackLogButton"), adv.Button_BackLogChangeActive);
+            Button(UnityHost.SceneObject("Canvas/Menu/SystemMenuButton"), adv.Button_SystemMenuShow);
+            Button(UnityHost.SceneObject("Canvas/Menu/VoiceButton"), adv.PlayVoice);
+            UnityHost.SceneObject("SystemMenu");
+
+            // choices: Canvas_depth1/Select holds the instance of the prefab for 2 or 3 choices
+            Set(adv, "_selectobj", UnityHost.SceneObject("Canvas_depth1/Select", typeof(CanvasGroup)));
+            GameObject prefabs = UnityHost.SceneObject("Prefabs");
+            GameObject[] selects = new GameObject[2];
+            for (int n = 0; n < selects.Length; n++)
+            {
+                selects[n] = UnityHost.Placeholder("Select" + n, 0, prefabs.transform);
+                for (int i = 0; i < n + 2; i++)
+                {
+                    GameObject button = UnityHost.Placeholder("SelectButton" + i, 0, selects[n].transform);
+                    button.AddComponent<Image>();
+                    button.AddComponent<Button>();
+                    UnityHost.Placeholder("Text", 0, button.transform).AddComponent<Text>();
+                }
+            }
+            Set(adv, "_selectprefab", selects);
+            prefabs.SetActive(false);
+
+            // the backlog: three rows (name, message, voice mark) over a slider and a scrollbar
+            GameObject backlog = UnityHost.SceneObject("BackLogUI/BackLog");
+            Set(adv, "backlogui", backlog);
+            Slider slider = UnityHost.SceneObject("BackLogUI/BackLog/Slider", typeof(Slider), typeof(BackLogSlider)).GetComponent<Slider>();
+            AdvWire(slider.GetComponent<BackLogSlider>(), "advmanager", adv);
+            Set(adv, "backlogslider", slider);
+            UnityHost.SceneObject("BackLogUI/BackLog/Scrollbar", typeof(Scrollbar), typeof(BackLogScrollber));
+            GameObject[] rows = new GameObject[3];
+            for (int i = 0; i < rows.Length; i++)
+            {
+                rows[i] = UnityHost.SceneObject("BackLogUI/BackLog/Log" + i, typeof(Image), typeof(Button), typeof(BackLogOnMoveAction));
+                AdvWire(rows[i].GetComponent<BackLogOnMoveAction>(), "advmanager", adv);
+                rows[i].GetComponent<BackLogOnMoveAction>().top = i == 0;
+                rows[i].GetComponent<BackLogOnMoveAction>().bottom = i == rows.Length - 1;
+                UnityHost.SceneObject("BackLogUI/BackLog/Log" + i + "/BackName", typeof(Text));
+                UnityHost.SceneObject("BackLogUI/BackLog/Log" + i + "/BackMessage", typeof(Text));
+                UnityHost.SceneObject("BackLogUI/BackLog/Log" + i + "/Voice");
+            }
+            Set(adv, "backlogpanel", rows);
+            Button(UnityHost.SceneObject("BackLogUI/BackLog/CloseButton"), adv.Button_BackLogChangeActive);
+            backlog.SetActive(false);
+
+            Set(adv, "DateCutIn", UnityHost.SceneObject("Canvas/DateCutIn"));
+            UnityHost.SceneObject("Canvas/DateCutIn").SetActive(false);
+        });
+    }
+
+    /// <summary>Sets a component's reference to the scene's ADVManager, dropping the blank one the placeholder filled in (it would play too).</summary>
+    static void AdvWire(Component component, string field, ADVManager adv)
+    {
+        System.Reflection.FieldInfo f = component.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+        if (f.GetValue(component) is ADVManager blank && blank != adv) UnityEngine.Object.DestroyImmediate(blank.gameObject);
+        f.SetValue(component, adv);
+    }
+}
