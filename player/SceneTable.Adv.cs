@@ -16,6 +16,8 @@ public static partial class SceneTable
         };
         UnityHost.RegisterPrefab("Prefab/SystemMenuPanel", menu);
         UnityHost.RegisterPrefab("Prefab/SystemMenuPanel_ReplayMode", menu);
+        // the game's EventSystem (Startup keeps one): the engine selects choices and backlog rows through it
+        UnityHost.RegisterPrefab("Prefab/EventSystem", go => go.AddComponent<EventSystem>());
 
         Scene("Main", () =>
         {
@@ -99,6 +101,18 @@ public static partial class SceneTable
 
             Set(adv, "DateCutIn", UnityHost.SceneObject("Canvas/DateCutIn"));
             UnityHost.SceneObject("Canvas/DateCutIn").SetActive(false);
+        });
+
+        // the script tool's title: a local scenario file (ExternalResources/scenario/) chosen in the dropdown is played
+        Scene("ScriptWorkTitle", () =>
+        {
+            GameObject dropdown = UnityHost.SceneObject("Canvas/Dropdown", typeof(Dropdown));
+            dropdown.GetComponent<Dropdown>().captionText = UnityHost.SceneObject("Canvas/Dropdown/Label", typeof(Text)).GetComponent<Text>();
+            ScriptWorkTitle title = UnityHost.SceneObject("Canvas/ScriptWorkTitle", typeof(ScriptWorkTitle)).GetComponent<ScriptWorkTitle>();
+            Set(title, "dropdown", dropdown.GetComponent<Dropdown>());
+            Button(UnityHost.SceneObject("Canvas/LocalLayer/DecideButton"), title.Decide);
+            title.LocalLayer = UnityHost.SceneObject("Canvas/LocalLayer");
+            Button(UnityHost.SceneObject("Canvas/LocalButton"), () => title.LocalLayer.SetActive(true));
         });
     }
 

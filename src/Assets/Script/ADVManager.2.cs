@@ -537,7 +537,7 @@ public partial class ADVManager : MonoBehaviour
                     bgimage.color = new Color(1f, 1f, 1f, 0f);
                 }
 
-                if (loadcg != null || loadcg != string.Empty)
+                if (loadcg != null && loadcg != string.Empty)
                 {
                     Texture2D _texturecg = null;
                     Sprite _spritecg = null;
@@ -3246,7 +3246,7 @@ public partial class ADVManager : MonoBehaviour
                     StartCoroutine(loadbgm);
                 }
 
-                if (loadcg != null || loadcg != string.Empty)
+                if (loadcg != null && loadcg != string.Empty)
                 {
                     Texture2D _texturecg = null;
                     Sprite _spritecg = null;

@@ -1,0 +1,92 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+
+namespace NBPT.Tests;
+
+using Assert = Xunit.Assert;
+
+// The scenario engine: scene Main plays the prologue (server scenario/start), choices, backlog, skip, quick save/load,
+// and the other scenario sources (a local file, the story tool's text, Resources scenario/).
+public class AdvTests : GameTest
+{
+    const string Message = "Canvas/MessageWindow/Message: ";
+
+    public AdvTests()
+    {
+        ADVManager.BoolDic.Clear();
+        ADVManager.isNormalPlay = true;
+        ADVManager.backlogText.Clear();
+        ADVManager.scenario = null;
+        NBPTMainSystem.scenarioStart = null;
+        UnityHost.RegisterScene("Story", () => UnityHost.SceneObject("StoryStandIn"));
+    }
+
+    /// <summary>A fresh start up to the prologue's first line (AgreeButton -> Top -> scenario/start -> Main).</summary>
+    void StartPrologue()
+    {
+        StartGame();
+        RunUntilScene("PrivacyPolicy");
+        Click("AgreeButton");
+        RunUntilScene("Main");
+        ShowsLine("「おはよう、つかさ。今日からよろしくね。」");
+    }
+
+    static void ShowsLine(string text)
+    {
+        RunUntil(() => Show().Contains(Message + "\"" + text + "\""), "line " + text);
+    }
+
+    static void Tap() { Click("TapButton"); UnityHost.Frames(5); }
+
+    [Xunit.Fact]
+    public void TheProloguePlaysWithAChoiceToItsEndAndReturns()
+    {
+        StartPrologue();
+        Assert.Contains("NamePlate/Name: \"蒼真\"", Show());
+        Tap();
+        ShowsLine("（新しい毎日が始まる。）");
+        Assert.DoesNotContain("NamePlate/Name", Show());
+        Tap();
+        RunUntil(() => Show().Contains("SelectButton1/Text: \"……おはよう\""), "the choice");
+        Click("Canvas_depth1/Select/Select0/SelectButton1");
+        ShowsLine("「眠そうだね。」");
+        Assert.Equal(5, ADVManager.trustPoint[0] - 0);
+        Assert.Equal("souma_001.wav", ADVManager.backlogVoice.Last()[0]);
+        Assert.DoesNotContain(ADVManager.backlogText, t => t.Contains("こちらこそ"));
+        Tap();
+        ShowsLine("「じゃあ、行こうか。」");
+        Tap();
+        RunUntilScene("Story");
+        var finish = GameServer.Requests.Last(r => r.Key == "user/scenario/finish").Value;
+        Assert.Equal("pr_1_01", finish["scenarioID"]);
+        Assert.Equal("2", finish["choice"]);
+        Assert.Contains(ADVManager.AlreadyRead.Keys, k => k.StartsWith(ADVManager.ScenarioID["pr_1_01"] + "_"));
+    }
+
+    [Xunit.Fact]
+    public void TheBacklogListsTheLinesReadAndSkipStopsAtTheChoice()
+    {
+        StartPrologue();
+        Tap();
+        ShowsLine("（新しい毎日が始まる。）");
+        Click("Canvas/Menu/BackLogButton");
+        string log = Show();
+        Assert.Contains("BackLogUI/BackLog/Log0/BackName: \"蒼真\"", log);
+        Assert.Contains("BackLogUI/BackLog/Log0/BackMessage: \"「おはよう、つかさ。今日からよろしくね。」\"", log);
+        Assert.Contains("BackLogUI/BackLog/Log1/BackMessage: \"（新しい毎日が始まる。）\"", log);
+        Click("BackLogUI/BackLog/Log0");
+        Command("key F12");
+        UnityHost.Frames(5);
+        Click("YesButton");
+        ShowsLine("「おはよう、つかさ。今日からよろしくね。」");
+        Assert.DoesNotContain("BackLogUI", Show());
+        Assert.Equal("巻き戻し", ADVManager.backlogText[0]);
+        Click("Canvas/Menu/SkipButton");
+        RunUntil(() => Show().Contains("SelectButton0/Text"), "skip to the choice");
+        Assert.Contains("（新しい毎日が始まる。）", ADVManager.backlogText);
+        Click("Canvas_depth1/Select/Select0/SelectButton0");
+        ShowsLine("「こちらこそ。」");
+        Assert.False(ADVManager.skip);
+    }
+}
