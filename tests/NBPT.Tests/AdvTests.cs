@@ -14,12 +14,21 @@ public class AdvTests : GameTest
 
     public AdvTests()
     {
-        ADVManager.BoolDic.Clear();
+        ResetStatics();
+        UnityHost.RegisterScene("Story", () => UnityHost.SceneObject("StoryStandIn"));
+    }
+
+    public override void Dispose() { base.Dispose(); ResetStatics(); }
+
+    static void ResetStatics()
+    {
+        // the engine's statics outlive a scene (as in one run of the game): each test starts as a fresh run
+        foreach (var f in typeof(ADVManager).GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
+            if (f.GetValue(null) is System.Collections.IList list) { if (list.IsFixedSize) System.Array.Clear((System.Array)list); else list.Clear(); }
+            else if (f.GetValue(null) is System.Collections.IDictionary dic) dic.Clear();
         ADVManager.isNormalPlay = true;
-        ADVManager.backlogText.Clear();
         ADVManager.scenario = null;
         NBPTMainSystem.scenarioStart = null;
-        UnityHost.RegisterScene("Story", () => UnityHost.SceneObject("StoryStandIn"));
     }
 
     /// <summary>A fresh start up to the prologue's first line (AgreeButton -> Top -> scenario/start -> Main).</summary>
@@ -51,7 +60,7 @@ public class AdvTests : GameTest
         RunUntil(() => Show().Contains("SelectButton1/Text: \"……おはよう\""), "the choice");
         Click("Canvas_depth1/Select/Select0/SelectButton1");
         ShowsLine("「眠そうだね。」");
-        Assert.Equal(5, ADVManager.trustPoint[0] - 0);
+        Assert.Equal(5, ADVManager.trustPoint[0]);
         Assert.Equal("souma_001.wav", ADVManager.backlogVoice.Last()[0]);
         Assert.DoesNotContain(ADVManager.backlogText, t => t.Contains("こちらこそ"));
         Tap();
@@ -88,5 +97,60 @@ public class AdvTests : GameTest
         Click("Canvas_depth1/Select/Select0/SelectButton0");
         ShowsLine("「こちらこそ。」");
         Assert.False(ADVManager.skip);
+    }
+
+    [Xunit.Fact]
+    public void QuickLoadGoesBackToTheQuickSavedLine()
+    {
+        StartPrologue();
+        Tap();
+        ShowsLine("（新しい毎日が始まる。）");
+        Command("key R");
+        UnityHost.Frames(5);
+        Click("YesButton");
+        UnityHost.Frames(5);
+        Tap();
+        RunUntil(() => Show().Contains("SelectButton0/Text"), "the choice");
+        Command("key T");
+        UnityHost.Frames(5);
+        Click("YesButton");
+        ShowsLine("（新しい毎日が始まる。）");
+        Assert.DoesNotContain("SelectButton0", Show());
+    }
+
+    /// <summary>Main loaded the way the tools and the album load it, with the statics they set.</summary>
+    static void PlayMain(string scenario)
+    {
+        ADVManager.scenario = scenario;
+        UnityEngine.SceneManagement.SceneManager.LoadScene("Main");
+    }
+
+    [Xunit.Fact]
+    public void TheOtherScenarioSourcesPlay()
+    {
+        StartGame();
+        RunUntilScene("PrivacyPolicy");
+        // a local file (ScriptWorkTitle: ExternalResources/scenario/) read through FileManager
+        string dir = Path.Combine(dataFolder, "ExternalResources", "scenario");
+        Directory.CreateDirectory(dir);
+        File.WriteAllText(Path.Combine(dir, "pr_1_01.txt"), "【蒼真】\n「ローカルの台本だよ。」\n");
+        Command("scene ScriptWorkTitle");
+        Click("Canvas/LocalButton");
+        Click("Canvas/LocalLayer/DecideButton");
+        RunUntilScene("Main");
+        ShowsLine("「ローカルの台本だよ。」");
+        Assert.False(ADVManager.isNormalPlay);
+        File.Delete(Path.Combine(dir, "pr_1_01.txt"));
+        // the story tool's text (CreateStoryManager.scenarioText when BoolDic["StoryManager"])
+        ADVManager.isNormalPlay = true;
+        ADVManager.BoolDic["StoryManager"] = true;
+        CreateStoryManager.scenarioText = "【蒼真】\n「ツールで書いた台本。」\n";
+        PlayMain("pr_1_01");
+        ShowsLine("「ツールで書いた台本。」");
+        // Resources scenario/
+        ADVManager.BoolDic["StoryManager"] = false;
+        PlayMain("pr_1_01");
+        ShowsLine("「おはよう、つかさ。今日からよろしくね。」");
+        Assert.Contains("Canvas/MessageWindow/NamePlate/Name: \"蒼真\"", Show());
     }
 }
