@@ -11,8 +11,8 @@ public static partial class SceneTable
         // the system menu panel (Prefab/SystemMenuPanel): its close button hands input back to the scenario
         Action<GameObject> menu = go =>
         {
-            SystemMenu m = go.AddComponent<SystemMenu>();
-            Button(UnityHost.Placeholder("CloseButton", 0, go.transform), m.SystemMenuHide);
+            go.AddComponent<SystemMenu>();
+            UnityHost.Placeholder("CloseButton", 0, go.transform).AddComponent<AdvMenuCloseButton>();
         };
         UnityHost.RegisterPrefab("Prefab/SystemMenuPanel", menu);
         UnityHost.RegisterPrefab("Prefab/SystemMenuPanel_ReplayMode", menu);
@@ -35,7 +35,7 @@ public static partial class SceneTable
             // the message window: name plate, message, the wait mark (MessageWindow shows and hides its children)
             GameObject window = UnityHost.SceneObject("Canvas/MessageWindow", typeof(MessageWindow), typeof(CanvasGroup));
             Set(adv, "messageui", window);
-            Set(adv, "messagescript", window.GetComponent<MessageWindow>());
+            AdvWire(adv, "messagescript", window.GetComponent<MessageWindow>());
             Set(adv, "messageCanvasGroup", window.GetComponent<CanvasGroup>());
             Set(adv, "nameplate", UnityHost.SceneObject("Canvas/MessageWindow/NamePlate"));
             Set(adv, "charaname", UnityHost.SceneObject("Canvas/MessageWindow/NamePlate/Name", typeof(Text)).GetComponent<Text>());
@@ -44,7 +44,7 @@ public static partial class SceneTable
             GameObject autoskip = UnityHost.SceneObject("Canvas/AutoSkip", typeof(AutoSkip));
             UnityHost.SceneObject("Canvas/AutoSkip/Text", typeof(Text));
             autoskip.SetActive(false);
-            Set(adv, "autoskipscript", autoskip.GetComponent<AutoSkip>());
+            AdvWire(adv, "autoskipscript", autoskip.GetComponent<AutoSkip>());
 
             // a tap anywhere advances the text; holding it down is the long press (ButtonTapEvent)
             GameObject tap = UnityHost.SceneObject("Canvas/TapButton", typeof(Button), typeof(ButtonTapEvent));
@@ -116,11 +116,17 @@ public static partial class SceneTable
         });
     }
 
-    /// <summary>Sets a component's reference to the scene's ADVManager, dropping the blank one the placeholder filled in (it would play too).</summary>
-    static void AdvWire(Component component, string field, ADVManager adv)
+    /// <summary>Sets a component's reference to a scene component, dropping the blank one the placeholder filled in (a blank ADVManager would play too, a blank MessageWindow would be found first).</summary>
+    static void AdvWire(Component component, string field, Component value)
     {
         System.Reflection.FieldInfo f = component.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
-        if (f.GetValue(component) is ADVManager blank && blank != adv) UnityEngine.Object.DestroyImmediate(blank.gameObject);
-        f.SetValue(component, adv);
+        if (f.GetValue(component) is Component blank && blank != value) UnityEngine.Object.DestroyImmediate(blank.gameObject);
+        f.SetValue(component, value);
     }
+}
+
+/// <summary>The system menu prefab's close button, wired as the prefab wires it (an instance's button closes its own panel).</summary>
+public class AdvMenuCloseButton : MonoBehaviour
+{
+    void Awake() { GetComponent<Button>().onClick.AddListener(transform.parent.GetComponent<SystemMenu>().SystemMenuHide); }
 }
