@@ -1,0 +1,156 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+
+namespace NBPT.Tests;
+
+using Assert = Xunit.Assert;
+
+// The scenario engine: scene Main plays the prologue (server scenario/start), choices, backlog, skip, quick save/load,
+// and the other scenario sources (a local file, the story tool's text, Resources scenario/).
+public class AdvTests : GameTest
+{
+    const string Message = "Canvas/MessageWindow/Message: ";
+
+    public AdvTests()
+    {
+        ResetStatics();
+        UnityHost.RegisterScene("Story", () => UnityHost.SceneObject("StoryStandIn"));
+    }
+
+    public override void Dispose() { base.Dispose(); ResetStatics(); }
+
+    static void ResetStatics()
+    {
+        // the engine's statics outlive a scene (as in one run of the game): each test starts as a fresh run
+        foreach (var f in typeof(ADVManager).GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
+            if (f.GetValue(null) is System.Collections.IList list) { if (list.IsFixedSize) System.Array.Clear((System.Array)list); else list.Clear(); }
+            else if (f.GetValue(null) is System.Collections.IDictionary dic) dic.Clear();
+        ADVManager.isNormalPlay = true;
+        ADVManager.scenario = null;
+        NBPTMainSystem.scenarioStart = null;
+    }
+
+    /// <summary>A fresh start up to the prologue's first line (AgreeButton -> Top -> scenario/start -> Main).</summary>
+    void StartPrologue()
+    {
+        StartGame();
+        RunUntilScene("PrivacyPolicy");
+        Click("AgreeButton");
+        RunUntilScene("Main");
+        ShowsLine("「おはよう、つかさ。今日からよろしくね。」");
+    }
+
+    static void ShowsLine(string text)
+    {
+        RunUntil(() => Show().Contains(Message + "\"" + text + "\""), "line " + text);
+    }
+
+    static void Tap() { Click("TapButton"); UnityHost.Frames(5); }
+
+    [Xunit.Fact]
+    public void TheProloguePlaysWithAChoiceToItsEndAndReturns()
+    {
+        StartPrologue();
+        Assert.Contains("NamePlate/Name: \"蒼真\"", Show());
+        Tap();
+        ShowsLine("（新しい毎日が始まる。）");
+        Assert.DoesNotContain("NamePlate/Name", Show());
+        Tap();
+        RunUntil(() => Show().Contains("SelectButton1/Text: \"……おはよう\""), "the choice");
+        Click("Canvas_depth1/Select/Select0/SelectButton1");
+        ShowsLine("「眠そうだね。」");
+        Assert.Equal(5, ADVManager.trustPoint[0]);
+        Assert.Equal("souma_001.wav", ADVManager.backlogVoice.Last()[0]);
+        Assert.DoesNotContain(ADVManager.backlogText, t => t.Contains("こちらこそ"));
+        Tap();
+        ShowsLine("「じゃあ、行こうか。」");
+        Tap();
+        RunUntilScene("Story");
+        var finish = GameServer.Requests.Last(r => r.Key == "user/scenario/finish").Value;
+        Assert.Equal("pr_1_01", finish["scenarioID"]);
+        Assert.Equal("2", finish["choice"]);
+        Assert.Contains(ADVManager.AlreadyRead.Keys, k => k.StartsWith(ADVManager.ScenarioID["pr_1_01"] + "_"));
+    }
+
+    [Xunit.Fact]
+    public void TheBacklogListsTheLinesReadAndSkipStopsAtTheChoice()
+    {
+        StartPrologue();
+        Tap();
+        ShowsLine("（新しい毎日が始まる。）");
+        Click("Canvas/Menu/BackLogButton");
+        string log = Show();
+        Assert.Contains("BackLogUI/BackLog/Log0/BackName: \"蒼真\"", log);
+        Assert.Contains("BackLogUI/BackLog/Log0/BackMessage: \"「おはよう、つかさ。今日からよろしくね。」\"", log);
+        Assert.Contains("BackLogUI/BackLog/Log1/BackMessage: \"（新しい毎日が始まる。）\"", log);
+        Click("BackLogUI/BackLog/Log0");
+        Command("key F12");
+        UnityHost.Frames(5);
+        Click("YesButton");
+        ShowsLine("「おはよう、つかさ。今日からよろしくね。」");
+        Assert.DoesNotContain("BackLogUI", Show());
+        Assert.Equal("巻き戻し", ADVManager.backlogText[0]);
+        Click("Canvas/Menu/SkipButton");
+        RunUntil(() => Show().Contains("SelectButton0/Text"), "skip to the choice");
+        Assert.Contains("（新しい毎日が始まる。）", ADVManager.backlogText);
+        Click("Canvas_depth1/Select/Select0/SelectButton0");
+        ShowsLine("「こちらこそ。」");
+        Assert.False(ADVManager.skip);
+    }
+
+    [Xunit.Fact]
+    public void QuickLoadGoesBackToTheQuickSavedLine()
+    {
+        StartPrologue();
+        Tap();
+        ShowsLine("（新しい毎日が始まる。）");
+        Command("key R");
+        UnityHost.Frames(5);
+        Click("YesButton");
+        UnityHost.Frames(5);
+        Tap();
+        RunUntil(() => Show().Contains("SelectButton0/Text"), "the choice");
+        Command("key T");
+        UnityHost.Frames(5);
+        Click("YesButton");
+        ShowsLine("（新しい毎日が始まる。）");
+        Assert.DoesNotContain("SelectButton0", Show());
+    }
+
+    /// <summary>Main loaded the way the tools and the album load it, with the statics they set.</summary>
+    static void PlayMain(string scenario)
+    {
+        ADVManager.scenario = scenario;
+        UnityEngine.SceneManagement.SceneManager.LoadScene("Main");
+    }
+
+    [Xunit.Fact]
+    public void TheOtherScenarioSourcesPlay()
+    {
+        StartGame();
+        RunUntilScene("PrivacyPolicy");
+        // a local file (ScriptWorkTitle: ExternalResources/scenario/) read through FileManager
+        string dir = Path.Combine(dataFolder, "ExternalResources", "scenario");
+        Directory.CreateDirectory(dir);
+        File.WriteAllText(Path.Combine(dir, "pr_1_01.txt"), "【蒼真】\n「ローカルの台本だよ。」\n");
+        Command("scene ScriptWorkTitle");
+        Click("Canvas/LocalButton");
+        Click("Canvas/LocalLayer/DecideButton");
+        RunUntilScene("Main");
+        ShowsLine("「ローカルの台本だよ。」");
+        Assert.False(ADVManager.isNormalPlay);
+        File.Delete(Path.Combine(dir, "pr_1_01.txt"));
+        // the story tool's text (CreateStoryManager.scenarioText when BoolDic["StoryManager"])
+        ADVManager.isNormalPlay = true;
+        ADVManager.BoolDic["StoryManager"] = true;
+        CreateStoryManager.scenarioText = "【蒼真】\n「ツールで書いた台本。」\n";
+        PlayMain("pr_1_01");
+        ShowsLine("「ツールで書いた台本。」");
+        // Resources scenario/
+        ADVManager.BoolDic["StoryManager"] = false;
+        PlayMain("pr_1_01");
+        ShowsLine("「おはよう、つかさ。今日からよろしくね。」");
+        Assert.Contains("Canvas/MessageWindow/NamePlate/Name: \"蒼真\"", Show());
+    }
+}
