@@ -1,0 +1,229 @@
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace NBPT.Tests;
+
+using Assert = Xunit.Assert;
+
+// The events: list and join, route choice, event main, event data, the point gates, the ending.
+public class EventTests : GameTest
+{
+    ChangeSceneAsync footer;
+
+    /// <summary>A player past the prologue at Top; MyPage isn't in this table, so the footer's ChangeSceneAsync stands in for
+    /// its event button, after the characters that Stopover fetches before MyPage. joined: event/get says the event is joined.</summary>
+    void Start(string scene, bool joined, string route = null)
+    {
+        foreach (string key in new[] { "nbpt_first_startup", "nbpt_first_privacy_policy", "nbpt_prologue" }) PlayerPrefs.SetInt(key, 1);
+        if (route != null) PlayerPrefs.SetString("nbpt_event_route_id", route);
+        PlayerPrefs.Save();
+        if (joined) Joined();
+        NBPTMainSystem.eventStart = null; // the game's statics as a fresh start has them
+        ChangeSceneAsync.isProcessing = false;
+        ChangeSceneAsync.returnSceneName.Clear();
+        StartGame();
+        RunUntilScene("Top");
+        footer = FooterManager.footerObj.GetComponent<ChangeSceneAsync>();
+        footer.StartCoroutine(MyWebRequest.Post("character/get", MyWebRequest.ErrorDialogType.OK_RETRY));
+        RunUntil(() => NBPTMainSystem.characterGet != null, "characters");
+        footer.LoadSceneAsync(scene);
+        To(scene);
+    }
+
+    /// <summary>The server has the player in the event (its answers are a new player's).</summary>
+    static void Joined() { GameServer.Answer("event/get", Api("event/get").Replace("\"status\": 0", "\"status\": 1")); }
+    static void To(string scene) { RunUntilScene(scene); UnityHost.Frames(3); }
+    static string Api(string endpoint) { return File.ReadAllText(Path.Combine(GameServer.ApiFolder, endpoint + ".json")); }
+    static string Posted(string endpoint, string field) { return GameServer.Requests.Last(r => r.Key == endpoint).Value[field]; }
+
+    /// <summary>What the scenario engine leaves when an event scenario ends (ADVManager's ReadScript sets the end post,
+    /// its end hands returnScene to Stopover): done here, as "Main" is another area's.</summary>
+    static void PlayScenario()
+    {
+        RunUntil(() => NBPTMainSystem.isEventStoryPlay && !ChangeSceneAsync.isProcessing, "the scenario's start");
+        NBPTMainSystem.eventScenarioEnd_Post = new NBPTMainSystem.EventScenarioEnd_Post { scenarioID = NBPTMainSystem.eventScenarioStart.eventScenarioID, route = NBPTMainSystem.eventScenarioStart.routeChoice };
+        Stopover.nextScene = ADVManager.returnScene;
+        ADVManager.returnScene = string.Empty;
+        Stopover.nowloading = true;
+        SceneManager.LoadScene("Stopover");
+    }
+
+    /// <summary>event/status with the chosen route's next scenarios (null: the route has ended) and story points.</summary>
+    static string Status(string next, int storyPoint)
+    {
+        JObject status = JObject.Parse(Api("event/status"));
+        status["scenarioStatus"][0]["nextScenarios"] = next == null ? null : JToken.Parse(next);
+        status["scenarioStatus"][0]["currentStoryPoint"] = storyPoint;
+        return status.ToString();
+    }
+
+    /// <summary>A refill in the open gem popup: one gem, yes, then the points-up popup closed.</summary>
+    static void Refill(string increased)
+    {
+        Click("Button1");
+        UnityHost.Frames(2);
+        Click("YesButton");
+        RunUntil(() => GameObject.Find("Increased(Clone)") != null, "the points-up popup");
+        Assert.Equal(string.Empty, Command("call " + increased + ".DestroyObject Increased(Clone)"));
+        UnityHost.Frames(3);
+    }
+
+    [Xunit.Fact]
+    public void EventListJoinsPayingCoinsAndPlaysThePrologue()
+    {
+        Start("Event", false);
+        Assert.Contains("Canvas/NeedCoin: \"5\"", Show());
+        Assert.Contains("期間：参加から7日0時間", Show());
+        GameServer.Answer("event/start", "{\"accept\": \"short coin\"}");
+        Click("JoinButton");
+        RunUntil(() => Show().Contains("POPUP_PurchaseGems/Text: \"ダイヤを購入しよう！\""), "the buy-gems popup");
+        Click("POPUP_PurchaseGems/CloseButton");
+        GameServer.Answer("event/start", Api("event/start"));
+        Click("JoinButton");
+        Joined();
+        PlayScenario();
+        Assert.Equal("event01", Posted("event/start", "eventID"));
+        Assert.Equal("event01_prologue_1_01", Posted("event/scenario/start", "scenarioID"));
+        Assert.Contains(GameServer.Requests, r => r.Key == "user/storystatus/get"); // what ChangeSceneAsync fetches for Main
+        To("EventRoute");
+        Assert.Equal("event01_prologue_1_01", Posted("event/scenario/end", "scenarioID"));
+        Assert.Equal("1", Posted("event/scenario/end", "route"));
+    }
+
+    [Xunit.Fact]
+    public void RouteChoiceOfAHeroineLeadsToEventMain()
+    {
+        Start("EventRoute", true);
+        Assert.Contains("クリア状況", Show());
+        Click("Tab2");
+        UnityHost.Frames(2);
+        Click("DecideButton");
+        To("EventMain");
+        Assert.Equal("event01_chara_02", PlayerPrefs.GetString("nbpt_event_route_id"));
+        Assert.Contains("Canvas/HeadLine: \"東雲律ルート　祭りの始まり\"", Show());
+    }
+
+    [Xunit.Fact]
+    public void EventMainCountsDownShowsRewardsAndPlaysTheNextScenario()
+    {
+        GameServer.Answer("event/status", Status("[{'eventScenarioID':'event01_chara_01_1_02','route1RequiredMissionPoint':0,'route1RequiredStoryPoint':10}]", 10));
+        Start("Event", true, "event01_chara_01");
+        Click("JoiningButton");
+        To("EventMain");
+        Assert.Contains("Canvas/LimitTime: \"あと7日00時間\"", Show());
+        Assert.Contains("Canvas/Item: \"あと7日00時間\"", Show());
+        Click("NextButton"); // the reward carousel's next page
+        UnityHost.Frames(2);
+        Assert.Equal(1, Object.FindObjectOfType<MyScroll>().GetNum());
+        Click("StoryButton");
+        PlayScenario();
+        Assert.Equal("event01_chara_01_1_02", NBPTMainSystem.eventScenarioStart.eventScenarioID);
+        To("EventMain");
+        Assert.Equal("event01_chara_01_1_02", Posted("event/scenario/end", "scenarioID"));
+    }
+
+    [Xunit.Fact]
+    public void EventDataShowsTheRouteAddsPointsEndsTheEventAndOpensTheAlbum()
+    {
+        Start("Event", true, "event01_chara_01");
+        Click("JoiningButton");
+        To("EventMain");
+        Click("EventDataButton");
+        To("EventData");
+        Assert.Contains("Canvas/Route: \"桐生　蒼真\"", Show());
+        Assert.Contains("Canvas/Progress: \"クリア状況　100%　0pt\"", Show());
+        Click("AddPointButton");
+        Refill("IncrasedEventAffectionManager");
+        Assert.Contains("Canvas/Point: \"10\"", Show());
+        Assert.Equal("event01_chara_01", Posted("event/storypoint/add", "eventStoryID"));
+        Click("EndButton");
+        To("Event");
+        Assert.Equal("event01", Posted("event/end", "eventID"));
+        Click("JoiningButton");
+        To("EventMain");
+        Click("EventDataButton");
+        To("EventData");
+        Click("AlbumButton");
+        RunUntil(() => GameServer.Requests.Any(r => r.Key == "user/mentaltips/get"), "the album's fetches");
+        Assert.Equal(2, ScenarioAlbunManager.retTab1No);
+        Assert.Equal(0, ScenarioAlbunManager.retTab2No);
+    }
+
+    [Xunit.Fact]
+    public void StoryGateRefusesWithTooFewPointsAndOpensAfterARefill()
+    {
+        Start("Event", true, "event01_chara_01");
+        Click("JoiningButton");
+        To("EventMain");
+        Click("StoryButton");
+        To("EventAffection");
+        Assert.Contains("Canvas/Required: \"10\"\nCanvas/Current: \"0\"", Show());
+        Assert.Contains("ReplenishButton", Show());
+        Assert.DoesNotContain("ClearButton", Show());
+        Click("ReplenishButton");
+        Assert.Contains("ReplenishCanvas/Text: \"所持ダイヤ：50個\"", Show());
+        Refill("IncrasedEventAffectionManager");
+        Assert.Contains("Canvas/Current: \"10\"", Show());
+        Assert.Contains("ClearButton/Text: \"ストーリーへ\"", Show());
+        Click("ClearButton");
+        PlayScenario();
+        Assert.Equal("event01_chara_01_1_01", NBPTMainSystem.eventScenarioEnd_Post.scenarioID);
+    }
+
+    [Xunit.Fact]
+    public void GateRule()
+    {
+        // mission points are checked before story points; a refill too small keeps the gate shut; without gems the refill
+        // offers the gem shop; the mini game earns mission points
+        GameServer.Answer("event/status", Status("[{'eventScenarioID':'event01_chara_01_1_01','route1RequiredMissionPoint':10,'route1RequiredStoryPoint':10}]", 0));
+        GameServer.Answer("event/scenario/start", Api("event/scenario/start").Replace("\"route1RequiredMissionPoint\": 0", "\"route1RequiredMissionPoint\": 10"));
+        GameServer.Answer("event/missionpoint/add", "{\"point\": 0, \"addMissionPoint\": 5, \"currentMissionPoint\": 5}");
+        Start("Event", true, "event01_chara_01");
+        Click("JoiningButton");
+        To("EventMain");
+        Click("StoryButton");
+        To("EventMission");
+        Assert.Contains("Canvas/Required: \"10\"\nCanvas/Current: \"0\"", Show());
+        Click("ReplenishButton");
+        Refill("IncrasedEventMissionManager");
+        Assert.Equal("1", Posted("event/missionpoint/add", "usePoint"));
+        Assert.Contains("Canvas/Current: \"5\"", Show());
+        Assert.DoesNotContain("ClearButton", Show());
+        Click("ReplenishButton");
+        Assert.Contains("PurchaseGemsCanvas/Text: \"ダイヤを購入しよう！\"", Show());
+        string logged = string.Empty;
+        UnityHost.Log = line => logged += line + "\n";
+        Click("CheckButton");
+        RunUntil(() => Scene == "MiniGame" || logged.Contains("Scene 'MiniGame'"), "the mini game");
+    }
+
+    [Xunit.Fact]
+    public void EndingRouteChoiceAndTheEndingsRewards()
+    {
+        string ends = "[{'eventScenarioID':'event01_chara_01_happy_01','route1RequiredMissionPoint':0,'route1RequiredStoryPoint':10,'stage':100},"
+            + "{'eventScenarioID':'event01_chara_01_normal_01','route1RequiredMissionPoint':0,'route1RequiredStoryPoint':10,'stage':200}]";
+        GameServer.Answer("event/status", Status(ends, 10));
+        Start("Event", true, "event01_chara_01");
+        Click("JoiningButton");
+        To("EventMain");
+        Click("StoryButton");
+        To("EventEndRoute");
+        Assert.Contains("NeedPoint/Text: \"必要ポイント　0\"", Show());
+        Click("Tab2"); // the normal ending
+        UnityHost.Frames(2);
+        Click("DecideButton");
+        GameServer.Answer("event/status", Status(null, 10));
+        GameServer.Answer("event/scenario/end", Api("event/scenario/end").Replace("\"clearPresentID\": \"\"", "\"clearPresentID\": \"end_present\"").Replace("\"specialPresentIDs\": []", "\"specialPresentIDs\": [\"diamond\"]"));
+        GameServer.Answer("user/present/get", "{'presents':[{'presentID':'end_present','presentTitle':'ノーマルエンド報酬','presentDescription':'蒼真のスチル','presentImagePath':'present/still.png','items':[]},"
+            .Replace('\'', '"') + Api("user/present/get").Substring(Api("user/present/get").IndexOf('[') + 1));
+        PlayScenario();
+        Assert.Equal("event01_chara_01_normal_01", NBPTMainSystem.eventScenarioEnd_Post.scenarioID);
+        To("EventEndingAfter");
+        Assert.Contains("Thumnail(Clone)/Title: \"ノーマルエンド報酬\"", Show());
+        Assert.Contains("Thumnail(Clone)/Description: \"蒼真のスチル\"", Show());
+        Assert.Contains("Thumnail(Clone)/Title: \"ダイヤ\"", Show());
+    }
+}
