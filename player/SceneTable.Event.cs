@@ -155,7 +155,6 @@ public static partial class SceneTable
         return r;
     }
 
-
     /// <summary>A scene object that carries a project script T (and other components) whose references the scene sets itself:
     /// a plain object, so that no placeholders are made for the script's fields (placeholder managers would run).</summary>
     static T EventScript<T>(string path, params Type[] with) where T : Component
