@@ -389,7 +389,10 @@ public class Stopover : MonoBehaviour
                     if (NBPTMainSystem.scenarioFinish.nextScenarios == null || NBPTMainSystem.scenarioFinish.nextScenarios.Length == 0)
                     {
                         if (NBPTMainSystem.isPrologue)
+                        {
+                            PlayerPrefs.SetInt("nbpt_prologue", 1);
                             nextScene = "SelectCharacter";
+                        }
                         else
                         {
                             NBPTMainSystem.isEndPOPShow = true;
