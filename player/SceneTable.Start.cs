@@ -11,7 +11,23 @@ public static partial class SceneTable
         // assets that the game loads untyped and casts
         Resources.AssetTypes["NewAudioMixer"] = typeof(AudioMixer);
 
-        Scene("LanguageSelect", () => UnityHost.SceneObject("Canvas/LanguageSelect", typeof(ConfigLanguageSelect)));
+        Scene("LanguageSelect", () =>
+        {
+            ConfigLanguageSelect select = StartObject("Canvas", "LanguageSelect", typeof(ConfigLanguageSelect)).GetComponent<ConfigLanguageSelect>();
+            select.changeSceneAsync = UnityHost.SceneObject("ChangeSceneAsync", typeof(ChangeSceneAsync)).GetComponent<ChangeSceneAsync>();
+            select.initialActivationHeaderObj = UnityHost.SceneObject("Canvas/LanguageSelect/InitialHeader");
+            Text[] texts = new Text[3];
+            string[] names = { "German", "French", "English" };
+            for (int i = 0; i < names.Length; i++)
+            {
+                int type = i;
+                texts[i] = UnityHost.SceneObject("Canvas/LanguageSelect/" + names[i] + "/Text", typeof(Text)).GetComponent<Text>();
+                Button(UnityHost.SceneObject("Canvas/LanguageSelect/" + names[i]), () => select.SetLanguageType(type));
+            }
+            select.buttonText_de = texts[0];
+            select.buttonText_fr = texts[1];
+            select.buttonText_en = texts[2];
+        });
 
         Scene("DownloadAssets", () =>
         {
@@ -29,7 +45,7 @@ public static partial class SceneTable
 
         Scene("Top", () =>
         {
-            TopManager top = UnityHost.SceneObject("Canvas/Top", typeof(TopManager)).GetComponent<TopManager>();
+            TopManager top = StartObject("Canvas", "Top", typeof(TopManager)).GetComponent<TopManager>();
             top.DataTransferCanvas = UnityHost.SceneObject("Canvas/DataTransferCanvas");
             top.inputField_id = UnityHost.SceneObject("Canvas/DataTransferCanvas/InputID", typeof(InputField)).GetComponent<InputField>();
             top.inputField_password = UnityHost.SceneObject("Canvas/DataTransferCanvas/InputPassword", typeof(InputField)).GetComponent<InputField>();
@@ -39,9 +55,8 @@ public static partial class SceneTable
             top.DataTransferCanvas.SetActive(false);
             Button(UnityHost.SceneObject("Canvas/TransferButton"), top.ShowTransferCanvas);
             Button(UnityHost.SceneObject("Canvas/ContactButton"), top.ContactButton);
-            // the title's tap area: only its TitlePushStart (a plain object, so no placeholder ADVManager is made for its empty field)
-            GameObject tap = new GameObject("TapToStart", typeof(ButtonTapEvent), typeof(TitlePushStart));
-            tap.transform.SetParent(UnityHost.SceneObject("Canvas").transform, false);
+            // the title's tap area: only its TitlePushStart (no placeholder ADVManager for its empty field)
+            GameObject tap = StartObject("Canvas", "TapToStart", typeof(ButtonTapEvent), typeof(TitlePushStart));
             Set(tap.GetComponent<ButtonTapEvent>(), "titlePushStart", tap.GetComponent<TitlePushStart>());
         });
 
@@ -50,6 +65,14 @@ public static partial class SceneTable
             GameObject stopover = UnityHost.SceneObject("Canvas/Stopover", typeof(Stopover));
             Gauge(stopover, stopover.GetComponent<Stopover>());
         });
+    }
+
+    /// <summary>A scene object whose empty fields stay empty (no placeholders): the scene sets every field its screen uses.</summary>
+    static GameObject StartObject(string parent, string name, params Type[] components)
+    {
+        GameObject go = new GameObject(name, components);
+        go.transform.SetParent(UnityHost.SceneObject(parent).transform, false);
+        return go;
     }
 
     /// <summary>A loading screen's percent text and gauge (Loading, Stopover: fields text and gaugeMaskScript).</summary>
