@@ -151,8 +151,9 @@ public class StartTests : GameTest
     public void TopTransfersDataWithIdAndPassword()
     {
         ToTop();
+        Config.SetLanguageType(2);
         Click("TransferButton");
-        Assert.Contains("Canvas/DataTransferCanvas/Notes: \"注意事項\"", Show());
+        Assert.Contains("Canvas/DataTransferCanvas/Notes: \"Notes\"", Show());
         Command("type InputID NBPT200002");
         Command("type InputPassword secret");
         Click("DecideButton");
@@ -161,6 +162,7 @@ public class StartTests : GameTest
         Assert.Equal("token-100001-transferred", PlayerPrefs.GetString("nbpt_user_token"));
         Assert.Equal("NBPT200002", PlayerPrefs.GetString("nbpt_transfer_code"));
         Assert.Equal(1, PlayerPrefs.GetInt("nbpt_first_startup"));
+        Assert.Equal(2, PlayerPrefs.GetInt("nbpt_language_type"));
     }
 
     [Xunit.Fact]
