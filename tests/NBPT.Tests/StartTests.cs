@@ -194,11 +194,15 @@ public class StartTests : GameTest
     public void StopoverRedirectsAsTheGameDecides()
     {
         ToTop();
-        // Top -> MyPage: the time check, then the unread digest side story plays first
+        // Top -> MyPage: the time check (the device clock a day off: a dialog, no recovery), then the unread digest plays first
+        GameServer.Answer("time/get", "{\"time\":{\"date\":\"" + DateTime.UtcNow.AddDays(-1).ToString("yyyy-MM-dd HH:mm:ss") + "\",\"timezone_type\":3,\"timezone\":\"UTC\"}}");
         Click("TapToStart");
+        RunUntil(() => Show().Contains("端末の時刻設定に問題があります"), "no clock dialog");
+        Assert.False(ApplicationManager.isCheckOK);
+        GameServer.Reset();
+        Click("OkButton");
         RunUntilScene("Main");
-        Assert.True(ApplicationManager.isCheckOK);
-        Assert.True(Posted("time/get") && Posted("character/get") && Posted("user/sidestory/start", "sideStoryID", "main_digest_01"));
+        Assert.True(Posted("character/get") && Posted("user/sidestory/start", "sideStoryID", "main_digest_01"));
         Assert.Equal("MyPage", ADVManager.returnScene);
 
         // the digest's end leads to the name change
@@ -206,6 +210,7 @@ public class StartTests : GameTest
         NBPTMainSystem.sideStoryFinish_Post.sideStoryID = "main_digest_01";
         SceneManager.LoadScene("Stopover");
         RunUntilScene("ChangeName");
+        Assert.True(ApplicationManager.isCheckOK);
         Assert.True(Posted("user/sidestory/finish", "sideStoryID", "main_digest_01"));
 
         // digest read, common route unread: its next scenario starts in Story
