@@ -34,9 +34,10 @@ public static partial class SceneTable
     static partial void PadScenes();
 
     /// <summary>Sets a serialized field of a scene's component, as the scene file would.</summary>
-    static void Set(Component component, string field, object value)
+    static void Set(object component, string field, object value)
     {
-        UnityHost.SetField(component, field, value);
+        System.Reflection.FieldInfo f = component.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+        f.SetValue(component, value);
     }
 
     /// <summary>Child objects of a scene object, each with its component T.</summary>

@@ -172,7 +172,7 @@ namespace UnityEngine
             components.Add(c);
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
                 if (req.m_Type0 != null && GetComponent(req.m_Type0) == null) AddComponent(req.m_Type0);
-            if (lenient) UnityHost.FillSerializedFieldsNowOrAfterBuild(c, placeholderDepth + 1);
+            if (lenient) UnityHost.FillSerializedFields(c, placeholderDepth + 1);
             UnityHost.ComponentAdded(c);
             return c;
         }

@@ -244,22 +244,8 @@ namespace UnityEngine
             return go;
         }
 
-        static readonly List<KeyValuePair<Component, int>> toFill = new List<KeyValuePair<Component, int>>();
-        static readonly HashSet<string> designerSet = new HashSet<string>();
-
-        /// <summary>Sets a serialized field as the scene file would (null included: the scene leaves it empty).</summary>
-        public static void SetField(Component c, string field, object value)
-        {
-            c.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(c, value);
-            designerSet.Add(c.GetInstanceID() + ":" + field);
-        }
-
-        // While a scene is built, its fields are filled at the end: what the scene sets needs no placeholder.
-        internal static void FillSerializedFieldsNowOrAfterBuild(Component c, int depth)
-        {
-            if (building != null) toFill.Add(new KeyValuePair<Component, int>(c, depth));
-            else FillSerializedFields(c, depth);
-        }
+        // the placeholders a scene's fields got while it is built: those the scene then replaces or empties go again
+        static readonly List<KeyValuePair<KeyValuePair<Component, FieldInfo>, GameObject>> filled = new List<KeyValuePair<KeyValuePair<Component, FieldInfo>, GameObject>>();
 
         /// <summary>Fills the null serialized Object-typed fields of a project component, as a scene or prefab would.</summary>
         internal static void FillSerializedFields(Component c, int depth)
@@ -270,10 +256,11 @@ namespace UnityEngine
                 {
                     if (f.IsInitOnly || f.IsNotSerialized || f.IsLiteral) continue;
                     if (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) continue;
-                    if (designerSet.Contains(c.GetInstanceID() + ":" + f.Name)) continue;
                     if (f.GetValue(c) != null) continue;
                     object value = SerializedDefault(f.FieldType, f.Name, depth, c.gameObject);
                     if (value != null) f.SetValue(c, value);
+                    GameObject holder = (value as GameObject) ?? (value as Component)?.gameObject;
+                    if (building != null && holder != null) filled.Add(new KeyValuePair<KeyValuePair<Component, FieldInfo>, GameObject>(new KeyValuePair<Component, FieldInfo>(c, f), holder));
                 }
             }
         }
@@ -466,9 +453,18 @@ namespace UnityEngine
             try
             {
                 Guard(sceneTable[name]);
-                for (int i = 0; i < toFill.Count; i++) if (!toFill[i].Key.destroyed) FillSerializedFields(toFill[i].Key, toFill[i].Value);
+                for (bool again = true; again;)
+                {
+                    again = false;
+                    foreach (KeyValuePair<KeyValuePair<Component, FieldInfo>, GameObject> p in filled)
+                    {
+                        if (p.Value.destroyed) continue;
+                        object now = p.Key.Value.GetValue(p.Key.Key);
+                        if (p.Key.Key.destroyed || (!ReferenceEquals(now, p.Value) && !((now as Component)?.gameObject == p.Value))) { DestroyNow(p.Value, false); again = true; }
+                    }
+                }
             }
-            finally { building = null; loadingScene = before; toFill.Clear(); designerSet.Clear(); }
+            finally { building = null; loadingScene = before; filled.Clear(); }
             foreach (GameObject go in made)
                 foreach (Component c in go.components.ToArray())
                     if (c is MonoBehaviour mb && !mb.destroyed && go.activeInHierarchy) Awaken(mb);
