@@ -641,7 +641,7 @@ public class MyWebRequest : MonoBehaviour
         NBPTMainSystem.userToken = transferDo.userToken;
         NBPTMainSystem.userStatus.userID = transferDo.userID.Value;
 
-        var languageType = PlayerPrefs.GetString("nbpt_language_type", "_ja");
+        var languageType = PlayerPrefs.GetInt("nbpt_language_type", 3);
         var first_startup = PlayerPrefs.GetInt("nbpt_first_startup", 0);
         var first_privacypolicy = PlayerPrefs.GetInt("nbpt_first_privacy_policy", 0);
 
@@ -661,7 +661,7 @@ public class MyWebRequest : MonoBehaviour
         NBPTMainSystem.storyGauge = NBPTMainSystem.storyGaugeMax;
         NBPTMainSystem.miniGameGauge = NBPTMainSystem.miniGameGaugeMax;
 
-        PlayerPrefs.SetString("nbpt_language_type", languageType);
+        PlayerPrefs.SetInt("nbpt_language_type", languageType);
         PlayerPrefs.SetInt("nbpt_first_startup", first_startup);
         PlayerPrefs.SetInt("nbpt_first_privacy_policy", first_privacypolicy);
 

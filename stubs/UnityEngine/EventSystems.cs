@@ -112,6 +112,9 @@ namespace UnityEngine.EventSystems
             if (selected == null && firstSelectedGameObject != null && Input.GetAxisRaw("Vertical") != 0) SetSelectedGameObject(firstSelectedGameObject);
             if (selected == null) return;
             float h = Input.GetAxisRaw("Horizontal"), v = Input.GetAxisRaw("Vertical");
+            // the pad's direction buttons navigate as the axes do (the Vita's input settings map them to Horizontal/Vertical)
+            if (h == 0) h = Input.GetButton("Dright") ? 1 : Input.GetButton("Dleft") ? -1 : 0;
+            if (v == 0) v = Input.GetButton("Dup") ? 1 : Input.GetButton("Ddown") ? -1 : 0;
             if (h != 0 || v != 0)
             {
                 AxisEventData axis = new AxisEventData(this) { moveVector = new Vector2(h, v) };

@@ -197,6 +197,13 @@ namespace UnityEngine.UI
                 onValueChanged.Invoke(current);
             }
         }
+        /// <summary>Left/right navigation steps the value (a tenth of the range, or 1 for whole numbers), as Unity's Slider does.</summary>
+        public override void OnMove(AxisEventData eventData)
+        {
+            float step = wholeNumbers ? 1f : (maxValue - minValue) * 0.1f;
+            if (eventData.moveDir == MoveDirection.Left) value -= step;
+            else if (eventData.moveDir == MoveDirection.Right) value += step;
+        }
     }
 
     public class Scrollbar : Selectable

@@ -39,6 +39,7 @@ namespace UnityEngine
         /// <summary>Clears every object and scene, sets the data folder, restarts time.</summary>
         public static void Reset(string dataFolder)
         {
+            System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance); // Mono's code pages (shift_jis)
             foreach (GameObject go in objects.ToArray()) if (!go.destroyed) DestroyNow(go, false);
             objects.Clear(); behaviours.Clear(); pendingDestroy.Clear(); nextFrame.Clear();
             loadedScenes.Clear(); Exceptions.Clear();
