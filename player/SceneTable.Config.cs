@@ -67,6 +67,7 @@ public static partial class SceneTable
             UnityHost.SceneObject(path + "/" + items[i], typeof(Button), typeof(MyButtonSliderEvent));
             cur._curobject[i] = UnityHost.SceneObject(path + "/" + items[i] + "/Cursor");
         }
+        PadNavigation(Array.ConvertAll(items, i => page.transform.Find(i).gameObject));
         cur._onText = cur._offText = new GameObject[0];
         ClearPlaceholder(cur, "setumei_mage");
         ClearPlaceholder(cur, "inheritanceChangeCur");

@@ -109,12 +109,12 @@ namespace UnityEngine.EventSystems
         protected virtual void Update()
         {
             if (current != this || !sendNavigationEvents) return;
-            if (selected == null && firstSelectedGameObject != null && Input.GetAxisRaw("Vertical") != 0) SetSelectedGameObject(firstSelectedGameObject);
-            if (selected == null) return;
             float h = Input.GetAxisRaw("Horizontal"), v = Input.GetAxisRaw("Vertical");
             // the pad's direction buttons navigate as the axes do (the Vita's input settings map them to Horizontal/Vertical)
             if (h == 0) h = Input.GetButton("Dright") ? 1 : Input.GetButton("Dleft") ? -1 : 0;
             if (v == 0) v = Input.GetButton("Dup") ? 1 : Input.GetButton("Ddown") ? -1 : 0;
+            if ((selected == null || !selected.activeInHierarchy) && firstSelectedGameObject != null && firstSelectedGameObject.activeInHierarchy && v != 0) { SetSelectedGameObject(firstSelectedGameObject); return; }
+            if (selected == null) return;
             if (h != 0 || v != 0)
             {
                 AxisEventData axis = new AxisEventData(this) { moveVector = new Vector2(h, v) };

@@ -94,6 +94,16 @@ namespace UnityEngine.UI
         public Sprite disabledSprite { get; set; }
     }
 
+    public struct Navigation
+    {
+        public enum Mode { None = 0, Horizontal = 1, Vertical = 2, Automatic = 3, Explicit = 4 }
+        public Mode mode { get; set; }
+        public Selectable selectOnUp { get; set; }
+        public Selectable selectOnDown { get; set; }
+        public Selectable selectOnLeft { get; set; }
+        public Selectable selectOnRight { get; set; }
+    }
+
     public class Selectable : UIBehaviour, IMoveHandler, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, ISelectHandler, IDeselectHandler
     {
         public enum Transition { None = 0, ColorTint = 1, SpriteSwap = 2, Animation = 3 }
@@ -113,7 +123,15 @@ namespace UnityEngine.UI
         {
             if (EventSystem.current != null) EventSystem.current.SetSelectedGameObject(gameObject);
         }
-        public virtual void OnMove(AxisEventData eventData) { }
+        /// <summary>The scene's explicit navigation: a move selects the neighbour set for its direction.</summary>
+        public Navigation navigation { get; set; }
+        public virtual void OnMove(AxisEventData eventData)
+        {
+            Navigation n = navigation;
+            Selectable next = eventData.moveDir == MoveDirection.Up ? n.selectOnUp : eventData.moveDir == MoveDirection.Down ? n.selectOnDown
+                : eventData.moveDir == MoveDirection.Left ? n.selectOnLeft : eventData.moveDir == MoveDirection.Right ? n.selectOnRight : null;
+            if (next != null && next.IsActive() && EventSystem.current != null) EventSystem.current.SetSelectedGameObject(next.gameObject);
+        }
         public virtual void OnPointerDown(PointerEventData eventData)
         {
             isPointerDown = true;
@@ -203,6 +221,7 @@ namespace UnityEngine.UI
             float step = wholeNumbers ? 1f : (maxValue - minValue) * 0.1f;
             if (eventData.moveDir == MoveDirection.Left) value -= step;
             else if (eventData.moveDir == MoveDirection.Right) value += step;
+            else base.OnMove(eventData);
         }
     }
 

@@ -78,9 +78,9 @@ public class ByPassScrollView : MonoBehaviour
             targetVerticalScrollbar = targetScrollViewObj.transform.Find("Scrollbar").GetComponent<Scrollbar>();
         }
 
-        if (targetScrollViewObj.transform.Find("Scrollbar") != null)
+        if (targetScrollViewObj.transform.Find("Scrollbar Horizontal") != null)
         {
-            targetHorizontalScrollbar = targetScrollViewObj.transform.Find("Scrollbar").GetComponent<Scrollbar>();
+            targetHorizontalScrollbar = targetScrollViewObj.transform.Find("Scrollbar Horizontal").GetComponent<Scrollbar>();
         }
 
         targetContentSizeFitter = targetScrollRect.content.GetComponent<ContentSizeFitter>();
