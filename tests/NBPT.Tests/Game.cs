@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -14,10 +15,29 @@ public abstract class GameTest : IDisposable
 
     protected GameTest()
     {
+        FreshStatics();
         UnityHost.Log = s => { };
         GameServer.Reset();
         UnityHost.Reset(dataFolder);
         SceneTable.Register();
+    }
+
+    /// <summary>Each test is a new run of the program: the game's static state as a new process has it.</summary>
+    static void FreshStatics()
+    {
+        foreach (Type t in typeof(Startup).Assembly.GetTypes())
+        {
+            if (t.IsGenericTypeDefinition || t.Name.StartsWith("<")) continue;
+            foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                if (!f.IsLiteral && !f.IsInitOnly) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+            if (t.TypeInitializer == null) continue;
+            // a type initializer runs once per process: call it again as new code
+            System.Reflection.Emit.DynamicMethod again = new System.Reflection.Emit.DynamicMethod("again", null, Type.EmptyTypes, t.Module, true);
+            System.Reflection.Emit.ILGenerator il = again.GetILGenerator();
+            il.Emit(System.Reflection.Emit.OpCodes.Call, t.TypeInitializer);
+            il.Emit(System.Reflection.Emit.OpCodes.Ret);
+            again.Invoke(null, null);
+        }
     }
 
     /// <summary>Starts the game as `dotnet run --project player` does (a restart keeps the data folder).</summary>
