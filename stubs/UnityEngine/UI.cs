@@ -384,6 +384,17 @@ namespace UnityEngine.UI
         public Vector2 referenceResolution { get; set; } = new Vector2(800, 600);
         public ScaleMode uiScaleMode { get; set; }
         public float matchWidthOrHeight { get; set; }
+
+        protected override void OnEnable() { Handle(); }
+        void Update() { Handle(); }
+        // as Unity sizes a root canvas: its RectTransform is the screen divided by the scaler's scale factor
+        void Handle()
+        {
+            RectTransform rt = GetComponent<RectTransform>();
+            if (rt == null || rt.parent != null) return;
+            float scale = uiScaleMode != ScaleMode.ScaleWithScreenSize ? 1f : Mathf.Pow(2f, Mathf.Lerp((float)Math.Log(Screen.width / referenceResolution.x, 2), (float)Math.Log(Screen.height / referenceResolution.y, 2), matchWidthOrHeight));
+            rt.sizeDelta = new Vector2(Screen.width / scale, Screen.height / scale);
+        }
     }
 
     public class ContentSizeFitter : UIBehaviour

@@ -56,6 +56,7 @@ public class ChangeImageLanguageType : MonoBehaviour
 
         if (!filemanager.FileExists(filename))
         {
+            count--;
             yield break;
         }
 

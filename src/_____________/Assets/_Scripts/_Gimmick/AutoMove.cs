@@ -521,8 +521,8 @@ public class AutoMove : MonoBehaviour
             }
             if (_framecount >= _time)
             {
-                transform.SetLocalPositionX(endposx);
-                transform.SetLocalPositionY(endposy);
+                transform.SetLocalPositionX(_endposx);
+                transform.SetLocalPositionY(_endposy);
 
                 this.gameObject.SetActive(false);
                 _disableOnObject.SetActive(true);
@@ -538,8 +538,8 @@ public class AutoMove : MonoBehaviour
             }
             if (_framecount >= (_time / 1000.0f * Application.targetFrameRate))
             {
-                transform.SetLocalPositionX(endposx);
-                transform.SetLocalPositionY(endposy);
+                transform.SetLocalPositionX(_endposx);
+                transform.SetLocalPositionY(_endposy);
 
                 this.gameObject.SetActive(false);
                 _disableOnObject.SetActive(true);

@@ -24,7 +24,7 @@ public class AutoOnEnablePlaySound : MonoBehaviour
 
     void OnDisable()
     {
-        audiomanager.StopSE(7, 0);
+        audiomanager.StartCoroutine(audiomanager.StopSE(7, 0));
     }
 
     IEnumerator PlaySE()
