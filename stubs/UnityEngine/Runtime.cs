@@ -198,6 +198,7 @@ namespace UnityEngine
 
     public class RenderTexture : Texture
     {
+        RenderTexture() { }   // a render texture asset that a scene's field holds (a blank placeholder)
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format) { this.width = width; this.height = height; }
         public bool Create() { return true; }
         public void Release() { }

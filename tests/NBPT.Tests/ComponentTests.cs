@@ -57,8 +57,8 @@ public class ComponentTests : GameTest
             first = UnityHost.SceneObject("First"); second = UnityHost.SceneObject("Second");
             holder = UnityHost.SceneObject("Holder", typeof(ObjectActive));
             ObjectActive oa = holder.GetComponent<ObjectActive>();
-            typeof(ObjectActive).GetField("obj", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(oa, new[] { first, second });
-            typeof(ObjectActive).GetField("delayframe", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(oa, new[] { 0, 10 });
+            Set(oa, "obj", new[] { first, second });
+            Set(oa, "delayframe", new[] { 0, 10 });
             oa.endDisable = true;
         });
         Assert.True(first.activeSelf);
@@ -112,6 +112,8 @@ public class ComponentTests : GameTest
         Assert.True(kept);
     }
 
+    /// <summary>Sets a component's serialized field, as the scene file would.</summary>
+    static void Set(object c, string field, object value) { c.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(c, value); }
     static T Add<T>(string path) where T : Component { return UnityHost.SceneObject(path, typeof(T)).GetComponent<T>(); }
     static Sprite Art(string name, int w, int h) { Sprite s = Sprite.Create(new Texture2D(w, h), new Rect(0, 0, w, h), Vector2.zero); s.name = name; return s; }
 
@@ -170,9 +172,9 @@ public class ComponentTests : GameTest
             hide._image = true; hide.motiontype = 2; hide.addalpha = 0.25f;
             Add<CanvasGroupAutoLoadSceneAlpha>("Canvas/Body");
             title = Add<ChangeImageLanguageType>("Canvas/Body/Title").GetComponent<Image>();
-            typeof(ChangeImageLanguageType).GetField("baseFileName", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(title.GetComponent<ChangeImageLanguageType>(), "title.png");
+            Set(title.GetComponent<ChangeImageLanguageType>(), "baseFileName", "title.png");
             logo = Add<ChangeImageLanguageType>("Canvas/Body/Logo").GetComponent<Image>();
-            typeof(ChangeImageLanguageType).GetField("baseFileName", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(logo.GetComponent<ChangeImageLanguageType>(), "logo.png");
+            Set(logo.GetComponent<ChangeImageLanguageType>(), "baseFileName", "logo.png");
         });
         CanvasGroup body = GameObject.Find("Canvas/Body").GetComponent<CanvasGroup>();
         Assert.Equal(0f, body.alpha);
@@ -186,7 +188,7 @@ public class ComponentTests : GameTest
     }
 
     [Fact]
-    public void EffectsChangeSpritesAndPlayTheirSound()
+    public void EffectsChangeSpritesPlayTheirSoundAndFollowTaps()
     {
         Sprite a = Art("a", 10, 10), b = Art("b", 20, 20), copy = Art("copy", 30, 30);
         Image random = null, anim = null, copied = null; AutoOnEnablePlaySound sound = null;
@@ -195,12 +197,12 @@ public class ComponentTests : GameTest
             random = Add<AutoOnEnableChangeSprite>("Canvas/Face").GetComponent<Image>();
             random.GetComponent<AutoOnEnableChangeSprite>().sprites = new[] { b };
             AutoSpriteChengeAnimation ac = Add<AutoSpriteChengeAnimation>("Canvas/Blink");
-            typeof(AutoSpriteChengeAnimation).GetField("anim", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(ac, new[] { a, b });
-            typeof(AutoSpriteChengeAnimation).GetField("animTimeFrame", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(ac, new[] { 5, 5 });
+            Set(ac, "anim", new[] { a, b });
+            Set(ac, "animTimeFrame", new[] { 5, 5 });
             anim = ac.GetComponent<Image>(); anim.sprite = a;
             Image source = UnityHost.SceneObject("Canvas/Source", typeof(Image)).GetComponent<Image>(); source.sprite = copy;
             SpriteCopy sc = Add<SpriteCopy>("Canvas/Shadow");
-            typeof(SpriteCopy).GetField("copyImage", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(sc, source);
+            Set(sc, "copyImage", source);
             copied = sc.GetComponent<Image>();
             sound = Add<AutoOnEnablePlaySound>("Canvas/Chime");
             sound.audioFileName = "se_chime.ogg";
@@ -240,10 +242,10 @@ public class ComponentTests : GameTest
             CanvasScaler cs = UnityHost.SceneObject("Canvas", typeof(Canvas), typeof(CanvasScaler), typeof(AutoScreenMatch)).GetComponent<CanvasScaler>();
             cs.uiScaleMode = CanvasScaler.ScaleMode.ScaleWithScreenSize; cs.referenceResolution = new Vector2(1080, 1620); cs.matchWidthOrHeight = 1f;
             wide = UnityHost.SceneObject("Canvas/Board").transform;
-            typeof(AutoScreenMatch).GetField("targetObjects", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(cs.GetComponent<AutoScreenMatch>(), new[] { wide.gameObject });
+            Set(cs.GetComponent<AutoScreenMatch>(), "targetObjects", new[] { wide.gameObject });
             canvas = (RectTransform)UnityHost.SceneObject("Overlay", typeof(Canvas), typeof(CanvasScaler), typeof(CanvasResolution)).transform;
             AutoDisplaySetRectTransformWH wh = Add<AutoDisplaySetRectTransformWH>("Overlay/Curtain");
-            typeof(AutoDisplaySetRectTransformWH).GetField("Canvas", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(wh, canvas.gameObject);
+            Set(wh, "Canvas", canvas.gameObject);
             full = (RectTransform)wh.transform;
             corner = (RectTransform)UnityHost.SceneObject("Canvas/CloseButton", typeof(Image)).transform;
             corner.anchorMin = corner.anchorMax = new Vector2(0, 1); corner.sizeDelta = new Vector2(200, 100);
@@ -278,7 +280,7 @@ public class ComponentTests : GameTest
             ButtonAutoInteractable group = Add<ButtonAutoInteractable>("Canvas/Tabs");
             tabs = new[] { Add<Button>("Canvas/Tabs/Tab1"), Add<Button>("Canvas/Tabs/Tab2") };
             foreach (Button t in tabs) { Button b = t; b.onClick.AddListener(() => group.AutoInteractable(b)); }
-            typeof(ButtonAutoInteractable).GetField("buttons", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(group, tabs);
+            Set(group, "buttons", tabs);
             tabs[0].gameObject.AddComponent<ButtonInteractableColorTintChildImage>();
             mark = UnityHost.SceneObject("Canvas/Tabs/Tab1/Mark", typeof(Image)).GetComponent<Image>();
             sized = Add<AutoSetNativeSizeButtonEvent>("Canvas/Play").gameObject.AddComponent<Image>();
@@ -295,6 +297,7 @@ public class ComponentTests : GameTest
             Add<OnDestroyImageDestroyFindChild>("Canvas/Icons");
             cleared = UnityHost.SceneObject("Canvas/Icons/Icon", typeof(Image)).GetComponent<Image>();
             cleared.sprite = Art("icon", 8, 8);
+            Add<ScreenCapture>("Shot").Filename = Path.Combine(dataFolder, "shot.png");
         });
         UnityHost.Frame();
         Assert.Same(font, label.font);
@@ -312,6 +315,9 @@ public class ComponentTests : GameTest
         UnityHost.Frame();
         Assert.Equal(0, list.transform.childCount);
         Assert.Null(cleared.sprite);
+        UnityHost.Frames(15);
+        Assert.True(File.Exists(Path.Combine(dataFolder, "shot.png")));   // the screenshot, taken once the scene had settled
+        Assert.Empty(GameObject.Find("Shot").GetComponents<ScreenCapture>());   // and it took itself off
         Click("GalleryTab");
         UnityHost.Frame();
         Assert.Equal("Gallery", SceneManager.GetActiveScene().name);
