@@ -28,14 +28,15 @@ public static class GameServer
     /// <summary>The API endpoints' JSON files: GameServer/api/ beside the binaries.</summary>
     public static string ApiFolder { get { return Path.Combine(AppContext.BaseDirectory, "GameServer", "api"); } }
 
-    /// <summary>Starts the server (once) and returns its base URL, e.g. "http://127.0.0.1:PORT/".</summary>
+    /// <summary>Starts the server (once; a later call only moves the tools' store) and returns its base URL, e.g. "http://127.0.0.1:PORT/".</summary>
     public static string Start(string dataFolder)
     {
         lock (gate)
         {
-            if (listener != null) return baseUrl;
+            // the tools' store follows the latest data folder (each test starts in a fresh one)
             toolsFolder = Path.Combine(dataFolder ?? Path.GetTempPath(), "tools");
             Directory.CreateDirectory(toolsFolder);
+            if (listener != null) return baseUrl;
             for (int attempt = 0; ; attempt++)
             {
                 TcpListener probe = new TcpListener(IPAddress.Loopback, 0);

@@ -747,9 +747,11 @@ public partial class ADVManager : MonoBehaviour
 
 			bool booldic = false;
 			BoolDic.TryGetValue("StoryManager", out booldic);
-            if (booldic) 
+			bool eventRootPreview = false;
+			BoolDic.TryGetValue("EventRoot_Scenario_Manager", out eventRootPreview);
+            if (booldic || eventRootPreview) 
             {
-                using (StringReader sr = new StringReader(CreateStoryManager.scenarioText))
+                using (StringReader sr = new StringReader(booldic ? CreateStoryManager.scenarioText : CreateEventRoot_Scenario_Manager.scenarioText))
                 {
                     TextReader tr = sr;
                     yield return MultiReadScript(ReadScriptMode.Normal, tr, true, null);
