@@ -2,7 +2,7 @@
 // tools' PHP servers (http://*.example/.../php/*.php). An HttpListener on 127.0.0.1 at a free port, started in-process
 // by the player and the tests; requests arrive as NBPT_SERVER rewrites them (http://127.0.0.1:PORT/<host>/<path>).
 // The API answers each endpoint from one JSON file, GameServer/api/<endpoint>.json next to the binaries (a new
-// player's data); the tools' servers keep what the tools upload under <dataFolder>/tools and answer lists, data,
+// player's data); the tools' servers keep what the tools upload in <dataFolder>-tools and answer lists, data,
 // counts and deletes from it. Answer/Reset/Requests are the tests' own hooks; nothing in src/ calls them.
 using System;
 using System.Collections.Generic;
@@ -33,9 +33,9 @@ public static class GameServer
     {
         lock (gate)
         {
-            // the tools' store follows the latest data folder (each test starts in a fresh one)
-            toolsFolder = Path.Combine(dataFolder ?? Path.GetTempPath(), "tools");
-            Directory.CreateDirectory(toolsFolder);
+            // the tools' store follows the latest data folder (each test starts in a fresh one), beside it: the game
+            // searches its whole data folder for scenario files, and the studio's servers are no part of it
+            toolsFolder = Path.GetFullPath(dataFolder ?? Path.Combine(Path.GetTempPath(), "nbpt")).TrimEnd(Path.DirectorySeparatorChar) + "-tools";
             if (listener != null) return baseUrl;
             for (int attempt = 0; ; attempt++)
             {
@@ -282,7 +282,7 @@ public static class GameServer
     {
         if (fileName.Length == 0) return new byte[0];
         string file = Path.Combine(folder, fileName);
-        if (!File.Exists(file)) file = Directory.GetFiles(toolsFolder, fileName, SearchOption.AllDirectories).FirstOrDefault();
+        if (!File.Exists(file)) file = !Directory.Exists(toolsFolder) ? null : Directory.GetFiles(toolsFolder, fileName, SearchOption.AllDirectories).FirstOrDefault();
         return file == null ? new byte[0] : File.ReadAllBytes(file);
     }
 

@@ -25,6 +25,7 @@ public class ResourcesUpLoad : MonoBehaviour
     // Use this for initialization
     void Start ()
     {
+        StartCoroutine(Test());
     }
 
 	// Update is called once per frame

@@ -1,0 +1,222 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace NBPT.Tests;
+
+using Assert = Xunit.Assert;
+
+// The studio's content tools against the tools' server replacement (GameServer's store in <dataFolder>-tools):
+// each tool saves an entry, lists it, loads it back and deletes it; the story tools hand their scenario to Main.
+public class ToolTests : GameTest
+{
+    string Store { get { return dataFolder + "-tools"; } }
+
+    /// <summary>The game started, then the tool's entry scene opened (the studio opens its tools directly).</summary>
+    void Open(string scene)
+    {
+        StartGame();
+        UnityHost.RegisterScene("Main", () => { }); // the scenario engine's scene: only the hand-over is seen here
+        UnityHost.Frame();
+        Command("scene " + scene);
+    }
+
+    static void Type(string field, string text) { Assert.Equal(string.Empty, Command("type " + field + " " + text)); }
+    static void Pick(string dropdown, string item) { Click(dropdown); Click(item); }
+    static void Tap(string button, string scene) { Click(button); RunUntilScene(scene, 60); UnityHost.Frames(2); }
+    static string Text(string path) { return GameObject.Find(path).GetComponent<Text>().text; }
+    static string Input(string path) { return GameObject.Find(path).GetComponent<InputField>().text; }
+
+    [Xunit.Fact]
+    public void StoryToolSavesAScenarioWithChoicesListsLoadsAndDeletesIt()
+    {
+        Open("StoryList");
+        Tap("NewButton", "StoryManager");
+        Type("inputfield_title", "朝の約束");
+        Type("inputfield_stage", "2");
+        Type("inputfield_storyNo", "3");
+        Type("inputfield_honbun01", "おはよう。");
+        Pick("dropdown_honbun01Select", "Item 1: 選択肢あり");
+        Type("inputfield_honbun01Select01", "一緒に行こう。");
+        Type("inputfield_honbun01Select01_SelectText", "行く");
+        Type("inputfield_honbun01Select01_Trust", "5");
+        Tap("SaveButton", "StoryList");
+        Assert.Equal("朝の約束", Text("storyListObject_0/text_title"));
+        Assert.Equal("1_2_3", Text("storyListObject_0/text_managementID"));
+        Assert.Contains("\"honbun01Select01_Trust\":5", File.ReadAllText(Path.Combine(Store, "ScenarioDataRegistration", "ScenarioDataRegistration_1.json")));
+
+        Tap("storyListObject_0/button_hensyu", "StoryManager");
+        Assert.Equal("1", Text("Tool/text_id"));
+        Type("inputfield_title", "朝の約束・改");
+        Tap("SaveButton", "StoryList"); // an entry loaded for editing keeps its id
+        Assert.Null(GameObject.Find("storyListObject_1"));
+        Tap("NewButton", "StoryManager");
+        Pick("dropdown", "Item 1: ScenarioDataRegistration_1.json"); // the scenario file list loads it back
+        Assert.Equal("朝の約束・改", Input("Tool/inputfield_title"));
+        Assert.Equal("行く", Input("Honbun01Select/inputfield_honbun01Select01_SelectText"));
+
+        Tap("ReturnButton", "StoryList");
+        Click("storyListObject_0/button_delete");
+        UnityHost.Frames(2);
+        Assert.Null(GameObject.Find("storyListObject_0"));
+        Assert.Empty(Directory.GetFiles(Path.Combine(Store, "ScenarioDataRegistration")));
+    }
+
+    [Xunit.Fact]
+    public void StoryPreviewHandsTheScenarioToMainAndTheToolComesBackWithItsInputs()
+    {
+        NBPTMainSystem.scenarioStart = new NBPTMainSystem.ScenarioStart(); // a story the game started: it would play first in Main
+        Open("StoryManager");
+        Assert.Null(NBPTMainSystem.scenarioStart);
+        Type("inputfield_honbun01", "おはよう。");
+        Pick("dropdown_honbun01Select", "Item 1: 選択肢あり");
+        Type("inputfield_honbun01Select01", "一緒に行こう。");
+        Type("inputfield_honbun01Select01_SelectText", "行く");
+        Tap("PreviewButton", "Main");
+        Assert.True(ADVManager.BoolDic["StoryManager"]);
+        Assert.Equal("Tmp_Scenario", ADVManager.scenario);
+        Assert.StartsWith("*honbun01|\nおはよう。\n[seladd text=\"行く\" target=*select01_01]\n[select]\n*select01_01|\n\n一緒に行こう。\n[next target=*honbun02]", CreateStoryManager.scenarioText);
+
+        Command("scene StoryManager"); // what Main does at the scenario's end while BoolDic["StoryManager"] holds
+        UnityHost.Frames(2);
+        Assert.Equal("一緒に行こう。", Input("Honbun01Select/inputfield_honbun01Select01"));
+        Assert.Equal("選択肢あり", Text("dropdown_honbun01Select/Label"));
+        Assert.False(ADVManager.BoolDic["StoryManager"]);
+    }
+
+    [Xunit.Fact]
+    public void EventToolsKeepEventsTheirRoutesAndRouteScenarios()
+    {
+        Open("EventList");
+        Tap("NewButton", "EventManager");
+        Type("inputfield_Managementid", "ev_summer");
+        Type("inputfield_eventName", "夏祭り");
+        Tap("SaveButton", "EventList");
+        Assert.Equal("夏祭り", Text("eventListObject_0/text_name"));
+        Tap("eventListObject_0/button_hensyu", "EventManager");
+        Assert.Equal("ev_summer", Input("Tool/inputfield_Managementid"));
+        Type("inputfield_eventName", "夏祭り2");
+        Tap("SaveButton", "EventList");
+        Assert.Equal("夏祭り2", Text("eventListObject_0/text_name"));
+
+        Tap("eventListObject_0/button_route", "EventRoute_List");
+        Tap("NewButton", "EventRoute_Manager");
+        Type("inputfield_Managementid", "route_a");
+        Tap("SaveButton", "EventRoute_List");
+        Assert.Equal("route_a", Text("eventroot_ListObject_0/text_managementID"));
+        Assert.True(File.Exists(Path.Combine(Store, "EventRoute_Registration", "EventRegistration_1.json", "EventRoute_Registration_1.json")));
+
+        Tap("eventroot_ListObject_0/button_scenario", "EventRoute_Scenario_List");
+        Tap("NewButton", "EventRoute_Scenario_Manager");
+        Type("inputfield_title", "花火");
+        Type("inputfield_stage", "1");
+        Type("inputfield_storyNo", "4");
+        Type("inputfield_honbun01", "きれいだね。");
+        Tap("SaveButton", "EventRoute_Scenario_List");
+        Assert.Equal("花火", Text("storyListObject_0/text_title"));
+        Tap("storyListObject_0/button_hensyu", "EventRoute_Scenario_Manager");
+        Assert.Equal("1_1_4", Text("Tool/text_Managementid"));
+        Pick("dropdown", "Item 1: EventRoute_Scenario_Registration_1.json"); // read back through GetScenarioData
+        Assert.Equal("きれいだね。\n", Input("Tool/inputfield_honbun01"));
+        Tap("PreviewButton", "Main");
+        Assert.True(ADVManager.BoolDic["EventRoot_Scenario_Manager"]);
+        Assert.StartsWith("*honbun01|\nきれいだね。", CreateEventRoot_Scenario_Manager.scenarioText);
+
+        Command("scene EventRoute_Scenario_List");
+        Click("storyListObject_0/button_delete");
+        Tap("ReturnButton", "EventRoute_List");
+        Click("eventroot_ListObject_0/button_delete");
+        Tap("ReturnButton", "EventList");
+        Click("eventListObject_0/button_delete");
+        UnityHost.Frames(2);
+        Assert.Null(GameObject.Find("eventListObject_0"));
+        Assert.Empty(Directory.GetFiles(Store, "*.json", SearchOption.AllDirectories));
+    }
+
+    [Xunit.Fact]
+    public void ItemShopAndCommentToolsKeepTheirEntriesAndShowTheStoredImage()
+    {
+        Directory.CreateDirectory(Path.Combine(Store, "Image"));
+        File.WriteAllBytes(Path.Combine(Store, "Image", "ring.png"), new Texture2D(64, 32).EncodeToPNG());
+        Open("ItemList");
+        Tap("NewButton", "ItemManager");
+        Type("inputfield_itemName", "指輪");
+        Type("inputfield_item_effect", "3");
+        Type("inputfield_itemImageURL", "ring.png");
+        Tap("SaveButton", "ItemList");
+        Assert.Equal("指輪", Text("itemListObject_0/text_name"));
+        Tap("itemListObject_0/button_hensyu", "ItemManager");
+        Assert.Equal(64, GameObject.Find("Tool/itemImage").GetComponent<Image>().sprite.texture.width);
+        Tap("ReturnButton", "ItemList");
+        Click("itemListObject_0/button_delete");
+        UnityHost.Frames(2);
+        Assert.Null(GameObject.Find("itemListObject_0"));
+
+        Command("scene ShopList");
+        Tap("NewButton", "ShopManager");
+        Type("inputfield_itemName", "ダイヤ10個");
+        Type("inputfield_item_price", "120");
+        Pick("dropdown_type", "Item 4: 4");
+        Tap("SaveButton", "ShopList");
+        Assert.Equal("120", Text("shopListObject_0/text_price"));
+        Assert.Equal("4", Text("shopListObject_0/text_type"));
+        Command("scene CommentManager"); // the comment tool writes to the same shop registrations
+        UnityHost.Frames(3); // its image request first (a save meanwhile is refused)
+        Type("inputfield_Managementid", "comment_1");
+        Tap("SaveButton", "ShopList");
+        Assert.Equal("comment_1", Text("shopListObject_1/text_managementID"));
+        Tap("shopListObject_0/button_hensyu", "ShopManager");
+        Assert.Equal("ダイヤ10個", Input("Tool/inputfield_itemName"));
+        Command("scene CommentList");
+        Click("shopListObject_1/button_delete");
+        Click("shopListObject_0/button_delete");
+        UnityHost.Frames(2);
+        Assert.Null(GameObject.Find("shopListObject_0"));
+    }
+
+    [Xunit.Fact]
+    public void StillToolSavesNumberedRowsAndReloadsThem()
+    {
+        Open("StillManager");
+        UnityHost.Frames(2);
+        Click("AddButton");
+        Click("AddButton");
+        Click("AddButton");
+        GameObject[] rows = GameObject.Find("Content").GetComponentsInChildren<CreateStillRegistration>().Select(r => r.gameObject).ToArray();
+        Assert.Equal(new[] { "スチル１", "スチル２", "スチル３" }, rows.Select(r => r.GetComponent<CreateStillRegistration>().stillNoText.text));
+        rows[0].GetComponent<CreateStillRegistration>().stillFileName.text = "still_a";
+        rows[2].GetComponent<CreateStillRegistration>().stillFileName.text = "still_c";
+        rows[1].transform.Find("PushDelete").GetComponent<Button>().onClick.Invoke();
+        Click("SaveButton");
+        UnityHost.Frames(5);
+        Command("scene StillManager");
+        UnityHost.Frames(5);
+        CreateStillRegistration[] loaded = GameObject.Find("Content").GetComponentsInChildren<CreateStillRegistration>();
+        Assert.Equal(new[] { "still_a", "still_c" }, loaded.Select(r => r.stillFileName.text));
+        Assert.Equal("スチル２", loaded[1].stillNoText.text);
+    }
+
+    [Xunit.Fact]
+    public void ResourcesToolDownloadsTheServersNewFilesOnceAndWebTestPostsItsScenarioId()
+    {
+        Directory.CreateDirectory(Path.Combine(Store, "Resources"));
+        File.WriteAllText(Path.Combine(Store, "Resources", "bg_01.txt"), "背景");
+        Open("ResourcesUpLoad");
+        RunUntil(() => File.Exists(Path.Combine(dataFolder, "bg_01.txt")), "the resource never came");
+        Assert.Equal("背景", File.ReadAllText(Path.Combine(dataFolder, "bg_01.txt")));
+        File.Delete(Path.Combine(dataFolder, "bg_01.txt"));
+        Command("scene ResourcesUpLoad"); // nothing changed on the server: nothing is downloaded again
+        UnityHost.Frames(30);
+        Assert.False(File.Exists(Path.Combine(dataFolder, "bg_01.txt")));
+
+        Command("scene WebTest");
+        RunUntil(() => GameServer.Requests.Any(r => r.Key == "GetScenarioList.php" && r.Value["scenario_id"] == "1"), "WebTest never posted");
+    }
+
+    public override void Dispose()
+    {
+        base.Dispose();
+        try { Directory.Delete(Store, true); } catch (IOException) { }
+    }
+}
