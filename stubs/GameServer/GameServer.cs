@@ -2,7 +2,7 @@
 // tools' PHP servers (http://*.example/.../php/*.php). An HttpListener on 127.0.0.1 at a free port, started in-process
 // by the player and the tests; requests arrive as NBPT_SERVER rewrites them (http://127.0.0.1:PORT/<host>/<path>).
 // The API answers each endpoint from one JSON file, GameServer/api/<endpoint>.json next to the binaries (a new
-// player's data); the tools' servers keep what the tools upload under <dataFolder>/tools and answer lists, data,
+// player's data); the tools' servers keep what the tools upload in <dataFolder>-tools and answer lists, data,
 // counts and deletes from it. Answer/Reset/Requests are the tests' own hooks; nothing in src/ calls them.
 using System;
 using System.Collections.Generic;
@@ -28,14 +28,15 @@ public static class GameServer
     /// <summary>The API endpoints' JSON files: GameServer/api/ beside the binaries.</summary>
     public static string ApiFolder { get { return Path.Combine(AppContext.BaseDirectory, "GameServer", "api"); } }
 
-    /// <summary>Starts the server (once) and returns its base URL, e.g. "http://127.0.0.1:PORT/".</summary>
+    /// <summary>Starts the server (once; a later call only moves the tools' store) and returns its base URL, e.g. "http://127.0.0.1:PORT/".</summary>
     public static string Start(string dataFolder)
     {
         lock (gate)
         {
+            // the tools' store follows the latest data folder (each test starts in a fresh one), beside it: the game
+            // searches its whole data folder for scenario files, and the studio's servers are no part of it
+            toolsFolder = Path.GetFullPath(dataFolder ?? Path.Combine(Path.GetTempPath(), "nbpt")).TrimEnd(Path.DirectorySeparatorChar) + "-tools";
             if (listener != null) return baseUrl;
-            toolsFolder = Path.Combine(dataFolder ?? Path.GetTempPath(), "tools");
-            Directory.CreateDirectory(toolsFolder);
             for (int attempt = 0; ; attempt++)
             {
                 TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
@@ -281,7 +282,7 @@ public static class GameServer
     {
         if (fileName.Length == 0) return new byte[0];
         string file = Path.Combine(folder, fileName);
-        if (!File.Exists(file)) file = Directory.GetFiles(toolsFolder, fileName, SearchOption.AllDirectories).FirstOrDefault();
+        if (!File.Exists(file)) file = !Directory.Exists(toolsFolder) ? null : Directory.GetFiles(toolsFolder, fileName, SearchOption.AllDirectories).FirstOrDefault();
         return file == null ? new byte[0] : File.ReadAllBytes(file);
     }
 
