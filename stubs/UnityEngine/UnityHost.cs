@@ -51,6 +51,12 @@ namespace UnityEngine
             PlayerPrefs.Reload();
             Time.Restart();
             Input.Clear();
+            // the rest of a new process's engine state
+            Screen.SetResolution(1080, 1920, true);
+            Input.mousePosition = new Vector3(540f, 960f, 0f);
+            Application.targetFrameRate = -1;
+            Application.OpenedUrls.Clear();
+            EventSystems.EventSystem.current = null;
         }
 
         static readonly Dictionary<string, Action<GameObject>> prefabTable = new Dictionary<string, Action<GameObject>>();

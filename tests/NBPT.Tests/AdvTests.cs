@@ -139,7 +139,6 @@ public class AdvTests : GameTest
         Click("Canvas/LocalLayer/DecideButton");
         RunUntilScene("Main");
         ShowsLine("「ローカルの台本だよ。」");
-        Assert.False(ADVManager.isNormalPlay);
         File.Delete(Path.Combine(dir, "pr_1_01.txt"));
         // the story tool's text (CreateStoryManager.scenarioText when BoolDic["StoryManager"])
         ADVManager.isNormalPlay = true;

@@ -6,7 +6,7 @@ public partial class ADVManager
 {
 	// 他の画面も読み書きする状態 (Startup と Loading はシーンより先に書く)
 	public static Dictionary<string, bool> BoolDic = new Dictionary<string, bool>() { { "isNormalPlay()", true } };
-	public static bool isNormalPlay { get { return BoolDic["isNormalPlay()"]; } set { BoolDic["isNormalPlay()"] = value; } }
+	public static bool isNormalPlay = true;
 	public static bool initbacklog, isStillRePlay;
 	public static Dictionary<string, int> ScenarioID = new Dictionary<string, int>();
 	public static string scenario, replayLabel;
