@@ -2,8 +2,8 @@
 // tools' PHP servers (http://*.example/.../php/*.php). An HttpListener on 127.0.0.1 at a free port, started in-process
 // by the player and the tests; requests arrive as NBPT_SERVER rewrites them (http://127.0.0.1:PORT/<host>/<path>).
 // The API answers each endpoint from one JSON file, GameServer/api/<endpoint>.json next to the binaries (a new
-// player's data); the tools' servers keep what the tools upload in <dataFolder>-tools and answer lists, data,
-// counts and deletes from it. Answer/Reset/Requests are the tests' own hooks; nothing in src/ calls them.
+// player's data; a few answers change once the game has posted what changes them: <endpoint>@<posted>.json);
+// the tools' servers keep what the tools upload in <dataFolder>-tools and answer lists, data, counts and deletes from it. Answer/Reset/Requests are the tests' own hooks; nothing in src/ calls them.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -124,6 +124,14 @@ public static class GameServer
                     if (answers.TryGetValue(endpoint, out KeyValuePair<int, string> a)) { status = a.Key; json = a.Value; }
                 }
                 string file = Path.Combine(ApiFolder, endpoint.Replace('/', Path.DirectorySeparatorChar) + ".json");
+                // the server's only memory: once the game has posted P, the answer "<endpoint>@<P>.json" (P's "/" as "_")
+                // stands for this endpoint where one ships (an event joined, a story read)
+                lock (gate)
+                    foreach (string posted in requests.Select(r => r.Key).Reverse())
+                    {
+                        string after = Path.ChangeExtension(file, null) + "@" + posted.Replace('/', '_') + ".json";
+                        if (File.Exists(after)) { file = after; break; }
+                    }
                 if (json == null && File.Exists(file)) json = File.ReadAllText(file);
                 if (json == null) { status = 404; json = "{\"errors\":\"not found\"}"; }
                 // "{{field|default}}" inside a JSON string echoes what the game posted (e.g. the scenarioID it asked for);
