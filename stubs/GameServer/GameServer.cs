@@ -2,8 +2,10 @@
 // tools' PHP servers (http://*.example/.../php/*.php). An HttpListener on 127.0.0.1 at a free port, started in-process
 // by the player and the tests; requests arrive as NBPT_SERVER rewrites them (http://127.0.0.1:PORT/<host>/<path>).
 // The API answers each endpoint from one JSON file, GameServer/api/<endpoint>.json next to the binaries (a new
-// player's data; a few answers change once the game has posted what changes them: <endpoint>@<posted>.json);
-// the tools' servers keep what the tools upload in <dataFolder>-tools and answer lists, data, counts and deletes from it. Answer/Reset/Requests are the tests' own hooks; nothing in src/ calls them.
+// player's data; an answer for one posted ID: <endpoint>#<ID>.json; a few answers change once the game has posted
+// what changes them: <endpoint>@<posted endpoint>.json, remembered in the store's api-posted.txt);
+// the tools' servers keep what the tools upload in <dataFolder>-tools and answer lists, data, counts and deletes
+// from it. Answer/Reset/Requests are the tests' own hooks; nothing in src/ calls them.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -24,6 +26,8 @@ public static class GameServer
     static string baseUrl, toolsFolder;
     static readonly Dictionary<string, KeyValuePair<int, string>> answers = new Dictionary<string, KeyValuePair<int, string>>();
     static readonly List<KeyValuePair<string, Dictionary<string, string>>> requests = new List<KeyValuePair<string, Dictionary<string, string>>>();
+    static readonly HashSet<string> posted = new HashSet<string>();   // the API endpoints posted so far, kept in the store
+    static string PostedFile { get { return Path.Combine(toolsFolder, "api-posted.txt"); } }
 
     /// <summary>The API endpoints' JSON files: GameServer/api/ beside the binaries.</summary>
     public static string ApiFolder { get { return Path.Combine(AppContext.BaseDirectory, "GameServer", "api"); } }
@@ -36,6 +40,8 @@ public static class GameServer
             // the tools' store follows the latest data folder (each test starts in a fresh one), beside it: the game
             // searches its whole data folder for scenario files, and the studio's servers are no part of it
             toolsFolder = Path.GetFullPath(dataFolder ?? Path.Combine(Path.GetTempPath(), "nbpt")).TrimEnd(Path.DirectorySeparatorChar) + "-tools";
+            posted.Clear();
+            if (File.Exists(PostedFile)) posted.UnionWith(File.ReadAllLines(PostedFile));
             if (listener != null) return baseUrl;
             for (int attempt = 0; ; attempt++)
             {
@@ -86,7 +92,7 @@ public static class GameServer
     /// <summary>Drops the tests' answers and the recorded requests.</summary>
     public static void Reset()
     {
-        lock (gate) { answers.Clear(); requests.Clear(); }
+        lock (gate) { answers.Clear(); requests.Clear(); posted.Clear(); }
     }
 
     /// <summary>What arrived so far: (endpoint, form fields). API endpoints as the game names them ("user/status"),
@@ -124,14 +130,17 @@ public static class GameServer
                     if (answers.TryGetValue(endpoint, out KeyValuePair<int, string> a)) { status = a.Key; json = a.Value; }
                 }
                 string file = Path.Combine(ApiFolder, endpoint.Replace('/', Path.DirectorySeparatorChar) + ".json");
+                // an answer for one posted ID where one ships: "<endpoint>#<posted value>.json" (the prologue's finish)
+                foreach (string v in form.Values)
+                    if (v.Length > 0 && v.IndexOfAny(Path.GetInvalidFileNameChars()) < 0 && File.Exists(Path.ChangeExtension(file, null) + "#" + v + ".json")) { file = Path.ChangeExtension(file, null) + "#" + v + ".json"; break; }
                 // the server's only memory: once the game has posted P, the answer "<endpoint>@<P>.json" (P's "/" as "_")
                 // stands for this endpoint where one ships (an event joined, a story read)
                 lock (gate)
-                    foreach (string posted in requests.Select(r => r.Key).Reverse())
-                    {
-                        string after = Path.ChangeExtension(file, null) + "@" + posted.Replace('/', '_') + ".json";
-                        if (File.Exists(after)) { file = after; break; }
-                    }
+                {
+                    foreach (string p in posted)
+                        if (File.Exists(Path.ChangeExtension(file, null) + "@" + p.Replace('/', '_') + ".json")) { file = Path.ChangeExtension(file, null) + "@" + p.Replace('/', '_') + ".json"; break; }
+                    if (posted.Add(endpoint)) { Directory.CreateDirectory(toolsFolder); File.AppendAllLines(PostedFile, new[] { endpoint }); }
+                }
                 if (json == null && File.Exists(file)) json = File.ReadAllText(file);
                 if (json == null) { status = 404; json = "{\"errors\":\"not found\"}"; }
                 // "{{field|default}}" inside a JSON string echoes what the game posted (e.g. the scenarioID it asked for);

@@ -79,6 +79,7 @@ public abstract class GameTest : IDisposable
     {
         UnityHost.Reset(dataFolder);
         GameServer.Reset();
-        try { Directory.Delete(dataFolder, true); } catch (IOException) { }
+        foreach (string dir in new[] { dataFolder, dataFolder + "-tools" })
+            try { if (Directory.Exists(dir)) Directory.Delete(dir, true); } catch (IOException) { }
     }
 }

@@ -338,6 +338,8 @@ public class Stopover : MonoBehaviour
                 }
                 break;
             case "Story":
+                co = MyWebRequest.Post("character/get", MyWebRequest.ErrorDialogType.OK_RETRY);
+                yield return StartCoroutine(co);
                 if(NBPTMainSystem.isSideStoryPlay)
                 {
                     form = new WWWForm();
