@@ -105,6 +105,8 @@ public class ConfigTests : GameTest
     [Xunit.Fact]
     public void TheLanguageChosenIsShownAndKeptAfterARestartAndATransfer()
     {
+        PlayerPrefs.SetInt("nbpt_prologue", 1);                // a player past the prologue: Top stays Top
+        PlayerPrefs.Save();
         Started();
         OpenConfig();
         Assert.DoesNotContain(AudioManager.Instance.sysaudioClip, c => c != null && c.name == "sysse_ok");

@@ -2,7 +2,6 @@ using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 
 namespace NBPT.Tests;
 
@@ -11,26 +10,23 @@ using Assert = Xunit.Assert;
 // The events: list and join, route choice, event main, event data, the point gates, the ending.
 public class EventTests : GameTest
 {
-    ChangeSceneAsync footer;
-
-    /// <summary>A player past the prologue at Top; MyPage isn't in this table, so the footer's ChangeSceneAsync stands in for
-    /// its event button, after the characters that Stopover fetches before MyPage. joined: event/get says the event is joined.</summary>
-    void Start(string scene, bool joined, string route = null)
+    /// <summary>A player past the prologue taps the title and reaches MyPage, then the footer's EventButton (the event list, or
+    /// the route choice once joined) or, with a route chosen, the event banner (the event list). joined: event/get says so.</summary>
+    void Start(bool joined, string route = null)
     {
         foreach (string key in new[] { "nbpt_first_startup", "nbpt_first_privacy_policy", "nbpt_prologue" }) PlayerPrefs.SetInt(key, 1);
         if (route != null) PlayerPrefs.SetString("nbpt_event_route_id", route);
+        NBPTMainSystem.SaveLoginBonusTime();
         PlayerPrefs.Save();
+        foreach (string api in new[] { "user/sidestory/get", "user/storystatus/get" }) GameServer.Answer(api, Api(api).Replace("\"read\": false", "\"read\": true"));
         if (joined) Joined();
-        NBPTMainSystem.eventStart = null; // the game's statics as a fresh start has them
-        ChangeSceneAsync.isProcessing = false;
-        ChangeSceneAsync.returnSceneName.Clear();
         StartGame();
         RunUntilScene("Top");
-        footer = FooterManager.footerObj.GetComponent<ChangeSceneAsync>();
-        footer.StartCoroutine(MyWebRequest.Post("character/get", MyWebRequest.ErrorDialogType.OK_RETRY));
-        RunUntil(() => NBPTMainSystem.characterGet != null, "characters");
-        footer.LoadSceneAsync(scene);
-        To(scene);
+        Click("TapToStart");
+        RunUntilScene("MyPage");
+        RunUntil(() => NBPTMainSystem.eventSystemObj.activeSelf, "MyPage's input");
+        Click(route != null ? "Canvas/Banners/EventBanner" : "Footer/EventButton");
+        To(joined && route == null ? "EventRoute" : "Event");
     }
 
     /// <summary>The server has the player in the event (its answers are a new player's).</summary>
@@ -39,16 +35,16 @@ public class EventTests : GameTest
     static string Api(string endpoint) { return File.ReadAllText(Path.Combine(GameServer.ApiFolder, endpoint + ".json")); }
     static string Posted(string endpoint, string field) { return GameServer.Requests.Last(r => r.Key == endpoint).Value[field]; }
 
-    /// <summary>What the scenario engine leaves when an event scenario ends (ADVManager's ReadScript sets the end post,
-    /// its end hands returnScene to Stopover): done here, as "Main" is another area's.</summary>
+    /// <summary>The event scenario plays in Main to its end (the first choice taken), which hands on to Stopover.</summary>
     static void PlayScenario()
     {
-        RunUntil(() => NBPTMainSystem.isEventStoryPlay && !ChangeSceneAsync.isProcessing, "the scenario's start");
-        NBPTMainSystem.eventScenarioEnd_Post = new NBPTMainSystem.EventScenarioEnd_Post { scenarioID = NBPTMainSystem.eventScenarioStart.eventScenarioID, route = NBPTMainSystem.eventScenarioStart.routeChoice };
-        Stopover.nextScene = ADVManager.returnScene;
-        ADVManager.returnScene = string.Empty;
-        Stopover.nowloading = true;
-        SceneManager.LoadScene("Stopover");
+        RunUntil(() => Scene == "Main" && Show().Contains("Canvas/MessageWindow/NamePlate/Name: \"律\""), "the scenario's first line");
+        for (int i = 0; i < 50 && Scene == "Main"; i++)
+        {
+            Command(GameObject.Find("Canvas_depth1/Select/Select0/SelectButton0") != null ? "click Canvas_depth1/Select/Select0/SelectButton0" : "click TapButton");
+            UnityHost.Frames(5);
+        }
+        Assert.NotEqual("Main", Scene);
     }
 
     /// <summary>event/status with the chosen route's next scenarios (null: the route has ended) and story points.</summary>
@@ -74,7 +70,7 @@ public class EventTests : GameTest
     [Xunit.Fact]
     public void EventListJoinsPayingCoinsAndPlaysThePrologue()
     {
-        Start("Event", false);
+        Start(false);
         Assert.Contains("Canvas/NeedCoin: \"5\"", Show());
         Assert.Contains("期間：参加から7日0時間", Show());
         GameServer.Answer("event/start", "{\"accept\": \"short coin\"}");
@@ -91,12 +87,13 @@ public class EventTests : GameTest
         To("EventRoute");
         Assert.Equal("event01_prologue_1_01", Posted("event/scenario/end", "scenarioID"));
         Assert.Equal("1", Posted("event/scenario/end", "route"));
+        Assert.Equal("1", Posted("event/scenario/end", "choice"));
     }
 
     [Xunit.Fact]
     public void RouteChoiceOfAHeroineLeadsToEventMain()
     {
-        Start("EventRoute", true);
+        Start(true);
         Assert.Contains("クリア状況", Show());
         Click("Tab2");
         UnityHost.Frames(2);
@@ -110,7 +107,7 @@ public class EventTests : GameTest
     public void EventMainCountsDownShowsRewardsAndPlaysTheNextScenario()
     {
         GameServer.Answer("event/status", Status("[{'eventScenarioID':'event01_chara_01_1_02','route1RequiredMissionPoint':0,'route1RequiredStoryPoint':10}]", 10));
-        Start("Event", true, "event01_chara_01");
+        Start(true, "event01_chara_01");
         Click("JoiningButton");
         To("EventMain");
         Assert.Contains("Canvas/LimitTime: \"あと7日00時間\"", Show());
@@ -128,7 +125,7 @@ public class EventTests : GameTest
     [Xunit.Fact]
     public void EventDataShowsTheRouteAddsPointsEndsTheEventAndOpensTheAlbum()
     {
-        Start("Event", true, "event01_chara_01");
+        Start(true, "event01_chara_01");
         Click("JoiningButton");
         To("EventMain");
         Click("EventDataButton");
@@ -155,7 +152,7 @@ public class EventTests : GameTest
     [Xunit.Fact]
     public void StoryGateRefusesWithTooFewPointsAndOpensAfterARefill()
     {
-        Start("Event", true, "event01_chara_01");
+        Start(true, "event01_chara_01");
         Click("JoiningButton");
         To("EventMain");
         Click("StoryButton");
@@ -181,7 +178,7 @@ public class EventTests : GameTest
         GameServer.Answer("event/status", Status("[{'eventScenarioID':'event01_chara_01_1_01','route1RequiredMissionPoint':10,'route1RequiredStoryPoint':10}]", 0));
         GameServer.Answer("event/scenario/start", Api("event/scenario/start").Replace("\"route1RequiredMissionPoint\": 0", "\"route1RequiredMissionPoint\": 10"));
         GameServer.Answer("event/missionpoint/add", "{\"point\": 0, \"addMissionPoint\": 5, \"currentMissionPoint\": 5}");
-        Start("Event", true, "event01_chara_01");
+        Start(true, "event01_chara_01");
         Click("JoiningButton");
         To("EventMain");
         Click("StoryButton");
@@ -206,7 +203,7 @@ public class EventTests : GameTest
         string ends = "[{'eventScenarioID':'event01_chara_01_happy_01','route1RequiredMissionPoint':0,'route1RequiredStoryPoint':10,'stage':100},"
             + "{'eventScenarioID':'event01_chara_01_normal_01','route1RequiredMissionPoint':0,'route1RequiredStoryPoint':10,'stage':200}]";
         GameServer.Answer("event/status", Status(ends, 10));
-        Start("Event", true, "event01_chara_01");
+        Start(true, "event01_chara_01");
         Click("JoiningButton");
         To("EventMain");
         Click("StoryButton");

@@ -48,7 +48,7 @@ public class MyPageTests : GameTest
         Assert.Contains("Canvas/Home/Comment: \"おかえり。今日もお疲れさま。\"", screen);
         Assert.Equal("ID1_com001", AudioManager.voicename);   // the heroine's greeting voice
         Assert.Contains("Header/Status/Gem: \"50\"", screen);
-        Assert.Contains("Header/Status/Heart: \"0\"", screen);
+        Assert.Contains("Header/Status/Heart: \"100\"", screen);   // user/status "point"
         Assert.True(Active("Header/Status/SaleIcon"));   // storeitem/get has an item on sale
         Assert.False(Active("Header/PageName"));          // MyPage shows the status, not a page name
         Assert.Equal(1f, GameObject.Find("Header/Status/StaminaGauge").GetComponent<GaugeMaskScript>().value);
