@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 namespace NBPT.Tests;
@@ -21,14 +20,12 @@ public class StoryTests : GameTest
     static bool Active(string name) { return GameObject.Find(name) != null; }
     static Dictionary<string, string> Posted(string endpoint) { return GameServer.Requests.Last(r => r.Key == endpoint).Value; }
 
-    /// <summary>A player who has seen the prologue and the digest, not the common story: Top -> Stopover -> Story.
-    /// "Main" (the scenario engine's scene) stands here as a blank scene.</summary>
+    /// <summary>A player who has seen the prologue and the digest, not the common story: Top -> Stopover -> Story.</summary>
     void StartAtStory(Action<JObject> status = null)
     {
         Answer("user/status", s => { Status(s, "prologue_story_1")["nextScenarios"] = new JArray(); status?.Invoke(s); });
         Answer("user/sidestory/get", s => { foreach (JToken x in s["sideStories"]) x["read"] = true; });
         StartGame();
-        UnityHost.RegisterScene("Main", () => { });
         RunUntilScene("PrivacyPolicy");
         Tap("AgreeButton");
         RunUntilScene("Top");
@@ -42,6 +39,18 @@ public class StoryTests : GameTest
     static void Tap(string name) { RunUntil(() => NBPTMainSystem.eventSystemObj.activeSelf && !ChangeSceneAsync.isProcessing, "input never came back"); Click(name); }
     void Yes() { RunUntil(() => Active("Dialog/Panel/YesButton"), "no YES/NO dialog"); Tap("YesButton"); }
     void Close() { RunUntil(() => Active("Dialog/Panel/CloseButton"), "no dialog"); Tap("CloseButton"); }
+
+    /// <summary>The scenario plays in Main to its end (the first choice taken), which hands on to Stopover.</summary>
+    static void PlayScenario()
+    {
+        RunUntilScene("Main");
+        for (int i = 0; i < 50 && Scene == "Main"; i++)
+        {
+            Command(Active("Canvas_depth1/Select/Select0/SelectButton0") ? "click Canvas_depth1/Select/Select0/SelectButton0" : "click TapButton");
+            UnityHost.Frames(5);
+        }
+        Assert.NotEqual("Main", Scene);
+    }
 
     [Xunit.Fact]
     public void StoryHubShowsTheNextStoryAndGaugeThenAChosenRouteStartsMain()
@@ -66,10 +75,10 @@ public class StoryTests : GameTest
     {
         StartAtStory();
         Answer("user/scenario/finish", f => f["tips"] = JObject.Parse("{\"tipsID\":\"t1\",\"title\":\"T\",\"content\":\"ひと休みしましょう\"}"));
-        NBPTMainSystem.scenarioFinish_Post.scenarioID = "mc_1_01"; // what Main leaves when its scenario ends
-        NBPTMainSystem.scenarioFinish_Post.route = 1;
-        Stopover.nextScene = "Story";
-        SceneManager.LoadScene("Stopover");
+        Tap("StartButton");
+        RunUntilScene("StorySelectRoute");
+        Tap("Normal/RouteButton");
+        PlayScenario();
         RunUntil(() => Scene == "Story" && Show().Contains("ひと休みしましょう"), "no tips");
         Close();
         RunUntil(() => Show().Contains("IncreasedAffection(Clone)/Now"), "no affection popup");
@@ -176,15 +185,11 @@ public class StoryTests : GameTest
     {
         Answer("user/status", s => Status(s, "prologue_story_1")["nextScenarios"] = new JArray());
         StartGame();
-        UnityHost.RegisterScene("Main", () => { });
         RunUntilScene("PrivacyPolicy");
         Tap("AgreeButton");
         RunUntilScene("Top");
         Tap("TapToStart");
-        RunUntilScene("Main"); // the digest plays; at its end Main hands on to Stopover
-        NBPTMainSystem.sideStoryFinish_Post.sideStoryID = "main_digest_01";
-        Stopover.nextScene = "MyPage";
-        SceneManager.LoadScene("Stopover");
+        PlayScenario(); // the digest; at its end Main hands on to Stopover
         RunUntilScene("ChangeName");
         UnityHost.Frames(2);
         int saves = GameServer.Requests.Count(r => r.Key == "user/name/save");
@@ -213,9 +218,7 @@ public class StoryTests : GameTest
         Tap("StartButton");
         RunUntilScene("StorySelectRoute");
         Tap("Normal/RouteButton");
-        RunUntilScene("Main"); // the story's 10th scenario ends: Main hands on to Stopover for Story
-        Stopover.nextScene = "Story";
-        SceneManager.LoadScene("Stopover");
+        PlayScenario(); // the story's 10th scenario ends: Main hands on to Stopover for Story
         RunUntilScene("BirthDayRegist");
         Close();
         UnityHost.Frames(2);
