@@ -12,25 +12,6 @@ public class AdvTests : GameTest
 {
     const string Message = "Canvas/MessageWindow/Message: ";
 
-    public AdvTests()
-    {
-        ResetStatics();
-        UnityHost.RegisterScene("Story", () => UnityHost.SceneObject("StoryStandIn"));
-    }
-
-    public override void Dispose() { base.Dispose(); ResetStatics(); }
-
-    static void ResetStatics()
-    {
-        // the engine's statics outlive a scene (as in one run of the game): each test starts as a fresh run
-        foreach (var f in typeof(ADVManager).GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
-            if (f.GetValue(null) is System.Collections.IList list) { if (list.IsFixedSize) System.Array.Clear((System.Array)list); else list.Clear(); }
-            else if (f.GetValue(null) is System.Collections.IDictionary dic) dic.Clear();
-        ADVManager.isNormalPlay = true;
-        ADVManager.scenario = null;
-        NBPTMainSystem.scenarioStart = null;
-    }
-
     /// <summary>A fresh start up to the prologue's first line (AgreeButton -> Top -> scenario/start -> Main).</summary>
     void StartPrologue()
     {

@@ -11,14 +11,6 @@ using Assert = Xunit.Assert;
 // and the unlock records (AlreadyRead_*) that feed the rooms.
 public class AlbumTests : GameTest
 {
-    public AlbumTests()
-    {
-        ADVManager.AlreadyRead_CG.Clear(); ADVManager.AlreadyRead_BGM.Clear(); ADVManager.AlreadyRead_Movie.Clear(); ADVManager.AlreadyRead_Scenario.Clear();
-        NBPTMainSystem.characterGet = null; ADVManager.returnScene = string.Empty; ADVManager.isStillRePlay = false; ADVManager.replayLabel = null;
-        ScenarioAlbunManager.stage_static = null; NBPTMainSystem.isSideStoryPlay = false; ChangeSceneAsync.isProcessing = false;
-        if (!UnityHost.HasScene("Main")) UnityHost.RegisterScene("Main", () => { }); // the scenario engine's scene, another part's
-    }
-
     /// <summary>A player past the prologue at Top; MyPage's fetch (character/get), then its button: ChangeSceneAsync.LoadSceneAsync.</summary>
     void Open(string scene)
     {

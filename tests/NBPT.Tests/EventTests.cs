@@ -35,18 +35,6 @@ public class EventTests : GameTest
     static string Api(string endpoint) { return File.ReadAllText(Path.Combine(GameServer.ApiFolder, endpoint + ".json")); }
     static string Posted(string endpoint, string field) { return GameServer.Requests.Last(r => r.Key == endpoint).Value[field]; }
 
-    /// <summary>The event scenario plays in Main to its end (the first choice taken), which hands on to Stopover.</summary>
-    static void PlayScenario()
-    {
-        RunUntil(() => Scene == "Main" && Show().Contains("Canvas/MessageWindow/NamePlate/Name: \"律\""), "the scenario's first line");
-        for (int i = 0; i < 50 && Scene == "Main"; i++)
-        {
-            Command(GameObject.Find("Canvas_depth1/Select/Select0/SelectButton0") != null ? "click Canvas_depth1/Select/Select0/SelectButton0" : "click TapButton");
-            UnityHost.Frames(5);
-        }
-        Assert.NotEqual("Main", Scene);
-    }
-
     /// <summary>event/status with the chosen route's next scenarios (null: the route has ended) and story points.</summary>
     static string Status(string next, int storyPoint)
     {
@@ -80,7 +68,7 @@ public class EventTests : GameTest
         GameServer.Answer("event/start", Api("event/start"));
         Click("JoinButton");
         Joined();
-        PlayScenario();
+        Assert.Contains("Canvas/MessageWindow/Message: \"「屋台、見て回ろうか。」\"", PlayScenario());
         Assert.Equal("event01", Posted("event/start", "eventID"));
         Assert.Equal("event01_prologue_1_01", Posted("event/scenario/start", "scenarioID"));
         Assert.Contains(GameServer.Requests, r => r.Key == "user/storystatus/get"); // what ChangeSceneAsync fetches for Main

@@ -64,6 +64,22 @@ public abstract class GameTest : IDisposable
         Xunit.Assert.True(UnityHost.RunUntil(condition, maxFrames), what + "; screen:\n" + Show() + Errors());
     }
 
+    /// <summary>The scenario in Main read to its end: taps, the first of each choice; Main then hands on to Stopover.
+    /// Returns what the screen showed on the way.</summary>
+    protected static string PlayScenario()
+    {
+        RunUntilScene("Main");
+        string shown = string.Empty;
+        for (int i = 0; i < 50 && Scene == "Main"; i++)
+        {
+            shown += Show();
+            Command(GameObject.Find("Canvas_depth1/Select/Select0/SelectButton0") != null ? "click Canvas_depth1/Select/Select0/SelectButton0" : "click TapButton");
+            UnityHost.Frames(5);
+        }
+        Xunit.Assert.NotEqual("Main", Scene);
+        return shown;
+    }
+
     protected static string Show() { return Program.Command("show"); }
     protected static string Command(string line) { return Program.Command(line); }
     protected static void Click(string name) { Xunit.Assert.Equal(string.Empty, Program.Command("click " + name)); }

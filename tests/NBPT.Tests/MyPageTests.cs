@@ -59,7 +59,6 @@ public class MyPageTests : GameTest
     [Xunit.Fact]
     public void BannersAndTheFootersEventButtonOpenTheirScenes()
     {
-        UnityHost.RegisterScene("Event", () => UnityHost.SceneObject("Canvas/EventList"));   // the events' own screen stands aside
         ToMyPage();
         Assert.True(Active("Canvas/Banners/Banner") && Active("Canvas/Banners/EventBanner"));
         Click("Canvas/Banners/EventBanner");

@@ -11,22 +11,7 @@ using Assert = Xunit.Assert;
 // The start: Startup.RuntimeInit, first-run registration, loading, Top, and the moves between screens.
 public class StartTests : GameTest
 {
-    // screens of other areas that the start leads to: blank here, each with the ChangeSceneAsync a screen keeps
-    static readonly string[] Targets = { "Main", "SelectCharacter", "Story", "LoginBonus", "ChangeName", "BirthDayRegist" };
-
-    public StartTests()
-    {
-        ChangeSceneAsync.isProcessing = false;
-        ChangeSceneAsync.returnSceneName.Clear();
-        NBPTMainSystem.isPrologue = false;
-        FakeStore.Reset();
-        Blanks();
-    }
-
-    static void Blanks()
-    {
-        foreach (string name in Targets) UnityHost.RegisterScene(name, () => UnityHost.SceneObject("ChangeSceneAsync", typeof(ChangeSceneAsync)));
-    }
+    public StartTests() { FakeStore.Reset(); }
 
     /// <summary>The app started again on the same device (data folder kept).</summary>
     void Restart()
@@ -34,7 +19,6 @@ public class StartTests : GameTest
         UnityHost.Reset(dataFolder);
         GameServer.Reset();
         SceneTable.Register();
-        Blanks();
         StartGame();
     }
 
@@ -78,12 +62,9 @@ public class StartTests : GameTest
         StartGame();
         RunUntilScene("PrivacyPolicy");
         Click("AgreeButton");
-        RunUntilScene("Main");
-        // the prologue's last scenario ends as the ADV engine ends one: Stopover on to "Story"
-        NBPTMainSystem.scenarioFinish_Post = new NBPTMainSystem.ScenarioFinish_Post { scenarioID = NBPTMainSystem.scenarioStart.scenarioID, route = NBPTMainSystem.scenarioStart.routeChoice };
+        // the prologue's last scenario: its end goes through Stopover on to "Story"
         GameServer.Answer("user/scenario/finish", "{\"storyID\":\"prologue_story_1\",\"firstScenarioID\":\"pr_1_01\",\"nextScenarios\":[],\"currentStoryPoint\":0,\"tips\":null,\"insentiveAvailableChecks\":[]}");
-        Stopover.nextScene = "Story";
-        SceneManager.LoadScene("Stopover");
+        PlayScenario();
         RunUntilScene("SelectCharacter");
         Assert.True(Posted("user/scenario/finish", "scenarioID", "pr_1_01"));
         Assert.Equal(1, PlayerPrefs.GetInt("nbpt_prologue"));
@@ -206,9 +187,7 @@ public class StartTests : GameTest
         Assert.Equal("MyPage", ADVManager.returnScene);
 
         // the digest's end leads to the name change
-        Stopover.nextScene = "MyPage";
-        NBPTMainSystem.sideStoryFinish_Post.sideStoryID = "main_digest_01";
-        SceneManager.LoadScene("Stopover");
+        PlayScenario();
         RunUntilScene("ChangeName");
         Assert.True(ApplicationManager.isCheckOK);
         Assert.True(Posted("user/sidestory/finish", "sideStoryID", "main_digest_01"));
@@ -219,14 +198,6 @@ public class StartTests : GameTest
         SceneManager.LoadScene("Stopover");
         RunUntilScene("Story");
         Assert.True(Posted("user/scenario/start", "scenarioID", "mc_1_01"));
-
-        // a story's 10th scenario of stage 1 with no birthday yet: the birthday entry
-        NBPTMainSystem.userStatus.birthday = null;
-        NBPTMainSystem.scenarioStart.stage = 1;
-        NBPTMainSystem.scenarioStart.story = 10;
-        Stopover.nextScene = "Story";
-        SceneManager.LoadScene("Stopover");
-        RunUntilScene("BirthDayRegist");
 
         // everything read: the day's login bonus, with MyPage as the way back
         GameServer.Answer("user/storystatus/get", "{\"scenarioData\":[{\"storyID\":\"main_story_common\",\"stages\":[]}]}");

@@ -40,18 +40,6 @@ public class StoryTests : GameTest
     void Yes() { RunUntil(() => Active("Dialog/Panel/YesButton"), "no YES/NO dialog"); Tap("YesButton"); }
     void Close() { RunUntil(() => Active("Dialog/Panel/CloseButton"), "no dialog"); Tap("CloseButton"); }
 
-    /// <summary>The scenario plays in Main to its end (the first choice taken), which hands on to Stopover.</summary>
-    static void PlayScenario()
-    {
-        RunUntilScene("Main");
-        for (int i = 0; i < 50 && Scene == "Main"; i++)
-        {
-            Command(Active("Canvas_depth1/Select/Select0/SelectButton0") ? "click Canvas_depth1/Select/Select0/SelectButton0" : "click TapButton");
-            UnityHost.Frames(5);
-        }
-        Assert.NotEqual("Main", Scene);
-    }
-
     [Xunit.Fact]
     public void StoryHubShowsTheNextStoryAndGaugeThenAChosenRouteStartsMain()
     {
