@@ -6,8 +6,8 @@ namespace NBPT.Tests;
 
 using Assert = Xunit.Assert;
 
-/// <summary>A player past the prologue: the game started, Top tapped, the Stopover's fetches done (character/get, user/status),
-/// then a screen opened by ChangeSceneAsync.LoadSceneAsync as MyPage's footer buttons do.</summary>
+/// <summary>A player past the prologue and the digest: the game started, Top tapped, Stopover's fetches done, MyPage shown
+/// (the day's login bonus claimed), then a screen opened by MyPage's ChangeSceneAsync as its buttons do.</summary>
 public abstract class ShopGame : GameTest
 {
     protected void Open(string scene)
@@ -15,23 +15,22 @@ public abstract class ShopGame : GameTest
         foreach (string key in new[] { "nbpt_first_startup", "nbpt_first_privacy_policy", "nbpt_prologue" }) PlayerPrefs.SetInt(key, 1);
         PlayerPrefs.SetString("nbpt_user_token", "token-100001-new-player");
         PlayerPrefs.SetInt("nbpt_user_id", 100001);
+        NBPTMainSystem.SaveLoginBonusTime();
         PlayerPrefs.Save();
-        ChangeSceneAsync.isProcessing = false;
-        ChangeSceneAsync.returnSceneName.Clear();
+        foreach (string api in new[] { "user/sidestory/get", "user/storystatus/get" })
+            GameServer.Answer(api, System.IO.File.ReadAllText(System.IO.Path.Combine(GameServer.ApiFolder, api + ".json")).Replace("\"read\": false", "\"read\": true"));
         StartGame();
         RunUntilScene("Top");
         Click("TapToStart");
-        RunUntil(() => Scene == "MyPage" || GameServer.Requests.Count(r => r.Key == "user/status") >= 2 && NBPTMainSystem.characterGet != null, "the Stopover never got through");
-        UnityHost.Frames(30);
+        RunUntilScene("MyPage");
         Go(scene);
     }
 
-    /// <summary>A screen's ChangeSceneAsync (the footer's where the screen has none) loading a scene.</summary>
+    /// <summary>The screen's ChangeSceneAsync loading a scene.</summary>
     protected static void Go(string scene)
     {
-        RunUntil(() => !ChangeSceneAsync.isProcessing, "the last scene change never ended");
-        ChangeSceneAsync change = Object.FindObjectOfType<ChangeSceneAsync>() ?? new GameObject("Footer").AddComponent<ChangeSceneAsync>();
-        change.LoadSceneAsync(scene);
+        RunUntil(() => !ChangeSceneAsync.isProcessing && NBPTMainSystem.eventSystemObj.activeSelf, "the last scene change never ended");
+        Object.FindObjectOfType<ChangeSceneAsync>().LoadSceneAsync(scene);
         RunUntilScene(scene);
         UnityHost.Frames(10);
     }
@@ -61,12 +60,11 @@ public class ShopTests : ShopGame
 
         // the won side story plays in Main, which comes back to the gacha
         Click("DrawItemListPOPUP/Scroll/Content/Enable(Clone)");
-        RunUntil(() => Count("user/storystatus/get") > 0, "Main was never asked for");
+        RunUntilScene("Main");
         Assert.Equal("side_gacha_01", Posted("user/sidestory/start", "sideStoryID"));
         Assert.True(NBPTMainSystem.isSideStoryPlay);
         Assert.Equal("Gacha", ADVManager.returnScene);
-        Stopover.nextScene = ADVManager.returnScene; // what the scenario engine does at the story's end
-        UnityEngine.SceneManagement.SceneManager.LoadScene("Stopover");
+        PlayScenario();
         RunUntilScene("Gacha");
 
         // too few gems for all the rest (3 x 30 > 20): the buy-gems popup instead of a draw
@@ -101,7 +99,7 @@ public class ShopTests : ShopGame
         Assert.Equal("point", Posted("shopitem/buy", "purchaseType"));
         Assert.Contains("TradePOPUP/Item/Title: \"蒼真のサイドストーリー\"", Show());
         Click("TradePOPUP/Item");
-        RunUntil(() => Count("user/storystatus/get") > 0, "Main was never asked for");
+        RunUntilScene("Main");
         Assert.Equal("side_trade_01", Posted("user/sidestory/start", "sideStoryID"));
         Assert.Equal("ScenarioAlbum", ADVManager.returnScene);
     }
