@@ -26,14 +26,13 @@ public class AlbumTests : GameTest
         UnityHost.Frames(5);
     }
 
-    /// <summary>What Main does when a replay ends: Stopover to the scene it goes back to.</summary>
-    static void ReturnFromMain(string scene)
+    /// <summary>Main plays to its end, which goes back through Stopover to the scene it came from.</summary>
+    static string ReturnFromMain(string scene)
     {
-        Stopover.nextScene = scene;
-        Stopover.nowloading = true;
-        SceneManager.LoadScene("Stopover");
+        string shown = PlayScenario();
         RunUntilScene(scene);
         UnityHost.Frames(5);
+        return shown;
     }
 
     static Button Row(string title)
@@ -73,7 +72,7 @@ public class AlbumTests : GameTest
         RunUntilScene("Main");
         Assert.Equal(1, NBPTMainSystem.scenarioStart.routeChoice);
         Assert.Equal("ScenarioAlbum", ADVManager.returnScene);
-        ReturnFromMain(ADVManager.returnScene);                                 // back on the stage's scenario list
+        ReturnFromMain("ScenarioAlbum");                                        // back on the stage's scenario list
         Assert.Contains("第1話", Show());
 
         Click("Gacha"); Click("All"); UnityHost.Frames(2);
@@ -127,8 +126,11 @@ public class AlbumTests : GameTest
         RunUntil(() => Show().Contains("スチルシーン再生"), "replay dialog");
         Click("YesButton");
         RunUntilScene("Main");
-        Assert.Equal(new object[] { "c3_2_02", "still_03", true, false }, new object[] { ADVManager.scenario, ADVManager.replayLabel, ADVManager.isStillRePlay, ADVManager.isNormalPlay });
-        ReturnFromMain("CGmode");                                               // Main's [stillreplayend] goes back to the gallery
+        Assert.Equal(new object[] { "c3_2_02", true, false }, new object[] { ADVManager.scenario, ADVManager.isStillRePlay, ADVManager.isNormalPlay });
+        string shown = ReturnFromMain("CGmode");                                // from the still's label; [stillreplayend] goes back to the gallery
+        Assert.Contains("「きれいだろう？」", shown);
+        Assert.DoesNotContain("見せたいもの", shown);
+        Assert.DoesNotContain("また来よう", shown);
         Assert.Contains("Canvas/Show/Count: \"2\"", Show());
         ADVManager.isNormalPlay = true;
     }
@@ -146,8 +148,11 @@ public class AlbumTests : GameTest
         Assert.Contains("bt01/Text: \"？？？？？？？？？？？？？\"", Show());
         Click("bt02");
         RunUntilScene("Main");
-        Assert.Equal(new object[] { "c2_2_02", "replay_c2_2_02", false }, new object[] { ADVManager.scenario, ADVManager.replayLabel, ADVManager.isNormalPlay });
-        ReturnFromMain("SceneReplayRoom");                                      // Main's [replayend] goes back to the room
+        Assert.Equal(new object[] { "c2_2_02", false }, new object[] { ADVManager.scenario, ADVManager.isNormalPlay });
+        string shown = ReturnFromMain("SceneReplayRoom");                       // from the scene's label; [replayend] goes back to the room
+        Assert.Contains("「律との思い出。」", shown);
+        Assert.DoesNotContain("どこへ行こうか", shown);
+        Assert.DoesNotContain("また明日", shown);
         ADVManager.isNormalPlay = true;
     }
 
