@@ -47,7 +47,7 @@ public class AdvTests : GameTest
         Tap();
         ShowsLine("「じゃあ、行こうか。」");
         Tap();
-        RunUntilScene("Story");
+        RunUntilScene("SelectCharacter");                                   // the prologue has no next scenario: on to the heroine
         var finish = GameServer.Requests.Last(r => r.Key == "user/scenario/finish").Value;
         Assert.Equal("pr_1_01", finish["scenarioID"]);
         Assert.Equal("2", finish["choice"]);
