@@ -100,9 +100,16 @@ public class EventTests : GameTest
         To("EventMain");
         Assert.Contains("Canvas/LimitTime: \"あと7日00時間\"", Show());
         Assert.Contains("Canvas/Item: \"あと7日00時間\"", Show());
-        Click("NextButton"); // the reward carousel's next page
+        MyScroll carousel = Object.FindObjectOfType<MyScroll>();
+        Click("PrevButton");                                   // the reward carousel: no page before the first
+        Click("NextButton");
         UnityHost.Frames(2);
-        Assert.Equal(1, Object.FindObjectOfType<MyScroll>().GetNum());
+        Assert.Equal(1, carousel.GetNum());
+        for (int i = 0; i < 20; i++) Click("NextButton");      // nor after the last
+        int last = carousel.GetNum();
+        Click("NextButton");
+        Assert.Equal(last, carousel.GetNum());
+        Assert.False(GameObject.Find("NextButton").GetComponent<UnityEngine.UI.Button>().interactable);
         Click("StoryButton");
         PlayScenario();
         Assert.Equal("event01_chara_01_1_02", NBPTMainSystem.eventScenarioStart.eventScenarioID);
