@@ -48,10 +48,12 @@ public static partial class SceneTable
             manager.eventTapPOP.SetActive(false);
             MyPagePart(footer, "MyPageButton");
             MyPagePart(footer, "EventButton");
+            string[] tabs = { "Story", "Gacha", "MiniGame", "Menu" };
             footer.AddComponent<MyPagePrefabButtons>().wire = f =>
             {
                 ChangeSceneAsync c = f.GetComponent<ChangeSceneAsync>();
                 Button(f.transform.Find("MyPageButton").gameObject, () => c.LoadSceneAsync("MyPage"));
+                foreach (string tab in tabs) Button(f.transform.Find(tab + "Button").gameObject, () => c.LoadSceneAsync(tab));
                 Button(f.transform.Find("EventButton").gameObject, f.GetComponent<FooterManager>().PushEvent);
                 Button(f.transform.Find("FreeButton").gameObject, () => { c.LoadSceneAsync("FREE"); c.SetReturnScene(); });
             };

@@ -87,6 +87,8 @@ public static partial class SceneTable
             Button(UnityHost.SceneObject("Canvas/Menu/ClearCacheButton"), menu.ClearCache);
             Button(UnityHost.SceneObject("Canvas/Menu/HelpButton"), () => change.LoadSceneAsync("Help"));
             Button(UnityHost.SceneObject("Canvas/Menu/FAQButton"), () => change.LoadSceneAsync("FAQ"));
+            foreach (string page in new[] { "ScenarioAlbum", "ImageAlbum", "VoiceAlbum", "Trade", "StressCheckTop", "MyDate", "Config", "LanguageSelect" })
+                Button(UnityHost.SceneObject("Canvas/Menu/" + page + "Button"), () => { change.SetReturnScene(); change.LoadSceneAsync(page); });
             ShopSettle();
         });
 
