@@ -53,7 +53,7 @@ public static partial class SceneTable
             {
                 ChangeSceneAsync c = f.GetComponent<ChangeSceneAsync>();
                 Button(f.transform.Find("MyPageButton").gameObject, () => c.LoadSceneAsync("MyPage"));
-                foreach (string tab in tabs) Button(f.transform.Find(tab + "Button").gameObject, () => c.LoadSceneAsync(tab));
+                foreach (string tab in tabs) Button(f.transform.Find(tab + "Tab").gameObject, () => c.LoadSceneAsync(tab));
                 Button(f.transform.Find("EventButton").gameObject, f.GetComponent<FooterManager>().PushEvent);
                 Button(f.transform.Find("FreeButton").gameObject, () => { c.LoadSceneAsync("FREE"); c.SetReturnScene(); });
             };
