@@ -192,6 +192,7 @@ public class ComponentTests : GameTest
     {
         Sprite a = Art("a", 10, 10), b = Art("b", 20, 20), copy = Art("copy", 30, 30);
         Image random = null, anim = null, copied = null; AutoOnEnablePlaySound sound = null;
+        Application.targetFrameRate = 60;   // as FrameManager sets it for each scene: AudioManager's fades step by it
         LoadScene("Effects", () =>
         {
             random = Add<AutoOnEnableChangeSprite>("Canvas/Face").GetComponent<Image>();
