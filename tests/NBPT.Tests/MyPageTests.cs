@@ -182,6 +182,7 @@ public class MyPageTests : GameTest
         }
         Assert.Equal(new[] { "share_incentive" }, Posted("user/present/add", "presentID"));
         Assert.Equal(2, Posted("user/present/get", "lang").Length);   // MyPage's, then the present box refreshed once
+        Assert.NotNull(Posted("user/present/get", "presentID").Last()); // with the form TwitterAction builds for it
         Assert.True(File.Exists(Path.Combine(dataFolder, "ShareImage.jpg")));
         Assert.Empty(UnityHost.Exceptions);
     }

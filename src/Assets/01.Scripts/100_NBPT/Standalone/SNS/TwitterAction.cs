@@ -197,7 +197,7 @@ public class TwitterAction : MonoBehaviour {
 
 		form.AddField("presentID", NBPTMainSystem.presentAdd.presentID);
 		form.AddField("lang",      Config.GetLanguage().Split('_')[1]);
-		coroutine = MyWebRequest.Post("user/present/get", MyWebRequest.ErrorDialogType.OK_RETRY, null);
+		coroutine = MyWebRequest.Post("user/present/get", MyWebRequest.ErrorDialogType.OK_RETRY, form);
 		yield return StartCoroutine(coroutine);
 
 		coroutine = MyWebRequest.Post("user/status", MyWebRequest.ErrorDialogType.OK_RETRY, null);
