@@ -131,6 +131,7 @@ public static partial class SceneTable
             Set(room, "commonUI_show", show); Set(room, "commonUI_hide", AlbumCommonUI("Canvas/Hide", "Main"));
             Set(room, "pageL", UnityHost.SceneObject("Canvas/Show/PageL", typeof(Button)));
             Set(room, "pageR", UnityHost.SceneObject("Canvas/Show/PageR", typeof(Button)));
+            PadReplayPages(room, buttons);
             Button(UnityHost.SceneObject("Canvas/Show/PageL"), () => room.AddScenarioPage(-1));
             Button(UnityHost.SceneObject("Canvas/Show/PageR"), () => room.AddScenarioPage(1));
             Button(UnityHost.SceneObject("Canvas/Show/CharaL", typeof(Button)), () => room.AddCharaPage(-1));

@@ -1,5 +1,7 @@
 // The scene table's part for the console (Vita) port: its title (CommonUI panels, the attract movie, the menu with the pad
-// navigation helpers), the name entry grid (NameInput), the character list (CharaList), Movie, and WebTest (ErrorBackTitle's title).
+// navigation helpers, the frame for the display's shape), the name entry grid (NameInput), the character list (CharaList: the bust-up
+// viewer, ruby text, the touch layer), the replay room's page turn, and the scenes nothing loads (ChangeScene, ChangeScene2,
+// ErrorBackTitle, TestTransition).
 using System;
 using UnityEngine;
 using UnityEngine.UI;
@@ -44,6 +46,9 @@ public static partial class SceneTable
             Button(extraMenu.returnFocusButtons[0].gameObject, () => { extraMenu.SetReturnFocus(0); returnTo.SetReturnScene(); extraUI.ChangeUI(toChara); });
             Button(extraMenu.returnFocusButtons[1].gameObject, () => extraUI.ChangeUI(normal));
             foreach (GameObject panel in new[] { show, hide, toName, toConfig, extra, toChara }) panel.SetActive(false);
+            // the frame for the display's shape (4:3, 3:2, 16:9): ChangeUICheckDisplay shows the one that fits
+            ChangeUICheckDisplay frames = UnityHost.SceneObject("Canvas/Frame", typeof(ChangeUICheckDisplay)).GetComponent<ChangeUICheckDisplay>();
+            foreach (string f in new[] { "UI43", "UI32", "UI169" }) Set(frames, f, UnityHost.SceneObject("Canvas/Frame/" + f));
         });
 
         Scene("NameInput", () =>
@@ -72,17 +77,74 @@ public static partial class SceneTable
 
         Scene("CharaList", () =>
         {
-            UnityHost.SceneObject("Canvas/CharaList", typeof(SpriteManager), typeof(PrefabManager));
+            GameObject screen = UnityHost.SceneObject("Canvas/CharaList", typeof(SpriteManager), typeof(PrefabManager), typeof(CommonCharacterBustUpShow));
+            // the character viewer: each character's bust-up prefab (its face prefab is <name>_face), by character number
+            CommonCharacterBustUpShow viewer = screen.GetComponent<CommonCharacterBustUpShow>();
+            viewer.CharaCreateParent = UnityHost.SceneObject("Canvas/CharaList/Chara");
+            viewer.FaceCreateParent = UnityHost.SceneObject("FaceRender");
+            for (int i = 0; i <= 6; i++) viewer.fileList.Add(new CommonCharacterBustUpShow.File { FileName = "chara_0" + i + ".prefab" });
+            Text heading = UnityHost.SceneObject("Canvas/CharaList/Heading", typeof(Text)).GetComponent<Text>();
+            heading.fontSize = 30;
+            heading.text = "[登場人物'とうじょうじんぶつ]";
+            heading.gameObject.AddComponent<ruby_text>();
             GameObject normal = PadPanel("Canvas/CharaList/Normal", "Title");
             GameObject hide = ConfigHidePanel("Canvas/CharaList/Hide", string.Empty);
+            // prev/next: the arrow's sprite lights while selected or pressed
+            GameObject[] arrows = new GameObject[2];
+            for (int i = 0; i < 2; i++)
+            {
+                int add = i == 0 ? -1 : 1;
+                arrows[i] = UnityHost.SceneObject("Canvas/CharaList/Normal/" + (i == 0 ? "Prev" : "Next"), typeof(Image), typeof(Button), typeof(TargetImageSprigeChangeButtonEvent), typeof(OnMovePlaySysSEButtonEvent));
+                TargetImageSprigeChangeButtonEvent light = arrows[i].GetComponent<TargetImageSprigeChangeButtonEvent>();
+                Set(light, "targetImage", arrows[i].GetComponent<Image>());
+                Set(light, "sprite_ON", new Sprite { name = arrows[i].name.ToLower() + "_on" });
+                Set(light, "sprite_OFF", arrows[i].GetComponent<Image>().sprite = new Sprite { name = arrows[i].name.ToLower() + "_off" });
+                Button(arrows[i], () => viewer.ChangeBustUpAddNum(add));
+            }
             GameObject back = PadItem(normal, "Back", null);
             ReturnButtonScript returnTo = back.AddComponent<ReturnButtonScript>();
             Button(back, () => { returnTo.ReturnScene(hide.GetComponent<CommonUI>()); normal.GetComponent<CommonUI>().ChangeUI(hide); });
+            PadNavigation(arrows[0], arrows[1], back);
             PadFirstSelected(back);
+            // the touch layer over the pad buttons: its buttons hand their events on to the ones below (prev, next)
+            UnityHost.SceneObject("Canvas/CharaList/Touch/Prev", typeof(Button));
+            Set(UnityHost.SceneObject("Canvas/CharaList/Touch/Next", typeof(Button)).transform.parent.gameObject.AddComponent<ChildrenAddBypassButtonEvent>(), "targetGameObject", normal);
             hide.SetActive(false);
         });
 
-        Scene("Movie", () => UnityHost.SceneObject("Movie", typeof(Movie)));
+        // scenes that nothing in the code loads (named here after their script; `scene NAME` opens them):
+        // a start that goes straight to the character list, one that goes to the scene set in it (the console title),
+        // an error screen that goes back to WebTest after 2 s, and the transition shader test (a masked RawImage)
+        Scene("ChangeScene", () => UnityHost.SceneObject("ChangeScene", typeof(ChangeScene)));
+        Scene("ChangeScene2", () => UnityHost.SceneObject("ChangeScene2").AddComponent<ChangeScene2>().scene = "Title");
+        Scene("ErrorBackTitle", () => UnityHost.SceneObject("Canvas/ErrorBackTitle", typeof(ErrorBackTitle)));
+        Scene("TestTransition", () =>
+        {
+            GameObject test = UnityHost.SceneObject("Canvas/TestTransition", typeof(RawImage), typeof(Mask), typeof(TestTransition));
+            test.GetComponent<RawImage>().enabled = false;
+            Set(test.GetComponent<TestTransition>(), "_rendertex", new RenderTexture(960, 544, 0, RenderTextureFormat.ARGB32) { name = "TransitionTexture" });
+        });
+    }
+
+    /// <summary>The scene replay room's pad page turn: left in the left column turns back, right in the right column on.</summary>
+    static void PadReplayPages(SceneReplayRoom room, Button[] buttons)
+    {
+        for (int i = 0; i < buttons.Length; i++)
+        {
+            ChangePageButtonEvent page = buttons[i].gameObject.AddComponent<ChangePageButtonEvent>();
+            Set(page, "sceneReplayRoom", room);
+            page.isLeft = i < 9;
+            page.isRight = i >= 9;
+            buttons[i].navigation = new Navigation
+            {
+                mode = Navigation.Mode.Explicit,
+                selectOnUp = i % 9 > 0 ? buttons[i - 1] : null,
+                selectOnDown = i % 9 < 8 ? buttons[i + 1] : null,
+                selectOnLeft = i >= 9 ? buttons[i - 9] : null,
+                selectOnRight = i < 9 ? buttons[i + 9] : null,
+            };
+        }
+        PadFirstSelected(buttons[0].gameObject);
     }
 
     /// <summary>The scene's event system setting "First Selected": the first pad direction selects it.</summary>

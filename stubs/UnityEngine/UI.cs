@@ -50,7 +50,29 @@ namespace UnityEngine.UI
         public virtual string text
         {
             get { return content; }
-            set { content = value ?? string.Empty; }
+            set
+            {
+                if (content == (value ?? string.Empty)) return;
+                content = value ?? string.Empty;
+                if (!meshDirty && GetComponents<IMeshModifier>().Length > 0) { meshDirty = true; UnityHost.AtNextFrame(RebuildMesh); }
+            }
+        }
+        bool meshDirty;
+        // The canvas's rebuild: one quad (6 vertices) per character, left to right by fontSize, handed to the mesh modifiers beside the text.
+        void RebuildMesh()
+        {
+            meshDirty = false;
+            if (destroyed) return;
+            List<UIVertex> quads = new List<UIVertex>();
+            for (int i = 0; i < content.Length; i++)
+            {
+                float x0 = i * fontSize, x1 = x0 + fontSize, y0 = 0f, y1 = -fontSize;
+                foreach (Vector2 p in new[] { new Vector2(x0, y0), new Vector2(x1, y0), new Vector2(x1, y1), new Vector2(x1, y1), new Vector2(x0, y1), new Vector2(x0, y0) })
+                    quads.Add(new UIVertex { position = new Vector3(p.x, p.y, 0f), color = color });
+            }
+            VertexHelper helper = new VertexHelper();
+            helper.AddUIVertexTriangleStream(quads);
+            foreach (IMeshModifier m in GetComponents<IMeshModifier>()) m.ModifyMesh(helper);
         }
         public Font font { get; set; }
         public int fontSize { get; set; } = 14;

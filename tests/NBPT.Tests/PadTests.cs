@@ -120,5 +120,77 @@ public class PadTests : GameTest
         Assert.Equal(0.3f, target.value);                      // the vertical bar follows the vertical one
     }
 
+    [Xunit.Fact]
+    public void CharacterViewerTurnsBustUpsWithTheirFaceAndLaysRubyOverItsHeading()
+    {
+        Title();
+        Click("Extra"); UnityHost.Frames(3);
+        Click("CharaList");
+        RunUntilScene("CharaList");
+        UnityHost.Frames(5);
+        Transform chara = GameObject.Find("Canvas/CharaList/Chara").transform;
+        Assert.Equal("chara_00(Clone)", chara.GetChild(0).name);   // the selected character (none yet: 0)
+        RawImage face = chara.GetChild(0).Find("base/face").GetComponent<RawImage>();
+        Assert.Same(GameObject.Find("FaceRender/chara_00_face(Clone)/Camera").GetComponent<CharacterRenderer>().GetRenderTexture(), face.texture);
+        Assert.Equal(new Vector2(200, 200), face.rectTransform.sizeDelta);
+        Keys("Ddown", "Dup", "Submit");                        // Back, then Next
+        Assert.Equal("next_on", GameObject.Find("Canvas/CharaList/Normal/Next").GetComponent<Image>().sprite.name);
+        Assert.Equal("chara_01(Clone)", chara.GetChild(0).name);
+        Assert.Equal(1, chara.childCount);                     // the last one goes
+        Keys("Dup", "Submit", "Submit");                       // Prev twice: round to the last
+        Assert.Equal("chara_06(Clone)", chara.GetChild(0).name);
+        Assert.Equal("next_off", GameObject.Find("Canvas/CharaList/Normal/Next").GetComponent<Image>().sprite.name);
+        Assert.Contains("Canvas/CharaList/Heading: \"登場人物\"", Show());
+        Transform ruby = GameObject.Find("Canvas/CharaList/Heading/ruby_prefab(Clone)").transform;
+        Assert.Equal("とうじょうじんぶつ", ruby.GetComponent<Text>().text);
+        Assert.Equal(new Vector3(60, 9, 0), ruby.localPosition);   // over the middle of its four characters (30 px each)
+    }
+
+    [Xunit.Fact]
+    public void ConsoleStartErrorTransitionAndDisplayFrameScenes()
+    {
+        Title();
+        Assert.True(Shown("Canvas/Frame/UI169") && !Shown("Canvas/Frame/UI43") && !Shown("Canvas/Frame/UI32"));
+        Screen.SetResolution(1024, 768, true);                 // a 4:3 display
+        Command("scene Title"); UnityHost.Frames(2);
+        Assert.True(Shown("Canvas/Frame/UI43") && !Shown("Canvas/Frame/UI169"));
+        Command("scene ChangeScene"); UnityHost.Frames(2);
+        Assert.Equal("CharaList", Scene);
+        Command("scene ChangeScene2"); UnityHost.Frames(2);
+        Assert.Equal("Title", Scene);
+        Command("scene ErrorBackTitle");
+        UnityHost.Frames(100);
+        Assert.Equal("ErrorBackTitle", Scene);
+        RunUntilScene("WebTest", 40);                          // back after 2 s
+        Command("scene TestTransition"); UnityHost.Frames(2);
+        TestTransition test = GameObject.Find("Canvas/TestTransition").GetComponent<TestTransition>();
+        Material material = (Material)typeof(TestTransition).GetField("_material", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(test);
+        Assert.Equal("TransitionTexture", material.GetTexture("_BlendTex").name);   // each frame blends the render texture
+        Assert.Equal(0f, material.GetFloat("_AlphaRange"));
+    }
+
+    [Xunit.Fact]
+    public void ReplayRoomTurnsPagesByPadAndTheTouchLayerPassesOnItsClicks()
+    {
+        Title();
+        Command("scene SceneReplayRoom"); UnityHost.Frames(2);
+        Keys("Ddown", "Dright");                               // bt01, then the right column
+        Assert.Equal("bt10", Selected.name);
+        Assert.Contains("bt18/Text", Show());
+        Keys("Dright");                                        // right in the right column: the next page
+        Assert.Equal("bt01", Selected.name);
+        Assert.Contains("bt01/Text", Show());
+        Assert.DoesNotContain("bt02/Text", Show());            // page 2 holds the 19th scene only
+        Assert.False(Shown("Canvas/Show/PageR"));
+        Keys("Dleft");                                         // left in the left column: back
+        Assert.Equal("bt10", Selected.name);
+        Assert.Contains("bt18/Text", Show());
+        Command("scene CharaList"); UnityHost.Frames(5);
+        Click("Canvas/CharaList/Touch/Next"); UnityHost.Frames(2);
+        Assert.Equal("chara_01(Clone)", GameObject.Find("Canvas/CharaList/Chara").transform.GetChild(0).name);
+        Assert.Equal("Next", Selected.name);                   // the press reached the pad button below
+        Assert.Equal("next_on", Selected.GetComponent<Image>().sprite.name);
+    }
+
     static void Set(object o, string field, object value) { o.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(o, value); }
 }
