@@ -3043,6 +3043,10 @@ public partial class ADVManager : MonoBehaviour
                 {
                     UnityEngine.SceneManagement.SceneManager.LoadScene("StoryManager");
                 }
+                else if (BoolDic.TryGetValue("EventRoot_Scenario_Manager", out boolvalue) && boolvalue)
+                {
+                    UnityEngine.SceneManagement.SceneManager.LoadScene("EventRoute_Scenario_Manager");
+                }
                 else
                 {
                     filemanager.InitSpriteDic();
