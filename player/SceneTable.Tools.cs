@@ -147,26 +147,33 @@ public static partial class SceneTable
     /// story form grouped under HonbunNNSelect, which its select dropdown shows and hides).</summary>
     static T ToolForm<T>() where T : Component
     {
-        T form = UnityHost.SceneObject("Canvas/Tool", typeof(T)).GetComponent<T>();
-        ToolFields(form, name =>
+        Func<string, string> path = name =>
         {
             System.Text.RegularExpressions.Match m = System.Text.RegularExpressions.Regex.Match(name, "^inputfield_honbun0(\\d)Select0\\d");
             return m.Success ? "Honbun0" + m.Groups[1].Value + "Select/" + name : name;
-        });
+        };
+        GameObject tool = UnityHost.SceneObject("Canvas/Tool");
+        ToolFields(typeof(T), tool, null, path); // the fields first: they start before the form (an InputFieldCustom finds its Scrollbar in Start)
+        T form = tool.AddComponent<T>();
+        ToolFields(typeof(T), tool, form, path);
         return form;
     }
 
+    static void ToolFields(Component c, Func<string, string> path) { ToolFields(c.GetType(), c.gameObject, c, path); }
+
     /// <summary>Points each serialized UI field of a component at a child of its object (path from the field name).</summary>
-    static void ToolFields(Component c, Func<string, string> path)
+    static void ToolFields(Type type, GameObject go, Component c, Func<string, string> path)
     {
-        for (Type t = c.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+        for (Type t = type; t != typeof(MonoBehaviour); t = t.BaseType)
             foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             {
                 if (!typeof(UIBehaviour).IsAssignableFrom(f.FieldType) || (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null)) continue;
-                Transform child = c.transform;
+                Transform child = go.transform;
                 foreach (string part in (path == null ? f.Name : path(f.Name)).Split('/')) child = child.Find(part);
-                ToolSet(c, f.Name, child.GetComponent(f.FieldType));
-                if (f.GetValue(c) is Dropdown d) d.captionText = child.Find("Label").GetComponent<Text>();
+                Component ui = child.GetComponent(f.FieldType);
+                if (c == null) continue;
+                ToolSet(c, f.Name, ui);
+                if (ui is Dropdown d) d.captionText = child.Find("Label").GetComponent<Text>();
             }
     }
 
