@@ -1,4 +1,4 @@
-// The scene table's part for the scenario engine: Main (ADVManager plays a scenario) and ScriptWorkTitle (the local-file launch).
+// The scene table's part for the scenario engine: Main (ADVManager plays a scenario) and ScriptWorkTitle (a local file or a server scenario ID).
 using System;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -113,7 +113,27 @@ public static partial class SceneTable
             Button(UnityHost.SceneObject("Canvas/LocalLayer/DecideButton"), title.Decide);
             title.LocalLayer = UnityHost.SceneObject("Canvas/LocalLayer");
             Button(UnityHost.SceneObject("Canvas/LocalButton"), () => title.LocalLayer.SetActive(true));
+            // a server scenario ID (user/scenario/start) in a language and a route; the normal start
+            title.ServerLayer = UnityHost.SceneObject("Canvas/ServerLayer");
+            AdvWire(title, "inputField", UnityHost.SceneObject("Canvas/ServerLayer/InputField", typeof(InputField)).GetComponent<InputField>());
+            AdvDropdown(title, "LanguageSelectDropdown", title.SetLanguage, "ja", "fr", "en", "de");
+            AdvDropdown(title, "RouteSelectDropdown", title.SetRoute, "route1", "route2");
+            Button(UnityHost.SceneObject("Canvas/ServerLayer/DecideButton"), title.API_Decide);
+            title.ServerLayer.SetActive(false);
+            Button(UnityHost.SceneObject("Canvas/ServerButton"), () => title.ServerLayer.SetActive(true));
+            title.startNormalMode = UnityHost.SceneObject("Canvas/StartNormalMode");
+            Button(title.startNormalMode, title.StartNormalMode);
         });
+    }
+
+    /// <summary>A ScriptWorkTitle dropdown under Canvas/ServerLayer: its options, its field and the method its change calls.</summary>
+    static void AdvDropdown(ScriptWorkTitle title, string field, UnityEngine.Events.UnityAction changed, params string[] options)
+    {
+        Dropdown d = UnityHost.SceneObject("Canvas/ServerLayer/" + field, typeof(Dropdown)).GetComponent<Dropdown>();
+        d.captionText = UnityHost.SceneObject("Canvas/ServerLayer/" + field + "/Label", typeof(Text)).GetComponent<Text>();
+        d.AddOptions(new System.Collections.Generic.List<string>(options));
+        d.onValueChanged.AddListener(v => changed());
+        Set(title, field, d);
     }
 
     /// <summary>Sets a component's reference to a scene component, dropping the blank one the placeholder filled in (a blank ADVManager would play too, a blank MessageWindow would be found first).</summary>
