@@ -8,7 +8,7 @@ namespace NBPT.Tests;
 using Assert = Xunit.Assert;
 
 // The studio's content tools against the tools' server replacement (GameServer's store in <dataFolder>-tools):
-// each tool saves an entry, lists it, loads it back and deletes it; the story tools hand their scenario to Main.
+// each tool saves an entry, lists it, loads it back and deletes it; the story tools' previews play in Main and come back.
 public class ToolTests : GameTest
 {
     string Store { get { return dataFolder + "-tools"; } }
@@ -17,7 +17,6 @@ public class ToolTests : GameTest
     void Open(string scene)
     {
         StartGame();
-        UnityHost.RegisterScene("Main", () => { }); // the scenario engine's scene: only the hand-over is seen here
         UnityHost.Frame();
         Command("scene " + scene);
     }
@@ -64,7 +63,7 @@ public class ToolTests : GameTest
     }
 
     [Xunit.Fact]
-    public void StoryPreviewHandsTheScenarioToMainAndTheToolComesBackWithItsInputs()
+    public void StoryPreviewPlaysInMainAndTheToolComesBackWithItsInputs()
     {
         NBPTMainSystem.scenarioStart = new NBPTMainSystem.ScenarioStart(); // a story the game started: it would play first in Main
         Open("StoryManager");
@@ -78,7 +77,8 @@ public class ToolTests : GameTest
         Assert.Equal("Tmp_Scenario", ADVManager.scenario);
         Assert.StartsWith("*honbun01|\nおはよう。\n[seladd text=\"行く\" target=*select01_01]\n[select]\n*select01_01|\n\n一緒に行こう。\n[next target=*honbun02]", CreateStoryManager.scenarioText);
 
-        Command("scene StoryManager"); // what Main does at the scenario's end while BoolDic["StoryManager"] holds
+        Assert.Contains("おはよう。", PlayScenario());
+        Assert.Equal("StoryManager", Scene); // the scenario's end while BoolDic["StoryManager"] holds
         UnityHost.Frames(2);
         Assert.Equal("一緒に行こう。", Input("Honbun01Select/inputfield_honbun01Select01"));
         Assert.Equal("選択肢あり", Text("dropdown_honbun01Select/Label"));
@@ -122,8 +122,13 @@ public class ToolTests : GameTest
         Tap("PreviewButton", "Main");
         Assert.True(ADVManager.BoolDic["EventRoot_Scenario_Manager"]);
         Assert.StartsWith("*honbun01|\nきれいだね。", CreateEventRoot_Scenario_Manager.scenarioText);
+        Assert.Contains("きれいだね。", PlayScenario());
+        Assert.Equal("EventRoute_Scenario_Manager", Scene); // the preview's end comes back to the tool
+        UnityHost.Frames(2);
+        Assert.Equal("きれいだね。\n", Input("Tool/inputfield_honbun01"));
+        Assert.False(ADVManager.BoolDic["EventRoot_Scenario_Manager"]);
 
-        Command("scene EventRoute_Scenario_List");
+        Tap("ReturnButton", "EventRoute_Scenario_List");
         Click("storyListObject_0/button_delete");
         Tap("ReturnButton", "EventRoute_List");
         Click("eventroot_ListObject_0/button_delete");
@@ -195,6 +200,36 @@ public class ToolTests : GameTest
         CreateStillRegistration[] loaded = GameObject.Find("Content").GetComponentsInChildren<CreateStillRegistration>();
         Assert.Equal(new[] { "still_a", "still_c" }, loaded.Select(r => r.stillFileName.text));
         Assert.Equal("スチル２", loaded[1].stillNoText.text);
+    }
+
+    [Xunit.Fact]
+    public void ScriptWorkTitlePlaysALocalFileOrAServerScenarioComesBackAndStartsTheGame()
+    {
+        string dir = Path.Combine(dataFolder, "ExternalResources", "scenario"); // Application.dataPath/../ExternalResources
+        Directory.CreateDirectory(dir);
+        File.WriteAllText(Path.Combine(dir, "pr_1_01.txt"), "【蒼真】\n「ローカルの台本だよ。」\n"); // a scenario the game knows, rewritten
+        StartGame();
+        RunUntilScene("PrivacyPolicy");
+        Command("scene ScriptWorkTitle"); // the studio's build opens it after Loading (Loading.cs: isDebugTopLoaded)
+        Click("Canvas/LocalButton");
+        Click("Canvas/LocalLayer/DecideButton");
+        Assert.Contains("ローカルの台本だよ。", PlayScenario());
+        Assert.Equal("ScriptWorkTitle", Scene);
+
+        UnityHost.Frames(2);
+        Click("Canvas/ServerButton");
+        Type("InputField", "mc_1_01");
+        Pick("LanguageSelectDropdown", "Item 2: en");
+        Pick("RouteSelectDropdown", "Item 1: route2");
+        Click("Canvas/ServerLayer/DecideButton");
+        Assert.Contains("「待ってたよ。一緒に行こう。」", PlayScenario());
+        Assert.Equal("ScriptWorkTitle", Scene);
+        var start = GameServer.Requests.Last(r => r.Key == "user/scenario/start").Value;
+        Assert.Equal(new[] { "mc_1_01", "en" }, new[] { start["scenarioID"], start["lang"] });
+
+        UnityHost.Frames(2);
+        Click("Canvas/StartNormalMode"); // the tutorial done: on to the asset download, as a normal start
+        RunUntilScene("DownloadAssets");
     }
 
     [Xunit.Fact]
