@@ -83,6 +83,7 @@ public class ToolTests : GameTest
         Assert.Equal("一緒に行こう。", Input("Honbun01Select/inputfield_honbun01Select01"));
         Assert.Equal("選択肢あり", Text("dropdown_honbun01Select/Label"));
         Assert.False(ADVManager.BoolDic["StoryManager"]);
+        Assert.Empty(UnityHost.Exceptions); // the restored form's fields have started (InputFieldCustom's Scrollbar)
     }
 
     [Xunit.Fact]
