@@ -197,7 +197,7 @@ public class CreateStoryManager : MonoBehaviour
         {
             ADVManager.BoolDic["StoryManager"] = false;
         }
-        NBPTMainSystem.scenarioStart = null; // a story the game started would play before the preview
+        NBPTMainSystem.scenarioStart = null;
 
         GetScenarioList();
     }

@@ -154,7 +154,7 @@ public class CreateEventRoot_Scenario_Manager : MonoBehaviour
         if (!isGetValue) {
             ADVManager.BoolDic ["EventRoot_Scenario_Manager"] = false;
         }
-        NBPTMainSystem.scenarioStart = null; // a story the game started would play before the preview
+        NBPTMainSystem.scenarioStart = null;
 
         GetScenarioList ();
     }
