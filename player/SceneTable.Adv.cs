@@ -16,8 +16,6 @@ public static partial class SceneTable
         };
         UnityHost.RegisterPrefab("Prefab/SystemMenuPanel", menu);
         UnityHost.RegisterPrefab("Prefab/SystemMenuPanel_ReplayMode", menu);
-        // the game's EventSystem (Startup keeps one): the engine selects choices and backlog rows through it
-        UnityHost.RegisterPrefab("Prefab/EventSystem", go => go.AddComponent<EventSystem>());
 
         Scene("Main", () =>
         {
@@ -35,7 +33,7 @@ public static partial class SceneTable
             // the message window: name plate, message, the wait mark (MessageWindow shows and hides its children)
             GameObject window = UnityHost.SceneObject("Canvas/MessageWindow", typeof(MessageWindow), typeof(CanvasGroup));
             Set(adv, "messageui", window);
-            AdvWire(adv, "messagescript", window.GetComponent<MessageWindow>());
+            Set(adv, "messagescript", window.GetComponent<MessageWindow>());
             Set(adv, "messageCanvasGroup", window.GetComponent<CanvasGroup>());
             Set(adv, "nameplate", UnityHost.SceneObject("Canvas/MessageWindow/NamePlate"));
             Set(adv, "charaname", UnityHost.SceneObject("Canvas/MessageWindow/NamePlate/Name", typeof(Text)).GetComponent<Text>());
@@ -44,11 +42,11 @@ public static partial class SceneTable
             GameObject autoskip = UnityHost.SceneObject("Canvas/AutoSkip", typeof(AutoSkip));
             UnityHost.SceneObject("Canvas/AutoSkip/Text", typeof(Text));
             autoskip.SetActive(false);
-            AdvWire(adv, "autoskipscript", autoskip.GetComponent<AutoSkip>());
+            Set(adv, "autoskipscript", autoskip.GetComponent<AutoSkip>());
 
             // a tap anywhere advances the text; holding it down is the long press (ButtonTapEvent)
             GameObject tap = UnityHost.SceneObject("Canvas/TapButton", typeof(Button), typeof(ButtonTapEvent));
-            AdvWire(tap.GetComponent<ButtonTapEvent>(), "advManager", adv);
+            Set(tap.GetComponent<ButtonTapEvent>(), "advManager", adv);
             Set(tap.GetComponent<ButtonTapEvent>(), "titlePushStart", null);
             Set(tap.GetComponent<ButtonTapEvent>(), "titlePushStart2", null);
             adv.tapButton = tap.GetComponent<Button>();
@@ -81,14 +79,14 @@ public static partial class SceneTable
             GameObject backlog = UnityHost.SceneObject("BackLogUI/BackLog");
             Set(adv, "backlogui", backlog);
             Slider slider = UnityHost.SceneObject("BackLogUI/BackLog/Slider", typeof(Slider), typeof(BackLogSlider)).GetComponent<Slider>();
-            AdvWire(slider.GetComponent<BackLogSlider>(), "advmanager", adv);
+            Set(slider.GetComponent<BackLogSlider>(), "advmanager", adv);
             Set(adv, "backlogslider", slider);
             UnityHost.SceneObject("BackLogUI/BackLog/Scrollbar", typeof(Scrollbar), typeof(BackLogScrollber));
             GameObject[] rows = new GameObject[3];
             for (int i = 0; i < rows.Length; i++)
             {
                 rows[i] = UnityHost.SceneObject("BackLogUI/BackLog/Log" + i, typeof(Image), typeof(Button), typeof(BackLogOnMoveAction));
-                AdvWire(rows[i].GetComponent<BackLogOnMoveAction>(), "advmanager", adv);
+                Set(rows[i].GetComponent<BackLogOnMoveAction>(), "advmanager", adv);
                 rows[i].GetComponent<BackLogOnMoveAction>().top = i == 0;
                 rows[i].GetComponent<BackLogOnMoveAction>().bottom = i == rows.Length - 1;
                 UnityHost.SceneObject("BackLogUI/BackLog/Log" + i + "/BackName", typeof(Text));
@@ -115,7 +113,7 @@ public static partial class SceneTable
             Button(UnityHost.SceneObject("Canvas/LocalButton"), () => title.LocalLayer.SetActive(true));
             // a server scenario ID (user/scenario/start) in a language and a route; the normal start
             title.ServerLayer = UnityHost.SceneObject("Canvas/ServerLayer");
-            AdvWire(title, "inputField", UnityHost.SceneObject("Canvas/ServerLayer/InputField", typeof(InputField)).GetComponent<InputField>());
+            Set(title, "inputField", UnityHost.SceneObject("Canvas/ServerLayer/InputField", typeof(InputField)).GetComponent<InputField>());
             AdvDropdown(title, "LanguageSelectDropdown", title.SetLanguage, "ja", "fr", "en", "de");
             AdvDropdown(title, "RouteSelectDropdown", title.SetRoute, "route1", "route2");
             Button(UnityHost.SceneObject("Canvas/ServerLayer/DecideButton"), title.API_Decide);
@@ -136,13 +134,6 @@ public static partial class SceneTable
         Set(title, field, d);
     }
 
-    /// <summary>Sets a component's reference to a scene component, dropping the blank one the placeholder filled in (a blank ADVManager would play too, a blank MessageWindow would be found first).</summary>
-    static void AdvWire(Component component, string field, Component value)
-    {
-        System.Reflection.FieldInfo f = component.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
-        if (f.GetValue(component) is Component blank && blank != value) UnityEngine.Object.DestroyImmediate(blank.gameObject);
-        f.SetValue(component, value);
-    }
 }
 
 /// <summary>The system menu prefab's close button, wired as the prefab wires it (an instance's button closes its own panel).</summary>

@@ -10,9 +10,6 @@ public static partial class SceneTable
 
     static partial void AlbumScenes()
     {
-        // the persistent EventSystem (Startup instantiates it) carries the EventSystem that the pad rooms select with
-        UnityHost.RegisterPrefab("Prefab/EventSystem", go => go.AddComponent<UnityEngine.EventSystems.EventSystem>());
-
         Scene("ScenarioAlbum", () =>
         {
             ScenarioAlbunManager album = AlbumObject<ScenarioAlbunManager>("Canvas/ScenarioAlbum");

@@ -56,7 +56,7 @@ public static partial class SceneTable
     {
         GameObject page = UnityHost.SceneObject(path, typeof(CommonUI), typeof(Config), typeof(ChangeCur));
         CommonUI ui = page.GetComponent<CommonUI>();
-        ClearPlaceholder(ui, "automove");
+        Set(ui, "automove", null);
         ui.nextscene = string.Empty;
         ui.cancelUI = new[] { hide };
         page.GetComponent<Config>().commonUI = ui;
@@ -69,8 +69,8 @@ public static partial class SceneTable
         }
         PadNavigation(Array.ConvertAll(items, i => page.transform.Find(i).gameObject));
         cur._onText = cur._offText = new GameObject[0];
-        ClearPlaceholder(cur, "setumei_mage");
-        ClearPlaceholder(cur, "inheritanceChangeCur");
+        Set(cur, "setumei_mage", null);
+        Set(cur, "inheritanceChangeCur", null);
         return page;
     }
 
@@ -83,20 +83,10 @@ public static partial class SceneTable
         fade.motiontype = MotionType.FADE_OUT;
         fade.addalpha = 0.05f;
         CommonUI ui = hide.GetComponent<CommonUI>();
-        ClearPlaceholder(ui, "automove");
+        Set(ui, "automove", null);
         ui.changescene = true;
         ui.nextscene = nextScene;
         return hide;
-    }
-
-    /// <summary>A reference the scene leaves empty: the placeholder made for it goes, the field is null.</summary>
-    static void ClearPlaceholder(object component, string field)
-    {
-        object value = component.GetType().GetField(field).GetValue(component);
-        if (value is Component c && c.GetType() == component.GetType()) ClearPlaceholder(c, field);
-        if (value is Component c2) UnityEngine.Object.DestroyImmediate(c2.gameObject);
-        else if (value is GameObject go) UnityEngine.Object.DestroyImmediate(go);
-        Set(component, field, null);
     }
 
     /// <summary>The flag that picks what a slider or bar sets: BGM -> bgm, MessageSpeed -> messageSpeed.</summary>

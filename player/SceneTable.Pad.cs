@@ -10,14 +10,11 @@ public static partial class SceneTable
 {
     static partial void PadScenes()
     {
-        // the EventSystem prefab that Startup instantiates: the event system that pads, keys and dialogs select through
-        UnityHost.RegisterPrefab("Prefab/EventSystem", go => go.AddComponent<UnityEngine.EventSystems.EventSystem>());
-
         Scene("Title", () =>
         {
             GameObject title = UnityHost.SceneObject("Canvas/Title", typeof(CommonUI), typeof(InputFunction), typeof(SpriteManager), typeof(PreLoad));
             CommonUI titleUI = title.GetComponent<CommonUI>();
-            ClearPlaceholder(titleUI, "automove");
+            Set(titleUI, "automove", null);
             titleUI.automovie = true;
             titleUI.moviestarttime = 20;
             GameObject show = UnityHost.SceneObject("Canvas/Title/Show");
@@ -55,7 +52,7 @@ public static partial class SceneTable
         {
             GameObject screen = UnityHost.SceneObject("Canvas/NameInput", typeof(CanvasGroup), typeof(AlphaMotion), typeof(NameInput));
             NameInput input = screen.GetComponent<NameInput>();
-            foreach (string f in new[] { "nameinputalphamotion", "nameinputcursor", "nameinputcursor2", "selectname", "selectnametext" }) ClearPlaceholder(input, f);
+            foreach (string f in new[] { "nameinputalphamotion", "nameinputcursor", "nameinputcursor2", "selectname", "selectnametext" }) Set(input, f, null);
             input.nameinputalphamotion = screen.GetComponent<AlphaMotion>();
             input.nameinputalphamotion._canvasgroup = true;
             input.initname = "らんたん";
@@ -177,7 +174,7 @@ public static partial class SceneTable
     {
         GameObject panel = UnityHost.SceneObject(path, components);
         CommonUI ui = panel.GetComponent<CommonUI>();
-        ClearPlaceholder(ui, "automove");
+        Set(ui, "automove", null);
         ui.nextscene = nextScene;
         ui.cancelUI = new GameObject[0];
         return panel;

@@ -10,6 +10,8 @@ public static partial class SceneTable
     {
         // assets that the game loads untyped and casts
         Resources.AssetTypes["NewAudioMixer"] = typeof(AudioMixer);
+        // the prefab Startup makes the one event system of (EventSystem.current)
+        UnityHost.RegisterPrefab("Prefab/EventSystem", go => go.AddComponent<UnityEngine.EventSystems.EventSystem>());
 
         Scene("LanguageSelect", () =>
         {
