@@ -17,6 +17,7 @@ public abstract class GameTest : IDisposable
     {
         FreshStatics();
         UnityHost.Log = s => { };
+        Environment.SetEnvironmentVariable("NBPT_SERVER", GameServer.Start(dataFolder));   // no test reaches a host the code names
         GameServer.Reset();
         UnityHost.Reset(dataFolder);
         SceneTable.Register();
