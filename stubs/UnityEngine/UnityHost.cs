@@ -425,7 +425,7 @@ namespace UnityEngine
 
         internal static AsyncOperation LoadScene(string name, LoadSceneMode mode, bool async)
         {
-            if (!sceneTable.ContainsKey(name))
+            if (name == null || !sceneTable.ContainsKey(name))
             {
                 Debug.LogError("Scene '" + name + "' couldn't be loaded because it is not in the scene table");
                 return null;
