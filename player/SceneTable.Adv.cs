@@ -12,7 +12,8 @@ public static partial class SceneTable
         Action<GameObject> menu = go =>
         {
             go.AddComponent<SystemMenu>();
-            UnityHost.Placeholder("CloseButton", 0, go.transform).AddComponent<AdvMenuCloseButton>();
+            UnityHost.Placeholder("CloseButton", 0, go.transform);
+            go.AddComponent<PrefabButtons>().wire = m => Button(m.transform.Find("CloseButton").gameObject, m.GetComponent<SystemMenu>().SystemMenuHide);
         };
         UnityHost.RegisterPrefab("Prefab/SystemMenuPanel", menu);
         UnityHost.RegisterPrefab("Prefab/SystemMenuPanel_ReplayMode", menu);
@@ -134,10 +135,4 @@ public static partial class SceneTable
         Set(title, field, d);
     }
 
-}
-
-/// <summary>The system menu prefab's close button, wired as the prefab wires it (an instance's button closes its own panel).</summary>
-public class AdvMenuCloseButton : MonoBehaviour
-{
-    void Awake() { GetComponent<Button>().onClick.AddListener(transform.parent.GetComponent<SystemMenu>().SystemMenuHide); }
 }

@@ -14,11 +14,12 @@ public static partial class SceneTable
             HeaderManager manager = header.AddComponent<HeaderManager>();
             manager.IAPSaleIcon = MyPagePart(header, "Status/SaleIcon");
             manager.MiniGameGauge_GaugeMaskScript = MyPagePart(header, "Status/StaminaGauge", typeof(GaugeMaskScript)).GetComponent<GaugeMaskScript>();
+            manager.MiniGameGauge_GaugeMaskScript.slider = null;   // the header sets the gauge's value itself
             MyPagePart(header, "Status/Gem", typeof(Text), typeof(NBPTGemTextUpdate));
             MyPagePart(header, "Status/Heart", typeof(Text), typeof(NBPTHeartTextUpdate));
             manager.retButtons = new[] { MyPagePart(header, "ReturnButton", typeof(ChangeSceneAsync)) };
             MyPagePart(header, "Status/GemButton");
-            header.AddComponent<MyPagePrefabButtons>().wire = h =>
+            header.AddComponent<PrefabButtons>().wire = h =>
             {
                 Button(h.transform.Find("ReturnButton").gameObject, h.transform.Find("ReturnButton").GetComponent<ChangeSceneAsync>().LoadReturnSceneAsync);
                 Button(h.transform.Find("Status/GemButton").gameObject, h.GetComponent<HeaderManager>().ShowPurchaseGems);
@@ -49,7 +50,7 @@ public static partial class SceneTable
             MyPagePart(footer, "MyPageButton");
             MyPagePart(footer, "EventButton");
             string[] tabs = { "Story", "Gacha", "MiniGame", "Menu" };
-            footer.AddComponent<MyPagePrefabButtons>().wire = f =>
+            footer.AddComponent<PrefabButtons>().wire = f =>
             {
                 ChangeSceneAsync c = f.GetComponent<ChangeSceneAsync>();
                 Button(f.transform.Find("MyPageButton").gameObject, () => c.LoadSceneAsync("MyPage"));
@@ -204,11 +205,4 @@ public static partial class SceneTable
         for (int i = 0; i < count; i++) parts[i] = MyPagePart(parent, path + (i + 1));
         return parts;
     }
-}
-
-/// <summary>A prefab's buttons as its file wires them: Instantiate keeps a prefab's own listeners, so each copy wires its own.</summary>
-public class MyPagePrefabButtons : MonoBehaviour
-{
-    public Action<GameObject> wire;
-    void Awake() { wire(gameObject); }
 }

@@ -22,8 +22,14 @@ public static partial class SceneTable
         {
             ToolFields(p.AddComponent<CreateStillRegistration>(), null);
             p.GetComponent<CreateStillRegistration>().openType.options = ToolOptions("未開放", "開放");
-            foreach (string b in new[] { "PushAdd", "PushDelete", "PushUp", "PushDown" })
-                p.transform.Find(b).gameObject.AddComponent<ToolStillRowButton>();
+            p.AddComponent<PrefabButtons>().wire = r =>
+            {
+                CreateStillRegistration row = r.GetComponent<CreateStillRegistration>();
+                Button(r.transform.Find("PushAdd").gameObject, row.PushAdd);
+                Button(r.transform.Find("PushDelete").gameObject, row.PushDelete);
+                Button(r.transform.Find("PushUp").gameObject, () => row.PushMove(-1));
+                Button(r.transform.Find("PushDown").gameObject, () => row.PushMove(1));
+            };
         });
 
         Scene("StoryList", () =>
@@ -121,13 +127,13 @@ public static partial class SceneTable
         Scene("StillManager", () =>
         {
             CreateStillManager still = UnityHost.SceneObject("Canvas/Tool", typeof(CreateStillManager)).GetComponent<CreateStillManager>();
-            ToolSet(still, "Content", UnityHost.SceneObject("Canvas/Scroll View/Viewport/Content"));
-            ToolSet(still, "stillRegistration_prefab", Resources.Load<GameObject>("Tools/StillRegistration"));
+            Set(still, "Content", UnityHost.SceneObject("Canvas/Scroll View/Viewport/Content"));
+            Set(still, "stillRegistration_prefab", Resources.Load<GameObject>("Tools/StillRegistration"));
             Dropdown file = UnityHost.SceneObject("Canvas/RegistrationFile", typeof(Dropdown)).GetComponent<Dropdown>();
             file.captionText = UnityHost.SceneObject("Canvas/RegistrationFile/Label", typeof(Text)).GetComponent<Text>();
             file.options = ToolOptions("StillRegistration_1", "StillRegistration_2", "StillRegistration_3");
             file.onValueChanged.AddListener(v => still.GetStillRegistrationData());
-            ToolSet(still, "dropdown_RegistrationFile", file);
+            Set(still, "dropdown_RegistrationFile", file);
             Button(UnityHost.SceneObject("Canvas/AddButton"), still.AddStillRegistration);
             Button(UnityHost.SceneObject("Canvas/SaveButton"), still.PushStillRegistration);
         });
@@ -172,7 +178,7 @@ public static partial class SceneTable
                 foreach (string part in (path == null ? f.Name : path(f.Name)).Split('/')) child = child.Find(part);
                 Component ui = child.GetComponent(f.FieldType);
                 if (c == null) continue;
-                ToolSet(c, f.Name, ui);
+                Set(c, f.Name, ui);
                 if (ui is Dropdown d) d.captionText = child.Find("Label").GetComponent<Text>();
             }
     }
@@ -181,8 +187,8 @@ public static partial class SceneTable
     static T ToolList<T>(string prefabField, string prefab) where T : Component
     {
         T list = UnityHost.SceneObject("Canvas/Tool", typeof(T)).GetComponent<T>();
-        ToolSet(list, "contentObj", UnityHost.SceneObject("Canvas/Scroll View/Viewport/Content"));
-        ToolSet(list, prefabField, Resources.Load<GameObject>(prefab));
+        Set(list, "contentObj", UnityHost.SceneObject("Canvas/Scroll View/Viewport/Content"));
+        Set(list, prefabField, Resources.Load<GameObject>(prefab));
         return list;
     }
 
@@ -204,26 +210,4 @@ public static partial class SceneTable
         return new System.Collections.Generic.List<Dropdown.OptionData>(Array.ConvertAll(texts, t => new Dropdown.OptionData(t)));
     }
 
-    /// <summary>Sets a serialized field, dropping the blank placeholder that filled it.</summary>
-    static void ToolSet(object component, string field, object value)
-    {
-        FieldInfo f = component.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-        if (f.GetValue(component) is UnityEngine.Object old && old != (UnityEngine.Object)value)
-            UnityEngine.Object.DestroyImmediate(old is Component oc ? oc.gameObject : old);
-        f.SetValue(component, value);
-    }
-}
-
-/// <summary>A still row's button as the row prefab wires it (a prefab's listener survives Instantiate): PushAdd,
-/// PushDelete, PushUp/PushDown (PushMove -1/+1) on the row's CreateStillRegistration.</summary>
-public class ToolStillRowButton : MonoBehaviour
-{
-    void Awake()
-    {
-        CreateStillRegistration row = transform.parent.GetComponent<CreateStillRegistration>();
-        Button button = GetComponent<Button>();
-        if (name == "PushAdd") button.onClick.AddListener(row.PushAdd);
-        else if (name == "PushDelete") button.onClick.AddListener(row.PushDelete);
-        else button.onClick.AddListener(() => row.PushMove(name == "PushUp" ? -1 : 1));
-    }
 }

@@ -54,3 +54,10 @@ public static partial class SceneTable
         UnityHost.RegisterScene(name, () => { foreach (Action b in build) b(); });
     }
 }
+
+/// <summary>A prefab's buttons as its file wires them: Instantiate doesn't copy listeners added at run time, so each copy wires its own.</summary>
+public class PrefabButtons : MonoBehaviour
+{
+    public Action<GameObject> wire;
+    void Awake() { wire(gameObject); }
+}

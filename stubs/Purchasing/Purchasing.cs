@@ -78,7 +78,6 @@ namespace UnityEngine.Purchasing
         public bool availableToPurchase { get; }
         public string receipt { get; internal set; }
         public string transactionID { get; internal set; }
-        public bool hasReceipt { get { return !string.IsNullOrEmpty(receipt); } }
         internal Product(ProductDefinition definition, bool available)
         {
             this.definition = definition;

@@ -34,14 +34,6 @@ namespace UnityEngine
             return true;
         }
 
-        public bool SetData(float[] data, int offsetSamples)
-        {
-            if (pcm == null) pcm = new float[samples * channels];
-            int from = offsetSamples * channels, n = Math.Max(0, Math.Min(data.Length, pcm.Length - from));
-            Array.Copy(data, 0, pcm, from, n);
-            return true;
-        }
-
         /// <summary>A clip from downloaded bytes: WAV is decoded, anything else is one silent second.</summary>
         internal static AudioClip FromFile(byte[] b, string name)
         {

@@ -27,7 +27,6 @@ namespace UnityEngine.EventSystems
         public BaseEventData(EventSystem eventSystem) { }
         public bool used { get; private set; }
         public void Use() { used = true; }
-        public GameObject selectedObject { get { return EventSystem.current != null ? EventSystem.current.currentSelectedGameObject : null; } }
     }
 
     public class PointerEventData : BaseEventData
@@ -37,9 +36,7 @@ namespace UnityEngine.EventSystems
         public Vector2 position { get; set; }
         public Vector2 pressPosition { get; set; }
         public Vector2 delta { get; set; }
-        public int clickCount { get; set; } = 1;
         public InputButton button { get; set; }
-        public GameObject pointerPress { get; set; }
     }
 
     public class AxisEventData : BaseEventData

@@ -12,7 +12,6 @@ namespace UnityEngine.Events
     {
         protected readonly List<Delegate> listeners = new List<Delegate>();
         public void RemoveAllListeners() { listeners.Clear(); }
-        public int GetPersistentEventCount() { return 0; }
         // Instantiate copies what a scene serializes, and runtime listeners are not serialized.
         internal UnityEventBase CloneFor(Dictionary<Object, Object> map) { return (UnityEventBase)Activator.CreateInstance(GetType()); }
     }

@@ -25,8 +25,6 @@ namespace UnityEngine
     {
         static readonly HashSet<string> queued = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
         static readonly HashSet<string> held = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
-        static readonly Dictionary<string, float> queuedAxes = new Dictionary<string, float>(StringComparer.OrdinalIgnoreCase);
-        static readonly Dictionary<string, float> axes = new Dictionary<string, float>(StringComparer.OrdinalIgnoreCase);
         static bool mouseUpNext, mouseUp;
 
         /// <summary>The host holds a key (a KeyCode name), a button or an axis name for the next frame.</summary>
@@ -36,16 +34,13 @@ namespace UnityEngine
             queued.Add(name);
             if (name == "Mouse0") mouseUpNext = true;
         }
-        /// <summary>The host sets an axis (e.g. "Horizontal") for the next frame.</summary>
-        public static void SetAxis(string name, float value) { queuedAxes[name] = value; }
 
-        internal static void Clear() { queued.Clear(); held.Clear(); queuedAxes.Clear(); axes.Clear(); mouseUp = mouseUpNext = false; }
+        internal static void Clear() { queued.Clear(); held.Clear(); mouseUp = mouseUpNext = false; }
         internal static void BeginFrame()
         {
-            held.Clear(); axes.Clear();
+            held.Clear();
             foreach (string s in queued) held.Add(s);
-            foreach (KeyValuePair<string, float> a in queuedAxes) axes[a.Key] = a.Value;
-            queued.Clear(); queuedAxes.Clear();
+            queued.Clear();
             mouseUp = !held.Contains("Mouse0") && mouseUpNext;
             if (mouseUp) mouseUpNext = false;
         }
@@ -54,20 +49,16 @@ namespace UnityEngine
         static bool Held(string name) { return held.Contains(name); }
         public static bool GetKey(KeyCode key) { return Held(key.ToString()); }
         public static bool GetKeyDown(KeyCode key) { return Held(key.ToString()); }
-        public static bool GetKeyUp(KeyCode key) { return false; }
         public static bool GetKey(string name) { return Held(name) || (name == "up" && Held("UpArrow")) || (name == "down" && Held("DownArrow")) || (name == "left" && Held("LeftArrow")) || (name == "right" && Held("RightArrow")); }
         public static bool GetKeyDown(string name) { return GetKey(name); }
         public static bool GetButton(string name) { return Held(name); }
         public static bool GetButtonDown(string name) { return Held(name); }
-        public static bool GetButtonUp(string name) { return false; }
-        public static float GetAxis(string name) { return axes.TryGetValue(name, out float v) ? v : (Held(name) ? 1f : 0f); }
+        public static float GetAxis(string name) { return Held(name) ? 1f : 0f; }
         public static float GetAxisRaw(string name) { return GetAxis(name); }
-        public static bool GetMouseButton(int button) { return button == 0 && Held("Mouse0"); }
         public static bool GetMouseButtonDown(int button) { return button == 0 && Held("Mouse0"); }
         public static bool GetMouseButtonUp(int button) { return button == 0 && mouseUp; }
         public static Vector3 mousePosition { get; set; } = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
         public static int touchCount { get { return Held("Mouse0") ? 1 : 0; } }
         public static Touch[] touches { get { return Held("Mouse0") ? new[] { new Touch { phase = TouchPhase.Began, position = mousePosition } } : new Touch[0]; } }
-        public static Touch GetTouch(int index) { return touches[index]; }
     }
 }

@@ -16,7 +16,6 @@ namespace UnityEngine
         internal bool destroyed;
 
         public virtual string name { get { return objectName; } set { objectName = value ?? string.Empty; } }
-        public int GetInstanceID() { return id; }
         public override string ToString() { return name + " (" + GetType().Name + ")"; }
 
         static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.destroyed; }
@@ -346,7 +345,6 @@ namespace UnityEngine
         public void Invoke(string methodName, float time) { invokes.Add(new KeyValuePair<string, float>(methodName, Time.time + time)); }
         public void CancelInvoke() { invokes.Clear(); }
         public void CancelInvoke(string methodName) { invokes.RemoveAll(p => p.Key == methodName); }
-        public bool IsInvoking(string methodName) { return invokes.Exists(p => p.Key == methodName); }
 
         public static void print(object message) { Debug.Log(message); }
     }

@@ -66,7 +66,6 @@ namespace UnityEngine
         /// <summary>No peer can be reached from this host.</summary>
         public static NetworkConnectionError Connect(string IP, int remotePort, string password) { return NetworkConnectionError.ConnectionFailed; }
         public static NetworkConnectionError Connect(HostData hostData) { return NetworkConnectionError.ConnectionFailed; }
-        public static void Disconnect() { peerType = NetworkPeerType.Disconnected; }
 
         public static Object Instantiate(Object prefab, Vector3 position, Quaternion rotation, int group) { return Object.Instantiate(prefab, position, rotation); }
     }
@@ -84,7 +83,6 @@ namespace UnityEngine
         }
         public static void RequestHostList(string gameTypeName) { polled = registered.FindAll(h => h.gameType == gameTypeName).ToArray(); }
         public static HostData[] PollHostList() { return polled; }
-        public static void ClearHostList() { polled = new HostData[0]; }
     }
 
     public sealed class NetworkView : Behaviour

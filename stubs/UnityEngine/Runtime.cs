@@ -15,7 +15,6 @@ namespace UnityEngine
         public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
         public static void LogWarning(object message) { Log(message); }
         public static void LogError(object message) { Log(message); }
-        public static void LogException(Exception e) { Log(e); }
     }
 
     public static class Time
@@ -26,7 +25,6 @@ namespace UnityEngine
         public static float unscaledTime { get { return realNow; } }
         public static float realtimeSinceStartup { get { return realNow; } }
         public static float deltaTime { get; private set; }
-        public static float unscaledDeltaTime { get { return deltaTime; } }
         public static int frameCount { get { return frames; } }
         public static float timeScale { get; set; } = 1f;
         internal static void Advance(float step)
@@ -51,7 +49,6 @@ namespace UnityEngine
         public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
         public static SystemLanguage systemLanguage { get { return SystemLanguage.Japanese; } }
         public static int targetFrameRate { get; set; } = -1;
-        public static bool isEditor { get { return false; } }
         /// <summary>The URLs the game asked to open (no browser here).</summary>
         public static readonly List<string> OpenedUrls = new List<string>();
         public static void OpenURL(string url) { OpenedUrls.Add(url); Debug.Log("OpenURL: " + url); }
@@ -201,7 +198,6 @@ namespace UnityEngine
         internal RenderTexture() { } // a scene's blank placeholder
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format) { this.width = width; this.height = height; }
         public bool Create() { return true; }
-        public void Release() { }
         public static RenderTexture active { get; set; }
     }
 

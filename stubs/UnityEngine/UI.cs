@@ -15,7 +15,6 @@ namespace UnityEngine.UI
         public virtual Material material { get; set; }
         public RectTransform rectTransform { get { return transform as RectTransform; } }
         public virtual void SetNativeSize() { }
-        public virtual void SetAllDirty() { }
     }
 
     public abstract class MaskableGraphic : Graphic { }
@@ -24,9 +23,7 @@ namespace UnityEngine.UI
     {
         public enum Type { Simple = 0, Sliced = 1, Tiled = 2, Filled = 3 }
         public Sprite sprite { get; set; }
-        public Sprite overrideSprite { get { return sprite; } set { sprite = value; } }
         public bool preserveAspect { get; set; }
-        public float fillAmount { get; set; } = 1f;
         public Type type { get; set; }
         public override void SetNativeSize()
         {
@@ -37,7 +34,6 @@ namespace UnityEngine.UI
     public class RawImage : MaskableGraphic
     {
         public Texture texture { get; set; }
-        public Rect uvRect { get; set; } = new Rect(0, 0, 1, 1);
         public override void SetNativeSize()
         {
             if (texture != null && rectTransform != null) rectTransform.sizeDelta = new Vector2(texture.width, texture.height);
@@ -76,8 +72,6 @@ namespace UnityEngine.UI
         }
         public Font font { get; set; }
         public int fontSize { get; set; } = 14;
-        public TextAnchor alignment { get; set; }
-        public bool supportRichText { get; set; } = true;
         public float lineSpacing { get; set; } = 1f;
 
         // No font is rendered here: each character takes fontSize in width, each line 1.2 * fontSize in height.
@@ -93,7 +87,6 @@ namespace UnityEngine.UI
         public float preferredHeight { get { return content.Split('\n').Length * fontSize * 1.2f * lineSpacing; } }
     }
 
-    public enum TextAnchor { UpperLeft = 0, UpperCenter = 1, UpperRight = 2, MiddleLeft = 3, MiddleCenter = 4, MiddleRight = 5, LowerLeft = 6, LowerCenter = 7, LowerRight = 8 }
 
     public struct ColorBlock
     {
@@ -112,7 +105,6 @@ namespace UnityEngine.UI
     {
         public Sprite highlightedSprite { get; set; }
         public Sprite pressedSprite { get; set; }
-        public Sprite selectedSprite { get; set; }
         public Sprite disabledSprite { get; set; }
     }
 
@@ -220,11 +212,6 @@ namespace UnityEngine.UI
         public float minValue { get; set; } = 0f;
         public float maxValue { get; set; } = 1f;
         public bool wholeNumbers { get; set; }
-        public float normalizedValue
-        {
-            get { return maxValue == minValue ? 0f : (value - minValue) / (maxValue - minValue); }
-            set { this.value = minValue + (maxValue - minValue) * value; }
-        }
         public virtual float value
         {
             get { return current; }
@@ -269,7 +256,6 @@ namespace UnityEngine.UI
     public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
     {
         public enum MovementType { Unrestricted = 0, Elastic = 1, Clamped = 2 }
-        public enum ScrollbarVisibility { Permanent = 0, AutoHide = 1, AutoHideAndExpandViewport = 2 }
         [Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
         Vector2 normalized = new Vector2(0f, 1f);
         public RectTransform content { get; set; }
@@ -280,7 +266,6 @@ namespace UnityEngine.UI
         public Scrollbar horizontalScrollbar { get; set; }
         public Scrollbar verticalScrollbar { get; set; }
         public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
-        public Vector2 normalizedPosition { get { return normalized; } set { SetNormalized(value); } }
         public float horizontalNormalizedPosition { get { return normalized.x; } set { SetNormalized(new Vector2(value, normalized.y)); } }
         public float verticalNormalizedPosition { get { return normalized.y; } set { SetNormalized(new Vector2(normalized.x, value)); } }
         void SetNormalized(Vector2 v)
@@ -308,7 +293,6 @@ namespace UnityEngine.UI
     public class InputField : Selectable, IPointerClickHandler, ISubmitHandler
     {
         public enum ContentType { Standard = 0, Autocorrected = 1, IntegerNumber = 2, DecimalNumber = 3, Alphanumeric = 4, Name = 5, EmailAddress = 6, Password = 7, Pin = 8, Custom = 9 }
-        public enum LineType { SingleLine = 0, MultiLineSubmit = 1, MultiLineNewline = 2 }
         [Serializable] public class SubmitEvent : UnityEvent<string> { }
         [Serializable] public class OnChangeEvent : UnityEvent<string> { }
         string content = string.Empty;
@@ -321,9 +305,6 @@ namespace UnityEngine.UI
         public Graphic placeholder { get; set; }
         public int characterLimit { get; set; }
         public ContentType contentType { get; set; }
-        public LineType lineType { get; set; }
-        public bool readOnly { get; set; }
-        public bool isFocused { get { return focused; } }
         public int caretPosition { get { return caret; } set { caret = Mathf.Clamp(value, 0, content.Length); } }
 
         public string text
@@ -471,20 +452,17 @@ namespace UnityEngine.UI
 
     public class Mask : UIBehaviour
     {
-        public bool showMaskGraphic { get; set; } = true;
     }
 
     public struct UIVertex
     {
         public Vector3 position;
         public Color color;
-        public Vector2 uv0;
     }
 
     public class VertexHelper : IDisposable
     {
         readonly List<UIVertex> stream = new List<UIVertex>();
-        public int currentVertCount { get { return stream.Count; } }
         public void Clear() { stream.Clear(); }
         public void GetUIVertexStream(List<UIVertex> output) { output.Clear(); output.AddRange(stream); }
         public void AddUIVertexTriangleStream(List<UIVertex> verts) { stream.AddRange(verts); }

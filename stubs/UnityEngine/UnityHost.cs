@@ -62,14 +62,18 @@ namespace UnityEngine
         static readonly Dictionary<string, Action<GameObject>> prefabTable = new Dictionary<string, Action<GameObject>>();
         /// <summary>A prefab that doesn't ship: its placeholder gets these components when Resources first loads it.</summary>
         public static void RegisterPrefab(string path, Action<GameObject> build) { prefabTable[path] = build; }
+        static int buildingPrefab;
         internal static void BuildPrefab(string path, GameObject placeholder)
         {
-            if (prefabTable.TryGetValue(path, out Action<GameObject> build)) Guard(() => build(placeholder));
+            if (!prefabTable.TryGetValue(path, out Action<GameObject> build)) return;
+            int from = filled.Count;
+            buildingPrefab++;
+            try { Guard(() => build(placeholder)); }
+            finally { buildingPrefab--; DropReplacedPlaceholders(from); }
         }
 
         /// <summary>A scene of the scene table: builds its root objects with SceneObject.</summary>
         public static void RegisterScene(string name, Action build) { sceneTable[name] = build; }
-        public static bool HasScene(string name) { return sceneTable.ContainsKey(name); }
 
         /// <summary>Creates a scene object (a lenient placeholder) at a path such as "Canvas/Panel", with these components.</summary>
         public static GameObject SceneObject(string path, params Type[] components)
@@ -251,8 +255,25 @@ namespace UnityEngine
             return go;
         }
 
-        // the placeholders a scene's fields got while it is built: those the scene then replaces or empties go again
+        // the placeholders a scene's or prefab's fields got while it is built
         static readonly List<KeyValuePair<KeyValuePair<Component, FieldInfo>, GameObject>> filled = new List<KeyValuePair<KeyValuePair<Component, FieldInfo>, GameObject>>();
+
+        // the placeholders filled in since `from` whose field the scene or prefab then set or emptied go again
+        static void DropReplacedPlaceholders(int from)
+        {
+            for (bool again = true; again;)
+            {
+                again = false;
+                for (int i = from; i < filled.Count; i++)
+                {
+                    KeyValuePair<KeyValuePair<Component, FieldInfo>, GameObject> p = filled[i];
+                    if (p.Value.destroyed) continue;
+                    object now = p.Key.Value.GetValue(p.Key.Key);
+                    if (p.Key.Key.destroyed || (!ReferenceEquals(now, p.Value) && !((now as Component)?.gameObject == p.Value))) { DestroyNow(p.Value, false); again = true; }
+                }
+            }
+            filled.RemoveRange(from, filled.Count - from);
+        }
 
         /// <summary>Fills the null serialized Object-typed fields of a project component, as a scene or prefab would.</summary>
         internal static void FillSerializedFields(Component c, int depth)
@@ -267,9 +288,18 @@ namespace UnityEngine
                     object value = SerializedDefault(f.FieldType, f.Name, depth, c.gameObject);
                     if (value != null) f.SetValue(c, value);
                     GameObject holder = (value as GameObject) ?? (value as Component)?.gameObject;
-                    if (building != null && holder != null) filled.Add(new KeyValuePair<KeyValuePair<Component, FieldInfo>, GameObject>(new KeyValuePair<Component, FieldInfo>(c, f), holder));
+                    if ((building != null || buildingPrefab > 0) && holder != null) filled.Add(new KeyValuePair<KeyValuePair<Component, FieldInfo>, GameObject>(new KeyValuePair<Component, FieldInfo>(c, f), holder));
                 }
             }
+        }
+
+        // a field's placeholder: a scene object, or while a prefab is built another asset (a prefab refers to no scene)
+        static GameObject FieldHolder(string name, int depth)
+        {
+            if (buildingPrefab == 0) return Placeholder(name, depth, null);
+            GameObject go = AssetPlaceholder(name);
+            go.placeholderDepth = depth;
+            return go;
         }
 
         static object SerializedDefault(Type type, string name, int depth, GameObject owner)
@@ -280,10 +310,10 @@ namespace UnityEngine
             if (typeof(Object).IsAssignableFrom(type))
             {
                 if (depth > MaxPlaceholderDepth || type == typeof(TextAsset) || type.IsAbstract) return null;
-                if (type == typeof(GameObject) || type == typeof(Object)) return Placeholder(name, depth, null);
+                if (type == typeof(GameObject) || type == typeof(Object)) return FieldHolder(name, depth);
                 if (typeof(Component).IsAssignableFrom(type))
                 {
-                    GameObject holder = Placeholder(name, depth, null);
+                    GameObject holder = FieldHolder(name, depth);
                     return holder.GetComponent(type);
                 }
                 Object o = (Object)Activator.CreateInstance(type, true);
@@ -460,18 +490,8 @@ namespace UnityEngine
             try
             {
                 Guard(sceneTable[name]);
-                for (bool again = true; again;)
-                {
-                    again = false;
-                    foreach (KeyValuePair<KeyValuePair<Component, FieldInfo>, GameObject> p in filled)
-                    {
-                        if (p.Value.destroyed) continue;
-                        object now = p.Key.Value.GetValue(p.Key.Key);
-                        if (p.Key.Key.destroyed || (!ReferenceEquals(now, p.Value) && !((now as Component)?.gameObject == p.Value))) { DestroyNow(p.Value, false); again = true; }
-                    }
-                }
             }
-            finally { building = null; loadingScene = before; filled.Clear(); }
+            finally { building = null; loadingScene = before; DropReplacedPlaceholders(0); }
             foreach (GameObject go in made)
                 foreach (Component c in go.components.ToArray())
                     if (c is MonoBehaviour mb && !mb.destroyed && go.activeInHierarchy) Awaken(mb);
