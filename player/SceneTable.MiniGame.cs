@@ -2,7 +2,6 @@
 // and the stress check: StressCheckTop, StressCheckMain, StressCheckResult.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
@@ -188,27 +187,13 @@ public static partial class SceneTable
             }
     }
 
-    /// <summary>The end of a scene's build: placeholders of references the scene set are dropped, and references to project
-    /// scripts that the scene leaves empty go back to null (their placeholders would run as scripts of the scene).</summary>
+    /// <summary>The end of a scene's build: references to project scripts that the scene leaves empty go back to null
+    /// (their placeholders would run as scripts of the scene; the host drops a placeholder whose field is emptied).</summary>
     static void ShopSettle()
     {
         foreach (Tuple<Component, FieldInfo, UnityEngine.Object> p in shopFilled)
-        {
-            bool kept = p.Item2.GetValue(p.Item1) == (object)p.Item3;
-            if (kept && !(p.Item3 is MonoBehaviour)) continue;
-            if (kept) p.Item2.SetValue(p.Item1, null);
-            ShopDrop(p.Item3 is Component part ? part.gameObject : (GameObject)p.Item3);
-        }
+            if (p.Item3 is MonoBehaviour && p.Item2.GetValue(p.Item1) == (object)p.Item3) p.Item2.SetValue(p.Item1, null);
         shopFilled.Clear();
-    }
-
-    static void ShopDrop(GameObject go)
-    {
-        if (go == null) return;
-        foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
-            foreach (Tuple<Component, FieldInfo, UnityEngine.Object> p in ShopPlaceholders(mb).ToList())
-                ShopDrop(p.Item3 is Component part ? part.gameObject : (GameObject)p.Item3);
-        UnityEngine.Object.DestroyImmediate(go);
     }
 
     static string PathOf(GameObject go)
