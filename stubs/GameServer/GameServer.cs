@@ -26,7 +26,7 @@ public static class GameServer
     static string baseUrl, toolsFolder;
     static readonly Dictionary<string, KeyValuePair<int, string>> answers = new Dictionary<string, KeyValuePair<int, string>>();
     static readonly List<KeyValuePair<string, Dictionary<string, string>>> requests = new List<KeyValuePair<string, Dictionary<string, string>>>();
-    static readonly HashSet<string> posted = new HashSet<string>();   // the API endpoints posted so far, kept in the store
+    static readonly List<string> posted = new List<string>();   // the API endpoints posted so far, in order, kept in the store
     static string PostedFile { get { return Path.Combine(toolsFolder, "api-posted.txt"); } }
 
     /// <summary>The API endpoints' JSON files: GameServer/api/ beside the binaries.</summary>
@@ -41,7 +41,7 @@ public static class GameServer
             // searches its whole data folder for scenario files, and the studio's servers are no part of it
             toolsFolder = Path.GetFullPath(dataFolder ?? Path.Combine(Path.GetTempPath(), "nbpt")).TrimEnd(Path.DirectorySeparatorChar) + "-tools";
             posted.Clear();
-            if (File.Exists(PostedFile)) posted.UnionWith(File.ReadAllLines(PostedFile));
+            if (File.Exists(PostedFile)) posted.AddRange(File.ReadAllLines(PostedFile));
             if (listener != null) return baseUrl;
             for (int attempt = 0; ; attempt++)
             {
@@ -68,17 +68,6 @@ public static class GameServer
                 }
             });
             return baseUrl;
-        }
-    }
-
-    public static void Stop()
-    {
-        lock (gate)
-        {
-            if (listener == null) return;
-            try { listener.Stop(); listener.Close(); } catch (Exception) { }
-            listener = null;
-            baseUrl = null;
         }
     }
 
@@ -134,12 +123,12 @@ public static class GameServer
                 foreach (string v in form.Values)
                     if (v.Length > 0 && v.IndexOfAny(Path.GetInvalidFileNameChars()) < 0 && File.Exists(Path.ChangeExtension(file, null) + "#" + v + ".json")) { file = Path.ChangeExtension(file, null) + "#" + v + ".json"; break; }
                 // the server's only memory: once the game has posted P, the answer "<endpoint>@<P>.json" (P's "/" as "_")
-                // stands for this endpoint where one ships (an event joined, a story read)
+                // stands for this endpoint where one ships (an event joined, a story read); the latest such P counts
                 lock (gate)
                 {
-                    foreach (string p in posted)
+                    foreach (string p in Enumerable.Reverse(posted))
                         if (File.Exists(Path.ChangeExtension(file, null) + "@" + p.Replace('/', '_') + ".json")) { file = Path.ChangeExtension(file, null) + "@" + p.Replace('/', '_') + ".json"; break; }
-                    if (posted.Add(endpoint)) { Directory.CreateDirectory(toolsFolder); File.AppendAllLines(PostedFile, new[] { endpoint }); }
+                    if (!posted.Contains(endpoint)) { posted.Add(endpoint); Directory.CreateDirectory(toolsFolder); File.AppendAllLines(PostedFile, new[] { endpoint }); }
                 }
                 if (json == null && File.Exists(file)) json = File.ReadAllText(file);
                 if (json == null) { status = 404; json = "{\"errors\":\"not found\"}"; }

@@ -63,11 +63,9 @@ public class StartTests : GameTest
         RunUntilScene("PrivacyPolicy");
         Click("AgreeButton");
         // the prologue's last scenario: its end goes through Stopover on to "Story"
-        GameServer.Answer("user/scenario/finish", "{\"storyID\":\"prologue_story_1\",\"firstScenarioID\":\"pr_1_01\",\"nextScenarios\":[],\"currentStoryPoint\":0,\"tips\":null,\"insentiveAvailableChecks\":[]}");
         PlayScenario();
         RunUntilScene("SelectCharacter");
         Assert.True(Posted("user/scenario/finish", "scenarioID", "pr_1_01"));
-        Assert.Equal(1, PlayerPrefs.GetInt("nbpt_prologue"));
 
         Restart();
         UnityHost.Frame();

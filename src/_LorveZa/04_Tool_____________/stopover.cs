@@ -338,8 +338,6 @@ public class Stopover : MonoBehaviour
                 }
                 break;
             case "Story":
-                co = MyWebRequest.Post("character/get", MyWebRequest.ErrorDialogType.OK_RETRY);
-                yield return StartCoroutine(co);
                 if(NBPTMainSystem.isSideStoryPlay)
                 {
                     form = new WWWForm();
@@ -392,7 +390,8 @@ public class Stopover : MonoBehaviour
                     {
                         if (NBPTMainSystem.isPrologue)
                         {
-                            PlayerPrefs.SetInt("nbpt_prologue", 1);
+                            co = MyWebRequest.Post("character/get", MyWebRequest.ErrorDialogType.OK_RETRY);
+                            yield return StartCoroutine(co);
                             nextScene = "SelectCharacter";
                         }
                         else
