@@ -197,7 +197,6 @@ public class CreateStoryManager : MonoBehaviour
         {
             ADVManager.BoolDic["StoryManager"] = false;
         }
-        NBPTMainSystem.scenarioStart = null;
 
         GetScenarioList();
     }

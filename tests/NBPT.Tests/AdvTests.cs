@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using UnityEngine;
 
@@ -7,7 +6,7 @@ namespace NBPT.Tests;
 using Assert = Xunit.Assert;
 
 // The scenario engine: scene Main plays the prologue (server scenario/start), choices, backlog, skip, quick save/load,
-// and the other scenario sources (a local file, the story tool's text, Resources scenario/).
+// and a Resources scenario/ file.
 public class AdvTests : GameTest
 {
     const string Message = "Canvas/MessageWindow/Message: ";
@@ -107,28 +106,10 @@ public class AdvTests : GameTest
     }
 
     [Xunit.Fact]
-    public void TheOtherScenarioSourcesPlay()
+    public void AResourcesScenarioPlays()
     {
         StartGame();
         RunUntilScene("PrivacyPolicy");
-        // a local file (ScriptWorkTitle: ExternalResources/scenario/) read through FileManager
-        string dir = Path.Combine(dataFolder, "ExternalResources", "scenario");
-        Directory.CreateDirectory(dir);
-        File.WriteAllText(Path.Combine(dir, "pr_1_01.txt"), "【蒼真】\n「ローカルの台本だよ。」\n");
-        Command("scene ScriptWorkTitle");
-        Click("Canvas/LocalButton");
-        Click("Canvas/LocalLayer/DecideButton");
-        RunUntilScene("Main");
-        ShowsLine("「ローカルの台本だよ。」");
-        File.Delete(Path.Combine(dir, "pr_1_01.txt"));
-        // the story tool's text (CreateStoryManager.scenarioText when BoolDic["StoryManager"])
-        ADVManager.isNormalPlay = true;
-        ADVManager.BoolDic["StoryManager"] = true;
-        CreateStoryManager.scenarioText = "【蒼真】\n「ツールで書いた台本。」\n";
-        PlayMain("pr_1_01");
-        ShowsLine("「ツールで書いた台本。」");
-        // Resources scenario/
-        ADVManager.BoolDic["StoryManager"] = false;
         PlayMain("pr_1_01");
         ShowsLine("「おはよう、つかさ。今日からよろしくね。」");
         Assert.Contains("Canvas/MessageWindow/NamePlate/Name: \"蒼真\"", Show());

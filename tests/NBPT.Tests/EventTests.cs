@@ -186,10 +186,8 @@ public class EventTests : GameTest
         Assert.DoesNotContain("ClearButton", Show());
         Click("ReplenishButton");
         Assert.Contains("PurchaseGemsCanvas/Text: \"ダイヤを購入しよう！\"", Show());
-        string logged = string.Empty;
-        UnityHost.Log = line => logged += line + "\n";
         Click("CheckButton");
-        RunUntil(() => Scene == "MiniGame" || logged.Contains("Scene 'MiniGame'"), "the mini game");
+        RunUntilScene("MiniGame");
     }
 
     [Xunit.Fact]

@@ -65,9 +65,7 @@ public class ToolTests : GameTest
     [Xunit.Fact]
     public void StoryPreviewPlaysInMainAndTheToolComesBackWithItsInputs()
     {
-        NBPTMainSystem.scenarioStart = new NBPTMainSystem.ScenarioStart(); // a story the game started: it would play first in Main
         Open("StoryManager");
-        Assert.Null(NBPTMainSystem.scenarioStart);
         Type("inputfield_honbun01", "おはよう。");
         Pick("dropdown_honbun01Select", "Item 1: 選択肢あり");
         Type("inputfield_honbun01Select01", "一緒に行こう。");

@@ -154,7 +154,6 @@ public class CreateEventRoot_Scenario_Manager : MonoBehaviour
         if (!isGetValue) {
             ADVManager.BoolDic ["EventRoot_Scenario_Manager"] = false;
         }
-        NBPTMainSystem.scenarioStart = null;
 
         GetScenarioList ();
     }

@@ -17,11 +17,6 @@ public class TitlePushStart2 : MonoBehaviour
         }
         isPushed = true;
         AudioManager.Instance.PlaySysSEStart("sysse_ok");
-        // 何も動かさないAlphaMotionは終わらないので使わない
-        if (alphaMotion != null && !(alphaMotion._canvasgroup || alphaMotion._image))
-        {
-            alphaMotion = null;
-        }
         if (alphaMotion != null)
         {
             alphaMotion.InitAlphaUpdate();

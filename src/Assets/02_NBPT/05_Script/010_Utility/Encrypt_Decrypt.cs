@@ -6,7 +6,7 @@ using System.Security.Cryptography;
 // アセットバンドル等のファイル名とデータの暗号化・復号（AES-128-CBC、鍵とIVはプロジェクト固定）
 // ファイル名 : UTF8 → AES → 小文字16進（ファイル名・URLにそのまま使える）
 // データ     : AES（PKCS7）の暗号文をそのまま
-// ※ サーバー側（配信・GameServerの代役）も同じ鍵・IV・符号化でファイルを置くこと
+// ※ 配信サーバー側も同じ鍵・IV・符号化でファイルを置くこと
 public static class Encrypt_Decrypt
 {
 	static readonly byte[] key = Encoding.ASCII.GetBytes ("NBPT_AssetKey_01");
