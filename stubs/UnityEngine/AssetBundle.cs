@@ -83,7 +83,6 @@ namespace UnityEngine
             return asset;
         }
 
-        public AssetBundleRequest LoadAssetAsync<T>(string name) where T : Object { return LoadAssetAsync(name, typeof(T)); }
         public AssetBundleRequest LoadAssetAsync(string name, Type type)
         {
             AssetBundleRequest req = new AssetBundleRequest { loadedAsset = LoadAsset(name, type) };

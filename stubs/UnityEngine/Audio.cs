@@ -21,11 +21,6 @@ namespace UnityEngine
 
         AudioClip() { }
 
-        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
-        {
-            return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency, pcm = new float[lengthSamples * channels] };
-        }
-
         public bool GetData(float[] data, int offsetSamples)
         {
             int from = offsetSamples * channels, n = pcm == null ? 0 : Math.Max(0, Math.Min(data.Length, pcm.Length - from));
@@ -102,16 +97,7 @@ namespace UnityEngine
             return t;
         }
 
-        public float time
-        {
-            get { return Position(); }
-            set
-            {
-                float len = clipRef != null ? clipRef.length : 0f;
-                position = Mathf.Clamp(value, 0f, len);
-                if (playing) startedAt = Now - position;
-            }
-        }
+        public float time { get { return Position(); } }
 
         public bool isPlaying { get { Position(); return playing || Now < oneShotUntil; } }
 
@@ -172,7 +158,7 @@ namespace UnityEngine.Audio
         public AudioMixerGroup[] FindMatchingGroups(string subPath)
         {
             string key = string.IsNullOrEmpty(subPath) ? "Master" : subPath;
-            if (!groups.TryGetValue(key, out AudioMixerGroup g)) groups[key] = g = new AudioMixerGroup { name = key, audioMixer = this };
+            if (!groups.TryGetValue(key, out AudioMixerGroup g)) groups[key] = g = new AudioMixerGroup { name = key };
             return new[] { g };
         }
     }
@@ -180,6 +166,5 @@ namespace UnityEngine.Audio
     public class AudioMixerGroup : Object
     {
         internal AudioMixerGroup() { }
-        public AudioMixer audioMixer { get; internal set; }
     }
 }

@@ -12,7 +12,6 @@ namespace UnityEngine
         internal readonly MonoBehaviour owner;
         readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal bool done;
-        internal string methodName;
         object waitingOn;
         float resumeAt;
         int resumeFrame;
@@ -22,9 +21,6 @@ namespace UnityEngine
         {
             this.owner = owner;
             stack.Push(routine);
-            methodName = routine.GetType().Name;
-            int lt = methodName.IndexOf('<'), gt = methodName.IndexOf('>');
-            if (lt >= 0 && gt > lt) methodName = methodName.Substring(lt + 1, gt - lt - 1);
         }
 
         internal bool Holds(IEnumerator routine) { return stack.Contains(routine); }
@@ -133,34 +129,17 @@ namespace UnityEngine
         }
     }
 
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting { get { return !predicate(); } }
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting { get { return predicate(); } }
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         internal bool done;
         internal float progressValue;
-        internal Action onDone;
         public bool isDone { get { return done; } }
         public float progress { get { return done ? 1f : progressValue; } }
         public bool allowSceneActivation { get; set; } = true;
-        public event Action<AsyncOperation> completed;
         internal void Complete()
         {
             if (done) return;
             done = true; progressValue = 1f;
-            completed?.Invoke(this);
         }
     }
 }

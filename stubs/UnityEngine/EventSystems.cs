@@ -25,25 +25,20 @@ namespace UnityEngine.EventSystems
     public class BaseEventData
     {
         public BaseEventData(EventSystem eventSystem) { }
-        public bool used { get; private set; }
-        public void Use() { used = true; }
     }
 
     public class PointerEventData : BaseEventData
     {
-        public enum InputButton { Left = 0, Right = 1, Middle = 2 }
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
         public Vector2 position { get; set; }
         public Vector2 pressPosition { get; set; }
         public Vector2 delta { get; set; }
-        public InputButton button { get; set; }
     }
 
     public class AxisEventData : BaseEventData
     {
         public AxisEventData(EventSystem eventSystem) : base(eventSystem) { }
         public MoveDirection moveDir { get; set; } = MoveDirection.None;
-        public Vector2 moveVector { get; set; }
     }
 
     public class UIBehaviour : MonoBehaviour
@@ -87,7 +82,6 @@ namespace UnityEngine.EventSystems
 
         public GameObject currentSelectedGameObject { get { return selected != null ? selected : null; } }
         public GameObject firstSelectedGameObject { get; set; }
-        public bool sendNavigationEvents { get; set; } = true;
 
         protected override void OnEnable() { if (current == null) current = this; }
         protected override void OnDisable() { if (current == this) current = null; }
@@ -105,7 +99,7 @@ namespace UnityEngine.EventSystems
         // The standalone input module's part: navigation keys, Submit and Cancel go to the selected object.
         protected virtual void Update()
         {
-            if (current != this || !sendNavigationEvents) return;
+            if (current != this) return;
             float h = Input.GetAxisRaw("Horizontal"), v = Input.GetAxisRaw("Vertical");
             // the pad's direction buttons navigate as the axes do (the Vita's input settings map them to Horizontal/Vertical)
             if (h == 0) h = Input.GetButton("Dright") ? 1 : Input.GetButton("Dleft") ? -1 : 0;
@@ -114,7 +108,7 @@ namespace UnityEngine.EventSystems
             if (selected == null) return;
             if (h != 0 || v != 0)
             {
-                AxisEventData axis = new AxisEventData(this) { moveVector = new Vector2(h, v) };
+                AxisEventData axis = new AxisEventData(this);
                 axis.moveDir = Math.Abs(h) > Math.Abs(v) ? (h > 0 ? MoveDirection.Right : MoveDirection.Left) : (v > 0 ? MoveDirection.Up : MoveDirection.Down);
                 ExecuteEvents.ExecuteHierarchy<IMoveHandler>(selected, x => x.OnMove(axis));
             }

@@ -18,7 +18,6 @@ namespace UnityEngine
     public struct Touch
     {
         public TouchPhase phase { get; set; }
-        public Vector2 position { get; set; }
     }
 
     public static class Input
@@ -50,7 +49,6 @@ namespace UnityEngine
         public static bool GetKey(KeyCode key) { return Held(key.ToString()); }
         public static bool GetKeyDown(KeyCode key) { return Held(key.ToString()); }
         public static bool GetKey(string name) { return Held(name) || (name == "up" && Held("UpArrow")) || (name == "down" && Held("DownArrow")) || (name == "left" && Held("LeftArrow")) || (name == "right" && Held("RightArrow")); }
-        public static bool GetKeyDown(string name) { return GetKey(name); }
         public static bool GetButton(string name) { return Held(name); }
         public static bool GetButtonDown(string name) { return Held(name); }
         public static float GetAxis(string name) { return Held(name) ? 1f : 0f; }
@@ -59,6 +57,6 @@ namespace UnityEngine
         public static bool GetMouseButtonUp(int button) { return button == 0 && mouseUp; }
         public static Vector3 mousePosition { get; set; } = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
         public static int touchCount { get { return Held("Mouse0") ? 1 : 0; } }
-        public static Touch[] touches { get { return Held("Mouse0") ? new[] { new Touch { phase = TouchPhase.Began, position = mousePosition } } : new Touch[0]; } }
+        public static Touch[] touches { get { return Held("Mouse0") ? new[] { new Touch { phase = TouchPhase.Began } } : new Touch[0]; } }
     }
 }

@@ -19,7 +19,6 @@ namespace UnityEngine.Networking
 {
     public class UnityWebRequestAsyncOperation : AsyncOperation
     {
-        public UnityWebRequest webRequest { get; internal set; }
     }
 
     public class UnityWebRequest : IDisposable
@@ -63,7 +62,7 @@ namespace UnityEngine.Networking
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
             if (operation != null) throw new InvalidOperationException("UnityWebRequest has already been sent; its request cannot be sent again.");
-            operation = new UnityWebRequestAsyncOperation { webRequest = this };
+            operation = new UnityWebRequestAsyncOperation();
             task = Start();
             UnityHost.AtNextFrame(() =>
             {
@@ -245,7 +244,6 @@ namespace UnityEngine
         public float progress { get { return request.downloadProgress; } }
         public string error { get { return request.isDone ? request.error : null; } }
         public byte[] bytes { get { return request.isDone ? request.downloadHandler.data ?? new byte[0] : new byte[0]; } }
-        public string text { get { return Encoding.UTF8.GetString(bytes); } }
         public int bytesDownloaded { get { return bytes.Length; } }
         public int size { get { return bytes.Length; } }
         public Texture2D texture
@@ -261,9 +259,6 @@ namespace UnityEngine
             }
         }
         public AudioClip GetAudioClip() { return AudioClip.FromFile(bytes, Path.GetFileNameWithoutExtension(url)); }
-        public AudioClip GetAudioClip(bool threeD) { return GetAudioClip(); }
-        public AudioClip GetAudioClip(bool threeD, bool stream) { return GetAudioClip(); }
-        public AudioClip GetAudioClip(bool threeD, bool stream, AudioType audioType) { return GetAudioClip(); }
         public void Dispose() { request.Dispose(); }
     }
 
@@ -276,8 +271,6 @@ namespace UnityEngine
 
         public void AddField(string fieldName, string value) { fields.Add(new[] { fieldName, value ?? "" }); }
         public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString(System.Globalization.CultureInfo.InvariantCulture)); }
-        public void AddBinaryData(string fieldName, byte[] contents) { AddBinaryData(fieldName, contents, "file.dat", "application/octet-stream"); }
-        public void AddBinaryData(string fieldName, byte[] contents, string fileName) { AddBinaryData(fieldName, contents, fileName, "application/octet-stream"); }
         public void AddBinaryData(string fieldName, byte[] contents, string fileName, string mimeType)
         {
             files.Add(new KeyValuePair<string[], byte[]>(new[] { fieldName, fileName ?? "file.dat", mimeType ?? "application/octet-stream" }, contents ?? new byte[0]));
@@ -287,8 +280,6 @@ namespace UnityEngine
         {
             get { return files.Count > 0 ? "multipart/form-data; boundary=\"" + Boundary + "\"" : "application/x-www-form-urlencoded"; }
         }
-
-        public Dictionary<string, string> headers { get { return new Dictionary<string, string> { { "Content-Type", ContentType } }; } }
 
         public byte[] data
         {

@@ -45,24 +45,14 @@ namespace UnityEngine
             go.transform.root.gameObject.SetScene(UnityHost.DontDestroyScene);
         }
 
-        public static T Instantiate<T>(T original) where T : Object { return (T)CloneObject(original, null, false); }
-        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)CloneObject(original, parent, false); }
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)CloneObject(original, parent, worldPositionStays); }
+        public static T Instantiate<T>(T original) where T : Object { return (T)CloneObject(original); }
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
-            T clone = (T)CloneObject(original, null, false);
+            T clone = (T)CloneObject(original);
             Transform t = (clone as GameObject)?.transform ?? (clone as Component)?.transform;
             if (t != null) { t.position = position; t.rotation = rotation; }
             return clone;
         }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            T clone = (T)CloneObject(original, parent, false);
-            Transform t = (clone as GameObject)?.transform ?? (clone as Component)?.transform;
-            if (t != null) { t.position = position; t.rotation = rotation; }
-            return clone;
-        }
-        public static Object Instantiate(Object original) { return CloneObject(original, null, false); }
 
         public static T FindObjectOfType<T>() where T : Object
         {
@@ -83,11 +73,11 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        static Object CloneObject(Object original, Transform parent, bool worldPositionStays)
+        static Object CloneObject(Object original)
         {
             if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
-            if (original is GameObject go) return go.CloneTree(parent, worldPositionStays);
-            if (original is Component comp) return comp.gameObject.CloneTree(parent, worldPositionStays).components[comp.gameObject.components.IndexOf(comp)];
+            if (original is GameObject go) return go.CloneTree();
+            if (original is Component comp) return comp.gameObject.CloneTree().components[comp.gameObject.components.IndexOf(comp)];
             Object copy = (Object)original.MemberwiseClone();
             typeof(Object).GetField("id", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(copy, ++nextId);
             copy.name = original.name + "(Clone)";
@@ -110,8 +100,6 @@ namespace UnityEngine
         static int nextOrder;
 
         public Transform transform { get; internal set; }
-        public int layer { get; set; }
-        public string tag { get; set; } = "Untagged";
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, false) { }
@@ -119,6 +107,7 @@ namespace UnityEngine
         {
             foreach (Type t in components) AddComponent(t);
         }
+        public int layer { get; set; }
         internal GameObject(string name, bool rect)
         {
             this.name = name;
@@ -184,7 +173,6 @@ namespace UnityEngine
                 return AddComponent(type);
             return null;
         }
-        public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
         public T GetComponentInChildren<T>(bool includeInactive)
         {
             foreach (Component c in components) if (c is T t) return t;
@@ -218,14 +206,13 @@ namespace UnityEngine
 
         public static GameObject Find(string name) { return UnityHost.FindActive(name); }
 
-        internal GameObject CloneTree(Transform parent, bool worldPositionStays)
+        internal GameObject CloneTree()
         {
             Dictionary<Object, Object> map = new Dictionary<Object, Object>();
-            GameObject copy = CopyNode(map, parent == null ? UnityHost.SceneForNewObjects() : parent.gameObject.scene);
+            GameObject copy = CopyNode(map, UnityHost.SceneForNewObjects());
             copy.name = name + "(Clone)";
             foreach (KeyValuePair<Object, Object> pair in map)
                 if (pair.Value is Component c && !(c is Transform)) UnityHost.RemapReferences(c, map);
-            if (parent != null) copy.transform.SetParent(parent, worldPositionStays);
             UnityHost.Instantiated(copy);
             return copy;
         }
@@ -269,12 +256,9 @@ namespace UnityEngine
         public GameObject gameObject { get { return gameObjectRef; } }
         public Transform transform { get { return gameObjectRef?.transform; } }
         public override string name { get { return gameObjectRef != null ? gameObjectRef.name : base.name; } set { if (gameObjectRef != null) gameObjectRef.name = value; else base.name = value; } }
-        public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
         public T GetComponent<T>() { return gameObjectRef.GetComponent<T>(); }
         public Component GetComponent(Type type) { return gameObjectRef.GetComponent(type); }
-        public T GetComponentInChildren<T>() { return gameObjectRef.GetComponentInChildren<T>(); }
         public T GetComponentInChildren<T>(bool includeInactive) { return gameObjectRef.GetComponentInChildren<T>(includeInactive); }
-        public T[] GetComponentsInChildren<T>() { return gameObjectRef.GetComponentsInChildren<T>(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return gameObjectRef.GetComponentsInChildren<T>(includeInactive); }
         public T[] GetComponents<T>() { return gameObjectRef.GetComponents<T>(); }
         internal virtual void ResetRuntimeState() { }
@@ -300,13 +284,11 @@ namespace UnityEngine
     {
         internal bool awoken, started, enabledCalled;
         internal List<Coroutine> coroutines = new List<Coroutine>();
-        internal List<KeyValuePair<string, float>> invokes = new List<KeyValuePair<string, float>>();
 
         internal override void ResetRuntimeState()
         {
             awoken = started = enabledCalled = false;
             coroutines = new List<Coroutine>();
-            invokes = new List<KeyValuePair<string, float>>();
         }
 
         public Coroutine StartCoroutine(IEnumerator routine)
@@ -322,29 +304,16 @@ namespace UnityEngine
             co.Step();
             return co;
         }
-        public Coroutine StartCoroutine(string methodName)
-        {
-            MethodInfo m = UnityHost.FindMethod(GetType(), methodName);
-            return StartCoroutine((IEnumerator)m.Invoke(this, null));
-        }
         public void StopCoroutine(Coroutine routine) { if (routine != null) { routine.done = true; coroutines.Remove(routine); } }
         public void StopCoroutine(IEnumerator routine)
         {
             foreach (Coroutine co in coroutines.ToArray()) if (co.Holds(routine)) StopCoroutine(co);
-        }
-        public void StopCoroutine(string methodName)
-        {
-            foreach (Coroutine co in coroutines.ToArray()) if (co.methodName == methodName) StopCoroutine(co);
         }
         public void StopAllCoroutines()
         {
             foreach (Coroutine co in coroutines) co.done = true;
             coroutines.Clear();
         }
-
-        public void Invoke(string methodName, float time) { invokes.Add(new KeyValuePair<string, float>(methodName, Time.time + time)); }
-        public void CancelInvoke() { invokes.Clear(); }
-        public void CancelInvoke(string methodName) { invokes.RemoveAll(p => p.Key == methodName); }
 
         public static void print(object message) { Debug.Log(message); }
     }
@@ -471,6 +440,5 @@ namespace UnityEngine
             get { return new Vector2(localPosition.x, localPosition.y); }
             set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
         }
-        public Rect rect { get { return new Rect(-sizeDelta.x * pivot.x, -sizeDelta.y * pivot.y, sizeDelta.x, sizeDelta.y); } }
     }
 }

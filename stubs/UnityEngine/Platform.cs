@@ -34,17 +34,14 @@ namespace UnityEngine
 
     public struct NetworkPlayer
     {
-        public string ipAddress { get; internal set; }
-        public int port { get; internal set; }
+        public string ipAddress { get; }
+        public int port { get; }
     }
 
     public sealed class HostData
     {
         public string gameType { get; set; }
         public string gameName { get; set; }
-        public string comment { get; set; }
-        public string[] ip { get; set; }
-        public int port { get; set; }
     }
 
     public static class Network
@@ -79,7 +76,7 @@ namespace UnityEngine
         {
             if (!Network.isServer) { Debug.LogError("It's not possible to register a host until it is running."); return; }
             registered.RemoveAll(h => h.gameType == gameTypeName && h.gameName == gameName);
-            registered.Add(new HostData { gameType = gameTypeName, gameName = gameName, comment = comment, ip = new[] { "127.0.0.1" }, port = Network.serverPort });
+            registered.Add(new HostData { gameType = gameTypeName, gameName = gameName });
         }
         public static void RequestHostList(string gameTypeName) { polled = registered.FindAll(h => h.gameType == gameTypeName).ToArray(); }
         public static HostData[] PollHostList() { return polled; }

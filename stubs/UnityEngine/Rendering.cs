@@ -7,10 +7,8 @@ namespace UnityEngine
 {
     public sealed class Camera : Behaviour
     {
-        // the game's cameras are 2D (UI and sprite effects): orthographic unless the code says otherwise
-        public bool orthographic { get; set; } = true;
-        public float orthographicSize { get; set; } = 5f;
-        public float fieldOfView { get; set; } = 60f;
+        // the game's cameras are 2D (UI and sprite effects): orthographic, of Unity's default size
+        const float orthographicSize = 5f;
         public RenderTexture targetTexture { get; set; }
 
         float Aspect { get { return targetTexture != null ? (float)targetTexture.width / targetTexture.height : (float)Screen.width / Screen.height; } }
@@ -21,8 +19,7 @@ namespace UnityEngine
         public Vector3 ScreenToWorldPoint(Vector3 position)
         {
             float nx = position.x / PixelWidth * 2f - 1f, ny = position.y / PixelHeight * 2f - 1f;
-            float halfH = orthographic ? orthographicSize : position.z * (float)System.Math.Tan(fieldOfView * 0.5f * System.Math.PI / 180.0);
-            Vector3 local = new Vector3(nx * halfH * Aspect, ny * halfH, position.z);
+            Vector3 local = new Vector3(nx * orthographicSize * Aspect, ny * orthographicSize, position.z);
             return transform.position + transform.rotation * local;
         }
     }
@@ -41,7 +38,6 @@ namespace UnityEngine
                 if (instance == null) { instance = sharedMaterial != null ? new Material(sharedMaterial) : new Material { name = "Default-Material" }; sharedMaterial = instance; }
                 return instance;
             }
-            set { instance = value; sharedMaterial = value; }
         }
     }
 

@@ -11,7 +11,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) { UnityHost.Log(message == null ? "Null" : message.ToString()); }
-        public static void Log(object message, Object context) { Log(message); }
         public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
         public static void LogWarning(object message) { Log(message); }
         public static void LogError(object message) { Log(message); }
@@ -52,7 +51,6 @@ namespace UnityEngine
         /// <summary>The URLs the game asked to open (no browser here).</summary>
         public static readonly List<string> OpenedUrls = new List<string>();
         public static void OpenURL(string url) { OpenedUrls.Add(url); Debug.Log("OpenURL: " + url); }
-        public static void Quit() { Debug.Log("Application.Quit"); }
     }
 
     public static class Screen
@@ -60,7 +58,6 @@ namespace UnityEngine
         public static int width { get; private set; } = 1080;
         public static int height { get; private set; } = 1920;
         public static void SetResolution(int w, int h, bool fullscreen) { width = w; height = h; }
-        public static void SetResolution(int w, int h, bool fullscreen, int preferredRefreshRate) { width = w; height = h; }
     }
 
     public static class QualitySettings
@@ -86,14 +83,14 @@ namespace UnityEngine
             if (!File.Exists(FilePath)) return;
             Dictionary<string, KeyValuePair<string, string>> stored = JsonConvert.DeserializeObject<Dictionary<string, KeyValuePair<string, string>>>(File.ReadAllText(FilePath));
             foreach (KeyValuePair<string, KeyValuePair<string, string>> p in stored)
-                values[p.Key] = p.Value.Key == "int" ? int.Parse(p.Value.Value) : p.Value.Key == "float" ? (object)float.Parse(p.Value.Value, System.Globalization.CultureInfo.InvariantCulture) : p.Value.Value;
+                values[p.Key] = p.Value.Key == "int" ? int.Parse(p.Value.Value) : p.Value.Value;
         }
 
         public static void Save()
         {
             Dictionary<string, KeyValuePair<string, string>> stored = new Dictionary<string, KeyValuePair<string, string>>();
             foreach (KeyValuePair<string, object> p in values)
-                stored[p.Key] = new KeyValuePair<string, string>(p.Value is int ? "int" : p.Value is float ? "float" : "string", Convert.ToString(p.Value, System.Globalization.CultureInfo.InvariantCulture));
+                stored[p.Key] = new KeyValuePair<string, string>(p.Value is int ? "int" : "string", Convert.ToString(p.Value, System.Globalization.CultureInfo.InvariantCulture));
             Directory.CreateDirectory(Application.persistentDataPath);
             File.WriteAllText(FilePath, JsonConvert.SerializeObject(stored, Formatting.Indented));
         }
@@ -101,12 +98,9 @@ namespace UnityEngine
         // Unity writes PlayerPrefs to disk on its own as well (on quit); the stand-in writes each change.
         static void Set(string key, object value) { values[key] = value; Save(); }
         public static void SetInt(string key, int value) { Set(key, value); }
-        public static void SetFloat(string key, float value) { Set(key, value); }
         public static void SetString(string key, string value) { Set(key, value ?? string.Empty); }
         public static int GetInt(string key) { return GetInt(key, 0); }
         public static int GetInt(string key, int defaultValue) { return values.TryGetValue(key, out object v) && v is int i ? i : defaultValue; }
-        public static float GetFloat(string key) { return GetFloat(key, 0f); }
-        public static float GetFloat(string key, float defaultValue) { return values.TryGetValue(key, out object v) && v is float f ? f : defaultValue; }
         public static string GetString(string key) { return GetString(key, string.Empty); }
         public static string GetString(string key, string defaultValue) { return values.TryGetValue(key, out object v) && v is string s ? s : defaultValue; }
         public static bool HasKey(string key) { return values.ContainsKey(key); }
@@ -120,10 +114,8 @@ namespace UnityEngine
     {
         byte[] data;
         public TextAsset() { data = new byte[0]; }
-        public TextAsset(string text) { data = Encoding.UTF8.GetBytes(text ?? string.Empty); }
         internal TextAsset(byte[] bytes) { data = bytes; }
         public string text { get { return new UTF8Encoding(false).GetString(data).TrimStart('\uFEFF'); } }
-        public byte[] bytes { get { return data; } }
     }
 
     public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
@@ -198,7 +190,6 @@ namespace UnityEngine
         internal RenderTexture() { } // a scene's blank placeholder
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format) { this.width = width; this.height = height; }
         public bool Create() { return true; }
-        public static RenderTexture active { get; set; }
     }
 
     public class Sprite : Object
@@ -209,7 +200,6 @@ namespace UnityEngine
         {
             return new Sprite { texture = texture, rect = rect, name = texture != null ? texture.name : string.Empty };
         }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) { return Create(texture, rect, pivot); }
     }
 
     public class Material : Object
@@ -329,7 +319,6 @@ namespace UnityEngine
 
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
     [AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
     [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]

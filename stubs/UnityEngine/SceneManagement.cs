@@ -12,7 +12,6 @@ namespace UnityEngine.SceneManagement
         readonly int sceneHandle;
         internal Scene(string name, int handle) { sceneName = name; sceneHandle = handle; }
         public string name { get { return sceneName; } }
-        public int handle { get { return sceneHandle; } }
         public bool isLoaded { get { return UnityHost.loadedScenes.Contains(this) || this == UnityHost.DontDestroyScene; } }
         public bool IsValid() { return sceneHandle != 0; }
         public static bool operator ==(Scene a, Scene b) { return a.sceneHandle == b.sceneHandle; }
@@ -50,7 +49,6 @@ namespace UnityEngine.SceneManagement
             UnityHost.UnloadScene(s);
             return true;
         }
-        public static AsyncOperation UnloadSceneAsync(string sceneName) { return UnloadSceneAsync(GetSceneByName(sceneName)); }
         public static AsyncOperation UnloadSceneAsync(Scene scene)
         {
             if (!scene.IsValid()) return null;

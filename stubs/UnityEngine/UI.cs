@@ -12,7 +12,6 @@ namespace UnityEngine.UI
     {
         public virtual Color color { get; set; } = Color.white;
         public bool raycastTarget { get; set; } = true;
-        public virtual Material material { get; set; }
         public RectTransform rectTransform { get { return transform as RectTransform; } }
         public virtual void SetNativeSize() { }
     }
@@ -21,10 +20,8 @@ namespace UnityEngine.UI
 
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple = 0, Sliced = 1, Tiled = 2, Filled = 3 }
         public Sprite sprite { get; set; }
         public bool preserveAspect { get; set; }
-        public Type type { get; set; }
         public override void SetNativeSize()
         {
             if (sprite != null && rectTransform != null) rectTransform.sizeDelta = new Vector2(sprite.rect.width, sprite.rect.height);
@@ -91,13 +88,10 @@ namespace UnityEngine.UI
     public struct ColorBlock
     {
         public Color normalColor { get; set; }
-        public Color highlightedColor { get; set; }
-        public Color pressedColor { get; set; }
         public Color disabledColor { get; set; }
-        public float colorMultiplier { get; set; }
         public static ColorBlock defaultColorBlock
         {
-            get { return new ColorBlock { normalColor = Color.white, highlightedColor = Color.white, pressedColor = Color.white, disabledColor = new Color(0.78f, 0.78f, 0.78f, 0.5f), colorMultiplier = 1f }; }
+            get { return new ColorBlock { normalColor = Color.white, disabledColor = new Color(0.78f, 0.78f, 0.78f, 0.5f) }; }
         }
     }
 
@@ -126,10 +120,6 @@ namespace UnityEngine.UI
         public ColorBlock colors { get; set; } = ColorBlock.defaultColorBlock;
         public SpriteState spriteState { get; set; }
         public Transition transition { get; set; } = Transition.ColorTint;
-        public Graphic targetGraphic { get; set; }
-        public Image image { get { return targetGraphic as Image; } set { targetGraphic = value; } }
-        protected bool isPointerInside { get; private set; }
-        protected bool isPointerDown { get; private set; }
 
         public override bool IsActive() { return base.IsActive(); }
         public virtual bool IsInteractable() { return isInteractable; }
@@ -148,12 +138,11 @@ namespace UnityEngine.UI
         }
         public virtual void OnPointerDown(PointerEventData eventData)
         {
-            isPointerDown = true;
             if (IsInteractable() && EventSystem.current != null) EventSystem.current.SetSelectedGameObject(gameObject, eventData);
         }
-        public virtual void OnPointerUp(PointerEventData eventData) { isPointerDown = false; }
-        public virtual void OnPointerEnter(PointerEventData eventData) { isPointerInside = true; }
-        public virtual void OnPointerExit(PointerEventData eventData) { isPointerInside = false; }
+        public virtual void OnPointerUp(PointerEventData eventData) { }
+        public virtual void OnPointerEnter(PointerEventData eventData) { }
+        public virtual void OnPointerExit(PointerEventData eventData) { }
         public virtual void OnSelect(BaseEventData eventData) { }
         public virtual void OnDeselect(BaseEventData eventData) { }
     }
@@ -162,7 +151,7 @@ namespace UnityEngine.UI
     {
         [Serializable] public class ButtonClickedEvent : UnityEvent { }
         ButtonClickedEvent clicked = new ButtonClickedEvent();
-        public ButtonClickedEvent onClick { get { return clicked; } set { clicked = value; } }
+        public ButtonClickedEvent onClick { get { return clicked; } }
 
         void Press()
         {
@@ -178,7 +167,6 @@ namespace UnityEngine.UI
         [Serializable] public class ToggleEvent : UnityEvent<bool> { }
         bool on;
         public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
-        public ToggleGroup group { get; set; }
         public bool isOn
         {
             get { return on; }
@@ -186,7 +174,6 @@ namespace UnityEngine.UI
             {
                 if (on == value) return;
                 on = value;
-                if (on && group != null) group.NotifyToggleOn(this);
                 onValueChanged.Invoke(on);
             }
         }
@@ -194,40 +181,29 @@ namespace UnityEngine.UI
         public virtual void OnSubmit(BaseEventData eventData) { if (IsActive() && IsInteractable()) isOn = !isOn; }
     }
 
-    public class ToggleGroup : UIBehaviour
-    {
-        readonly List<Toggle> toggles = new List<Toggle>();
-        internal void NotifyToggleOn(Toggle toggle)
-        {
-            if (!toggles.Contains(toggle)) toggles.Add(toggle);
-            foreach (Toggle t in toggles.ToArray()) if (t != toggle) t.isOn = false;
-        }
-    }
+    public class ToggleGroup : UIBehaviour { }
 
     public class Slider : Selectable
     {
         [Serializable] public class SliderEvent : UnityEvent<float> { }
         float current;
         public SliderEvent onValueChanged { get; set; } = new SliderEvent();
-        public float minValue { get; set; } = 0f;
         public float maxValue { get; set; } = 1f;
-        public bool wholeNumbers { get; set; }
         public virtual float value
         {
             get { return current; }
             set
             {
-                float v = Mathf.Clamp(value, minValue, maxValue);
-                if (wholeNumbers) v = (float)Math.Round(v);
+                float v = Mathf.Clamp(value, 0f, maxValue);
                 if (v == current) return;
                 current = v;
                 onValueChanged.Invoke(current);
             }
         }
-        /// <summary>Left/right navigation steps the value (a tenth of the range, or 1 for whole numbers), as Unity's Slider does.</summary>
+        /// <summary>Left/right navigation steps the value by a tenth of the range, as Unity's Slider does.</summary>
         public override void OnMove(AxisEventData eventData)
         {
-            float step = wholeNumbers ? 1f : (maxValue - minValue) * 0.1f;
+            float step = maxValue * 0.1f;
             if (eventData.moveDir == MoveDirection.Left) value -= step;
             else if (eventData.moveDir == MoveDirection.Right) value += step;
             else base.OnMove(eventData);
@@ -259,8 +235,6 @@ namespace UnityEngine.UI
         [Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
         Vector2 normalized = new Vector2(0f, 1f);
         public RectTransform content { get; set; }
-        public RectTransform viewport { get; set; }
-        public bool horizontal { get; set; } = true;
         public bool vertical { get; set; } = true;
         public MovementType movementType { get; set; } = MovementType.Elastic;
         public Scrollbar horizontalScrollbar { get; set; }
@@ -277,12 +251,11 @@ namespace UnityEngine.UI
             if (verticalScrollbar != null) verticalScrollbar.value = v.y;
             onValueChanged.Invoke(v);
         }
-        public virtual void SetLayoutHorizontal() { }
         public virtual void SetLayoutVertical() { }
         public virtual void OnBeginDrag(PointerEventData eventData) { }
         public virtual void OnDrag(PointerEventData eventData)
         {
-            RectTransform vp = viewport ?? transform as RectTransform;
+            RectTransform vp = transform as RectTransform;
             if (content == null || vp == null) return;
             float range = content.sizeDelta.y - vp.sizeDelta.y;
             if (vertical && range > 0) verticalNormalizedPosition -= eventData.delta.y / range;
@@ -292,7 +265,6 @@ namespace UnityEngine.UI
 
     public class InputField : Selectable, IPointerClickHandler, ISubmitHandler
     {
-        public enum ContentType { Standard = 0, Autocorrected = 1, IntegerNumber = 2, DecimalNumber = 3, Alphanumeric = 4, Name = 5, EmailAddress = 6, Password = 7, Pin = 8, Custom = 9 }
         [Serializable] public class SubmitEvent : UnityEvent<string> { }
         [Serializable] public class OnChangeEvent : UnityEvent<string> { }
         string content = string.Empty;
@@ -301,10 +273,6 @@ namespace UnityEngine.UI
 
         public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
         public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
-        public Text textComponent { get; set; }
-        public Graphic placeholder { get; set; }
-        public int characterLimit { get; set; }
-        public ContentType contentType { get; set; }
         public int caretPosition { get { return caret; } set { caret = Mathf.Clamp(value, 0, content.Length); } }
 
         public string text
@@ -313,7 +281,6 @@ namespace UnityEngine.UI
             set
             {
                 string v = value ?? string.Empty;
-                if (characterLimit > 0 && v.Length > characterLimit) v = v.Substring(0, characterLimit);
                 if (v == content) return;
                 content = v;
                 caret = Math.Min(caret, content.Length);
@@ -334,10 +301,7 @@ namespace UnityEngine.UI
 
         public void ActivateInputField() { focused = true; }
         public void DeactivateInputField() { focused = false; }
-        protected void UpdateLabel()
-        {
-            if (textComponent != null) textComponent.text = contentType == ContentType.Password ? new string('*', content.Length) : content;
-        }
+        protected void UpdateLabel() { }
         protected override void Start() { base.Start(); UpdateLabel(); }
         protected virtual void LateUpdate() { }
         public virtual void OnPointerClick(PointerEventData eventData) { ActivateInputField(); }
@@ -353,7 +317,6 @@ namespace UnityEngine.UI
             public OptionData() { }
             public OptionData(string text) { this.text = text; }
             public string text { get; set; }
-            public Sprite image { get; set; }
         }
         [Serializable] public class DropdownEvent : UnityEvent<int> { }
         int current;
@@ -373,7 +336,6 @@ namespace UnityEngine.UI
             }
         }
         public void AddOptions(List<string> texts) { foreach (string t in texts) options.Add(new OptionData(t)); RefreshShownValue(); }
-        public void AddOptions(List<OptionData> list) { options.AddRange(list); RefreshShownValue(); }
         public void ClearOptions() { options.Clear(); current = 0; RefreshShownValue(); }
         public void RefreshShownValue()
         {
@@ -482,6 +444,5 @@ namespace UnityEngine
     {
         public float alpha { get; set; } = 1f;
         public bool blocksRaycasts { get; set; } = true;
-        public bool interactable { get; set; } = true;
     }
 }

@@ -115,7 +115,7 @@ namespace UnityEngine
             return condition();
         }
 
-        /// <summary>One frame: Start, Update, coroutines, Invoke, LateUpdate, end of frame, Destroy.</summary>
+        /// <summary>One frame: Start, Update, coroutines, LateUpdate, end of frame, Destroy.</summary>
         public static void Frame()
         {
             Time.Advance(FrameStep);
@@ -126,12 +126,6 @@ namespace UnityEngine
             foreach (MonoBehaviour mb in behaviours.ToArray()) if (mb.started && Runs(mb)) Call(mb, "Update");
             foreach (MonoBehaviour mb in behaviours.ToArray())
                 foreach (Coroutine co in mb.coroutines.ToArray()) StepCoroutine(co, false);
-            foreach (MonoBehaviour mb in behaviours.ToArray())
-            {
-                if (mb.invokes.Count == 0 || !Runs(mb)) continue;
-                foreach (KeyValuePair<string, float> inv in mb.invokes.ToArray())
-                    if (inv.Value <= Time.time) { mb.invokes.Remove(inv); Call(mb, inv.Key); }
-            }
             foreach (MonoBehaviour mb in behaviours.ToArray()) if (mb.started && Runs(mb)) Call(mb, "LateUpdate");
             foreach (MonoBehaviour mb in behaviours.ToArray())
                 foreach (Coroutine co in mb.coroutines.ToArray()) StepCoroutine(co, true);
