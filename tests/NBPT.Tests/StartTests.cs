@@ -66,6 +66,7 @@ public class StartTests : GameTest
         PlayScenario();
         RunUntilScene("SelectCharacter");
         Assert.True(Posted("user/scenario/finish", "scenarioID", "pr_1_01"));
+        Assert.Empty(UnityHost.Exceptions);                                 // the prologue's finish reads the characters
 
         Restart();
         UnityHost.Frame();

@@ -371,6 +371,11 @@ public class Stopover : MonoBehaviour
                     form.AddField("lang", Config.GetLanguage().Split('_')[1]);
                     Debug.Log("lang : " + Config.GetLanguage().Split('_')[1]);
 
+                    if (NBPTMainSystem.isPrologue)
+                    {
+                        co = MyWebRequest.Post("character/get", MyWebRequest.ErrorDialogType.OK_RETRY);
+                        yield return StartCoroutine(co);
+                    }
                     co = MyWebRequest.Post("user/scenario/finish", MyWebRequest.ErrorDialogType.OK_RETRY, form);
                     yield return StartCoroutine(co);
 
@@ -389,11 +394,7 @@ public class Stopover : MonoBehaviour
                     if (NBPTMainSystem.scenarioFinish.nextScenarios == null || NBPTMainSystem.scenarioFinish.nextScenarios.Length == 0)
                     {
                         if (NBPTMainSystem.isPrologue)
-                        {
-                            co = MyWebRequest.Post("character/get", MyWebRequest.ErrorDialogType.OK_RETRY);
-                            yield return StartCoroutine(co);
                             nextScene = "SelectCharacter";
-                        }
                         else
                         {
                             NBPTMainSystem.isEndPOPShow = true;
