@@ -8,12 +8,19 @@ public static partial class SceneTable
 {
     static partial void AdvScenes()
     {
-        // the system menu panel (Prefab/SystemMenuPanel): its close button hands input back to the scenario
+        // the system menu panel (Prefab/SystemMenuPanel): its close button hands input back to the scenario;
+        // skip to the scenario's end (ADVManager.SkipAPP) and mute (MutoOnOff)
         Action<GameObject> menu = go =>
         {
             go.AddComponent<SystemMenu>();
-            UnityHost.Placeholder("CloseButton", 0, go.transform);
-            go.AddComponent<PrefabButtons>().wire = m => Button(m.transform.Find("CloseButton").gameObject, m.GetComponent<SystemMenu>().SystemMenuHide);
+            foreach (string button in new[] { "CloseButton", "SkipToEndButton", "MuteButton" }) UnityHost.Placeholder(button, 0, go.transform);
+            go.AddComponent<PrefabButtons>().wire = m =>
+            {
+                ADVManager adv = UnityEngine.Object.FindObjectOfType<ADVManager>();
+                Button(m.transform.Find("CloseButton").gameObject, m.GetComponent<SystemMenu>().SystemMenuHide);
+                Button(m.transform.Find("SkipToEndButton").gameObject, adv.SkipAPP);
+                Button(m.transform.Find("MuteButton").gameObject, adv.MutoOnOff);
+            };
         };
         UnityHost.RegisterPrefab("Prefab/SystemMenuPanel", menu);
         UnityHost.RegisterPrefab("Prefab/SystemMenuPanel_ReplayMode", menu);

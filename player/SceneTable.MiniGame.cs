@@ -35,7 +35,7 @@ public static partial class SceneTable
             Button(UnityHost.SceneObject("Canvas/POPUP_Replenish/RecoverButton"), r.ReplenishMiniGameGauge);
             Button(UnityHost.SceneObject("Canvas/POPUP_Replenish/CloseButton"), () => m.POPUP_Replenish.SetActive(false));
             m.POPUP_Replenish.SetActive(false);
-            m.POPUP_PurchaseGems = ShopPurchaseGems("Canvas/PurchaseGems");
+            m.POPUP_PurchaseGems = ShopPurchaseGems();
             ShopSettle();
         });
 

@@ -19,6 +19,7 @@ public static partial class SceneTable
             MyPagePart(header, "Status/Heart", typeof(Text), typeof(NBPTHeartTextUpdate));
             manager.retButtons = new[] { MyPagePart(header, "ReturnButton", typeof(ChangeSceneAsync)) };
             MyPagePart(header, "Status/GemButton");
+            manager.PurchaseGemsPrefab = Resources.Load<GameObject>("Prefab/PurchaseGems");
             header.AddComponent<PrefabButtons>().wire = h =>
             {
                 Button(h.transform.Find("ReturnButton").gameObject, h.transform.Find("ReturnButton").GetComponent<ChangeSceneAsync>().LoadReturnSceneAsync);

@@ -1,5 +1,5 @@
 // The scene table's part for the shop: Gacha, Trade, Menu (the gem shop, contact, cache), Help and FAQ,
-// and the buy-gems popup (the PurchaseGems prefab) that the gacha, the mini game and the menu open.
+// and the buy-gems popup (the PurchaseGems prefab) that the header, the gacha, the mini game and the menu open.
 using System;
 using System.Reflection;
 using UnityEngine;
@@ -14,6 +14,19 @@ public static partial class SceneTable
 
     static partial void ShopScenes()
     {
+        // the buy-gems popup (Prefab/PurchaseGems): a row per store item of storeitem/get, whose button buys it through the Purchaser
+        // (the store's answer comes to the Purchaser: a failure sets PurchaseManager.isPurchaseFailed, a paid one is granted by storeitem/log/add)
+        UnityHost.RegisterPrefab("Prefab/PurchaseGems", prefab => prefab.AddComponent<PrefabButtons>().wire = pop =>
+        {
+            foreach (Purchaser.PurchaseProduct p in NBPTMainSystem.purchaseProducts ?? new Purchaser.PurchaseProduct[0])
+            {
+                string id = p.UnityProductId;
+                pop.transform.Find(id + "/Title").GetComponent<Text>().text = id + (p.IsSale ? " SALE" : "");
+                Button(pop.transform.Find(id).gameObject, () => Purchaser.Instance.BuyProductID(id));
+            }
+            Button(pop.transform.Find("CloseButton").gameObject, () => pop.SetActive(false));
+        });
+
         Scene("Gacha", () =>
         {
             ChangeSceneAsync change = ShopChangeScene();
@@ -50,7 +63,7 @@ public static partial class SceneTable
             ShopScroll("Canvas/DrawItemListPOPUP/Scroll", out drawn.gachaScrollRect, out drawn.gachaContent);
             drawn.enableGachaItem = ShopItemRow("Canvas/DrawItemListPOPUP/Templates/Enable");
             ShopPopup(g.DrawItemListPOPUP);
-            g.purchaseGemsPOP = ShopPurchaseGems("Canvas/PurchaseGems");
+            g.purchaseGemsPOP = ShopPurchaseGems();
             ShopSettle();
         });
 
@@ -81,7 +94,7 @@ public static partial class SceneTable
         {
             ChangeSceneAsync change = ShopChangeScene();
             MenuScript menu = ShopAdd<MenuScript>("Canvas/Menu");
-            menu.purchaseGemsPOP = ShopPurchaseGems("Canvas/PurchaseGems");
+            menu.purchaseGemsPOP = ShopPurchaseGems();
             Button(UnityHost.SceneObject("Canvas/Menu/ShopButton"), menu.Shop);
             Button(UnityHost.SceneObject("Canvas/Menu/InquireButton"), menu.Inquire);
             Button(UnityHost.SceneObject("Canvas/Menu/ClearCacheButton"), menu.ClearCache);
@@ -135,20 +148,12 @@ public static partial class SceneTable
         });
     }
 
-    /// <summary>
-    /// The buy-gems popup (the PurchaseGems prefab): a row per store item of storeitem/get, whose button buys it through the
-    /// Purchaser (the store's answer comes to the Purchaser: a failure sets PurchaseManager.isPurchaseFailed, a paid one is granted by storeitem/log/add).
-    /// </summary>
-    static GameObject ShopPurchaseGems(string path)
+    /// <summary>The buy-gems popup in a screen's Canvas: a copy of the PurchaseGems prefab, hidden until the screen opens it.</summary>
+    static GameObject ShopPurchaseGems()
     {
-        GameObject pop = UnityHost.SceneObject(path);
-        foreach (Purchaser.PurchaseProduct p in NBPTMainSystem.purchaseProducts ?? new Purchaser.PurchaseProduct[0])
-        {
-            string id = p.UnityProductId;
-            ShopText(path + "/" + id + "/Title").text = id + (p.IsSale ? " SALE" : "");
-            Button(UnityHost.SceneObject(path + "/" + id), () => Purchaser.Instance.BuyProductID(id));
-        }
-        ShopPopup(pop);
+        GameObject pop = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefab/PurchaseGems"), UnityHost.SceneObject("Canvas").transform);
+        pop.name = "PurchaseGems";
+        pop.SetActive(false);
         return pop;
     }
 

@@ -364,11 +364,10 @@ namespace UnityEngine
 
         internal static void Instantiated(GameObject root)
         {
-            if (building != null) return;
             foreach (MonoBehaviour mb in root.GetComponentsInChildren<MonoBehaviour>(true))
             {
                 behaviours.Add(mb);
-                if (mb.gameObject.activeInHierarchy) Awaken(mb);
+                if (building == null && mb.gameObject.activeInHierarchy) Awaken(mb);   // a scene's copies wake with the scene
             }
         }
 

@@ -99,6 +99,58 @@ public class AdvTests : GameTest
         Assert.DoesNotContain("SelectButton0", Show());
     }
 
+    [Xunit.Fact]
+    public void AutoReadsOnToTheChoiceWithoutATap()
+    {
+        StartPrologue();
+        Click("Canvas/Menu/AutoButton");
+        Assert.True(ADVManager.auto);
+        RunUntil(() => Show().Contains("SelectButton0/Text"), "auto to the choice");
+        Assert.Contains("（新しい毎日が始まる。）", ADVManager.backlogText);
+    }
+
+    [Xunit.Fact]
+    public void KeyBHidesAndShowsTheWindow()
+    {
+        StartPrologue();
+        Command("key B");
+        UnityHost.Frames(2);
+        Assert.DoesNotContain(Message, Show());
+        Command("key B");
+        ShowsLine("「おはよう、つかさ。今日からよろしくね。」");
+    }
+
+    [Xunit.Fact]
+    public void TheSystemMenuMutesAndSkipsToTheEndUnlessAChoiceIsAhead()
+    {
+        StartPrologue();
+        Click("Canvas/Menu/SystemMenuButton");
+        Assert.DoesNotContain(Message, Show());
+        Click("SystemMenuPanel/MuteButton");
+        AudioManager.Mixer.GetFloat("MasterVolume", out float volume);
+        Assert.Equal(-80f, volume);
+        Click("SystemMenuPanel/MuteButton");
+        AudioManager.Mixer.GetFloat("MasterVolume", out volume);
+        Assert.Equal(0f, volume);
+        Click("SystemMenuPanel/SkipToEndButton");
+        RunUntil(() => Show().Contains("スキップは次回から可能になります。"), "the first read's choice ahead");
+        Click("OkButton");
+        Click("SystemMenuPanel/CloseButton");
+        ShowsLine("「おはよう、つかさ。今日からよろしくね。」");
+        // the digest (after the prologue and the heroine) has no choice: skipped to its end, on to the name entry
+        PlayScenario();
+        RunUntil(() => GameObject.Find("Dialog/Panel/CloseButton") != null, "the heroine's note");
+        Click("CloseButton");
+        Click("Chara1");
+        RunUntil(() => GameObject.Find("Dialog/Panel/YesButton") != null, "the heroine's confirmation");
+        Click("YesButton");
+        RunUntilScene("Main");
+        Click("Canvas/Menu/SystemMenuButton");
+        Click("SystemMenuPanel/SkipToEndButton");
+        RunUntilScene("ChangeName");
+        Assert.Equal("main_digest_01", GameServer.Requests.Last(r => r.Key == "user/sidestory/finish").Value["sideStoryID"]);
+    }
+
     /// <summary>Main loaded the way the tools and the album load it, with the statics they set.</summary>
     static void PlayMain(string scenario)
     {

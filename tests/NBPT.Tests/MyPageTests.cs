@@ -53,6 +53,11 @@ public class MyPageTests : GameTest
         Assert.False(Active("Header/PageName"));          // MyPage shows the status, not a page name
         Assert.Equal(1f, GameObject.Find("Header/Status/StaminaGauge").GetComponent<GaugeMaskScript>().value);
         Assert.True(Active("Footer/EventButton"));
+        // the gem button opens the buy-gems popup, whose rows buy through the billing stand-in (unpaid)
+        Click("Header/Status/GemButton");
+        Assert.Contains("PurchaseGems/diamond1/Title: \"diamond1 SALE\"", Show());
+        Click("PurchaseGems/diamond1");
+        RunUntil(() => PurchaseManager.isPurchaseFailed, "the purchase never failed");
         Assert.Empty(UnityHost.Exceptions);
     }
 
