@@ -1,5 +1,5 @@
 // The scene table's part for the story hub: Story, StorySelectRoute, StorySelectEnd, StoryMission, StoryMissionAffection
-// (StoryManager with its gem refill canvases and popups), SelectCharacter, ChangeName, BirthDayRegist.
+// (StoryManager with its gem refill canvases and popups), SelectCharacter (also as the console's RouteSelect), ChangeName, BirthDayRegist.
 using System;
 using UnityEngine;
 using UnityEngine.UI;
@@ -37,7 +37,7 @@ public static partial class SceneTable
             StoryRoutes(story, false);
         });
 
-        Scene("SelectCharacter", () =>
+        Action selectCharacter = () =>
         {
             SelectCharacter select = StoryComponent<SelectCharacter>("Canvas/SelectCharacter");
             select.changeSceneAsync = StoryComponent<ChangeSceneAsync>("ChangeSceneAsync");
@@ -46,7 +46,9 @@ public static partial class SceneTable
                 int no = i;
                 Button(UnityHost.SceneObject("Canvas/SelectCharacter/Chara" + no), () => select.SetSelectCharacter(no));
             }
-        });
+        };
+        Scene("SelectCharacter", selectCharacter);
+        Scene("RouteSelect", selectCharacter);   // the console's name entry asks for the route choice under this name
 
         Scene("ChangeName", () =>
         {

@@ -70,7 +70,8 @@ public class PadTests : GameTest
         Click("YesButton");
         UnityHost.Frames(5);
         Assert.Equal("らんか", ADVManager.playername);
-        RunUntil(() => Stopover.nextScene == "RouteSelect", "never left for the route select");
+        RunUntilScene("RouteSelect");                          // the route choice: SelectCharacter's first-time note
+        RunUntil(() => Show().Contains("次の画面でストーリーを進めたいキャラクターを選んでください。"), "no route choice");
     }
 
     [Xunit.Fact]
