@@ -199,7 +199,7 @@ public class MyPageTests : GameTest
         int chara1 = status.IndexOf("\"main_story_chara_1\"");   // heroine 1 is on her route: its current scenario and trust
         string route = new Regex("\"currentStoryPoint\": 0").Replace(new Regex("\"currentScenarioID\": \"\"").Replace(status.Substring(chara1), "\"currentScenarioID\": \"c1_1_01\"", 1), "\"currentStoryPoint\": 30", 1);
         status = status.Substring(0, chara1) + route;
-        GameServer.Answer("user/status", status.Replace("\"birthday\": \"\"", "\"birthday\": \"2000-04-01\""));
+        GameServer.Answer("user/status", status.Replace("\"birthday\": null", "\"birthday\": \"2000-04-01\""));
         ToMyPage();
         Click("MyDataButton");
         RunUntilScene("MyDate");

@@ -199,15 +199,34 @@ public class StoryTests : GameTest
     }
 
     [Xunit.Fact]
-    public void BirthdayIsChosenConfirmedAndPostedThenStoryFollows()
+    public void PlayingOnFromTheStartReachesTheBirthdayEntryOnceAtTheTenthStory()
     {
-        Answer("user/scenario/start", s => s["story"] = 10);
-        StartAtStory(s => s["birthday"] = null);
+        StartGame();
+        RunUntilScene("PrivacyPolicy");
+        Tap("AgreeButton");
+        PlayScenario(); // the prologue
+        RunUntilScene("SelectCharacter");
+        Close();
+        Tap("Chara1");
+        Yes();
+        PlayScenario(); // the digest
+        RunUntilScene("ChangeName");
+        UnityHost.Frames(2);
+        Tap("EnterButton");
+        Close();
+        RunUntilScene("Story");
+        Close();
         Tap("StartButton");
+        Yes(); // the heroine's own story has no next scenario yet: read again
         RunUntilScene("StorySelectRoute");
         Tap("Normal/RouteButton");
-        PlayScenario(); // the story's 10th scenario ends: Main hands on to Stopover for Story
-        RunUntilScene("BirthDayRegist");
+        Yes();
+        PlayScenario(); // stage 1 story 1; Stopover starts the next one, stage 1 story 10
+        RunUntilScene("Story");
+        Tap("StartButton");
+        Yes();
+        PlayScenario();
+        RunUntilScene("BirthDayRegist"); // a player without a birthday, after the story 10 of stage 1
         Close();
         UnityHost.Frames(2);
         Assert.False(Get<Button>("DecideButton").interactable);
@@ -218,9 +237,15 @@ public class StoryTests : GameTest
             UnityHost.Frames(2);
         }
         Assert.Contains("DropdownDay/Label: \"29日\"", Show());
-        Answer("user/status", s => Status(s, "prologue_story_1")["nextScenarios"] = new JArray()); // birthday now on the server
         Tap("DecideButton");
         RunUntilScene("Story");
         Assert.Equal("2000-02-29", Posted("user/birthday/save")["birthday"]);
+        Assert.Equal("mc_1_02", Posted("user/scenario/finish")["scenarioID"]);
+        // the next story 10 goes on to the story: the birthday is asked once
+        Tap("StartButton");
+        Yes();
+        PlayScenario();
+        RunUntilScene("Story");
+        Assert.Single(GameServer.Requests, r => r.Key == "user/birthday/save");
     }
 }
