@@ -1,7 +1,7 @@
 // The scene table's part for the console (Vita) port: its title (CommonUI panels, the attract movie, the menu with the pad
 // navigation helpers, the frame for the display's shape), the name entry grid (NameInput), the character list (CharaList: the bust-up
-// viewer, ruby text, the touch layer), the replay room's page turn, and the scenes nothing loads (ChangeScene, ChangeScene2,
-// ErrorBackTitle, TestTransition).
+// viewer, ruby text, the touch layer and its copy of the profile's scroll view), the replay room's page turn, and the scenes nothing
+// loads (ChangeScene, ChangeScene2, ErrorBackTitle, TestTransition).
 using System;
 using UnityEngine;
 using UnityEngine.UI;
@@ -86,6 +86,9 @@ public static partial class SceneTable
             heading.gameObject.AddComponent<ruby_text>();
             GameObject normal = PadPanel("Canvas/CharaList/Normal", "Title");
             GameObject hide = ConfigHidePanel("Canvas/CharaList/Hide", string.Empty);
+            // the profile's scroll view, and its copy in the touch layer that ByPassScrollView keeps over it
+            ScrollRect profile = PadScrollView("Canvas/CharaList/Normal/Profile"), touchProfile = PadScrollView("Canvas/CharaList/Touch/Profile");
+            ByPassScrollView mirror = profile.gameObject.AddComponent<ByPassScrollView>();
             // prev/next: the arrow's sprite lights while selected or pressed
             GameObject[] arrows = new GameObject[2];
             for (int i = 0; i < 2; i++)
@@ -101,6 +104,9 @@ public static partial class SceneTable
             GameObject back = PadItem(normal, "Back", null);
             ReturnButtonScript returnTo = back.AddComponent<ReturnButtonScript>();
             Button(back, () => { returnTo.ReturnScene(hide.GetComponent<CommonUI>()); normal.GetComponent<CommonUI>().ChangeUI(hide); });
+            Set(mirror, "thisParentLayer", normal); Set(mirror, "targetParentLayer", touchProfile.transform.parent.gameObject);
+            Set(mirror, "targetScrollViewObj", touchProfile.gameObject); Set(mirror, "returnbutton", returnTo);
+            Set(mirror, "commonui_show", normal.GetComponent<CommonUI>()); Set(mirror, "commonui_hide", hide.GetComponent<CommonUI>());
             PadNavigation(arrows[0], arrows[1], back);
             PadFirstSelected(back);
             // the touch layer over the pad buttons: its buttons hand their events on to the ones below (prev, next)
@@ -142,6 +148,16 @@ public static partial class SceneTable
             };
         }
         PadFirstSelected(buttons[0].gameObject);
+    }
+
+    /// <summary>A scroll view: its content and both scrollbars.</summary>
+    static ScrollRect PadScrollView(string path)
+    {
+        ScrollRect rect = UnityHost.SceneObject(path, typeof(ScrollRect)).GetComponent<ScrollRect>();
+        rect.content = UnityHost.SceneObject(path + "/Content").GetComponent<RectTransform>();
+        rect.verticalScrollbar = UnityHost.SceneObject(path + "/Scrollbar", typeof(Scrollbar)).GetComponent<Scrollbar>();
+        rect.horizontalScrollbar = UnityHost.SceneObject(path + "/Scrollbar Horizontal", typeof(Scrollbar)).GetComponent<Scrollbar>();
+        return rect;
     }
 
     /// <summary>The scene's event system setting "First Selected": the first pad direction selects it.</summary>

@@ -98,27 +98,19 @@ public class PadTests : GameTest
     }
 
     [Xunit.Fact]
-    public void ByPassScrollViewCopiesEachScrollbarToItsOwn()
+    public void TheCharacterListsTouchLayerFollowsItsProfileScrollView()
     {
         Title();
-        Scrollbar vertical = null, horizontal = null, target = null;
-        LoadScene("ScrollCopy", () =>
-        {
-            GameObject view = UnityHost.SceneObject("Canvas/View", typeof(ScrollRect));
-            ScrollRect rect = view.GetComponent<ScrollRect>();
-            rect.content = UnityHost.SceneObject("Canvas/View/Content").GetComponent<RectTransform>();
-            rect.verticalScrollbar = vertical = UnityHost.SceneObject("Canvas/View/Scrollbar Vertical", typeof(Scrollbar)).GetComponent<Scrollbar>();
-            rect.horizontalScrollbar = horizontal = UnityHost.SceneObject("Canvas/View/Scrollbar Horizontal", typeof(Scrollbar)).GetComponent<Scrollbar>();
-            GameObject other = UnityHost.SceneObject("Canvas/Target", typeof(ScrollRect));
-            other.GetComponent<ScrollRect>().content = UnityHost.SceneObject("Canvas/Target/Content").GetComponent<RectTransform>();
-            target = UnityHost.SceneObject("Canvas/Target/Scrollbar", typeof(Scrollbar)).GetComponent<Scrollbar>();
-            ByPassScrollView copy = view.AddComponent<ByPassScrollView>();
-            Set(copy, "targetScrollViewObj", other);
-        });
-        vertical.value = 0.3f;
-        horizontal.value = 0.9f;
+        Click("Extra"); UnityHost.Frames(3);
+        Click("CharaList");
+        RunUntilScene("CharaList");
+        ScrollRect profile = GameObject.Find("Canvas/CharaList/Normal/Profile").GetComponent<ScrollRect>();
+        profile.verticalScrollbar.value = 0.3f;                // scrolled by the pad
+        profile.content.localPosition = new Vector3(0f, 120f, 0f);
         UnityHost.Frames(2);
-        Assert.Equal(0.3f, target.value);                      // the vertical bar follows the vertical one
+        Transform copy = GameObject.Find("Canvas/CharaList/Touch/Profile").transform;
+        Assert.Equal(0.3f, copy.Find("Scrollbar").GetComponent<Scrollbar>().value);   // the touch layer's copy follows
+        Assert.Equal(120f, copy.Find("Content").localPosition.y);
     }
 
     [Xunit.Fact]
@@ -192,6 +184,4 @@ public class PadTests : GameTest
         Assert.Equal("Next", Selected.name);                   // the press reached the pad button below
         Assert.Equal("next_on", Selected.GetComponent<Image>().sprite.name);
     }
-
-    static void Set(object o, string field, object value) { o.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(o, value); }
 }
