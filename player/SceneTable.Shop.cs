@@ -151,7 +151,8 @@ public static partial class SceneTable
     /// <summary>The buy-gems popup in a screen's Canvas: a copy of the PurchaseGems prefab, hidden until the screen opens it.</summary>
     static GameObject ShopPurchaseGems()
     {
-        GameObject pop = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefab/PurchaseGems"), UnityHost.SceneObject("Canvas").transform);
+        GameObject pop = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefab/PurchaseGems"));
+        pop.transform.SetParent(UnityHost.SceneObject("Canvas").transform, false);
         pop.name = "PurchaseGems";
         pop.SetActive(false);
         return pop;
