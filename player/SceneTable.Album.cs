@@ -70,7 +70,7 @@ public static partial class SceneTable
             CGmode cg = AlbumObject<CGmode>("Canvas/CGmode");
             CommonUI show = AlbumCommonUI("Canvas/Show", null), hide = AlbumCommonUI("Canvas/Hide", "Main");
             string[][] files = { new[] { "still_01", "still_02" }, new[] { "still_03" }, new[] { "still_04" }, new[] { "still_05" }, new[] { "still_06" }, new[] { "still_07", "still_complete" } };
-            string[][] replays = { new[] { "c1_2_02,still_01", "c1_2_02,still_02" }, new[] { "c3_2_02,still_03" }, new[] { "c4_2_02,still_04" }, new[] { "c5_2_02,still_05" }, new[] { "c6_2_02,still_06" }, new[] { "", "" } };
+            string[][] replays = { new[] { "c1_2_02,*still_01", "c1_2_02,*still_02" }, new[] { "c3_2_02,*still_03" }, new[] { "c4_2_02,*still_04" }, new[] { "c5_2_02,*still_05" }, new[] { "c6_2_02,*still_06" }, new[] { "", "" } };
             GameObject[] pages = new GameObject[6], holders = new GameObject[6];
             SetFocusButton[] focus = new SetFocusButton[6];
             for (int p = 0; p < 6; p++)

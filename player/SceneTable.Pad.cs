@@ -37,12 +37,20 @@ public static partial class SceneTable
             Set(appear, "obj", items);
             Set(appear, "delayframe", new[] { 0, 5, 10 });
             EXTRA extraMenu = extra.GetComponent<EXTRA>();
-            extraMenu.returnFocusButtons = new[] { PadItem(extra, "CharaList", null).GetComponent<Button>(), PadItem(extra, "Back", null).GetComponent<Button>() };
-            PadNavigation(extraMenu.returnFocusButtons[0].gameObject, extraMenu.returnFocusButtons[1].gameObject);
+            string[] rooms = { "CGmode", "SceneReplayRoom", "MusicRoom", "MovieRoom" };
+            GameObject[] extraItems = new GameObject[rooms.Length + 2], toRooms = new GameObject[rooms.Length];
+            extraItems[0] = PadItem(extra, "CharaList", null);
+            for (int i = 0; i < rooms.Length; i++) { extraItems[i + 1] = PadItem(extra, rooms[i], null); toRooms[i] = ConfigHidePanel("Canvas/Title/" + rooms[i] + "Hide", rooms[i]); }
+            extraItems[rooms.Length + 1] = PadItem(extra, "Back", null);
+            extraMenu.returnFocusButtons = Array.ConvertAll(extraItems, item => item.GetComponent<Button>());
+            PadNavigation(extraItems);
             ReturnButtonScript returnTo = UnityHost.SceneObject("Canvas/Title/Extra/Return", typeof(ReturnButtonScript)).GetComponent<ReturnButtonScript>();
-            Button(extraMenu.returnFocusButtons[0].gameObject, () => { extraMenu.SetReturnFocus(0); returnTo.SetReturnScene(); extraUI.ChangeUI(toChara); });
-            Button(extraMenu.returnFocusButtons[1].gameObject, () => extraUI.ChangeUI(normal));
+            Button(extraItems[0], () => { extraMenu.SetReturnFocus(0); returnTo.SetReturnScene(); extraUI.ChangeUI(toChara); });
+            for (int i = 0; i < rooms.Length; i++) { int no = i; Button(extraItems[i + 1], () => { extraMenu.SetReturnFocus(no + 1); extraUI.ChangeUI(toRooms[no]); }); }
+            Button(extraItems[rooms.Length + 1], () => extraUI.ChangeUI(normal));
             foreach (GameObject panel in new[] { show, hide, toName, toConfig, extra, toChara }) panel.SetActive(false);
+            foreach (GameObject panel in toRooms) panel.SetActive(false);
+            extra.AddComponent<SetFocusButton>().SetfocusValue(extraMenu.returnFocusButtons[0]);   // opened, the panel selects its first item
             // the frame for the display's shape (4:3, 3:2, 16:9): ChangeUICheckDisplay shows the one that fits
             ChangeUICheckDisplay frames = UnityHost.SceneObject("Canvas/Frame", typeof(ChangeUICheckDisplay)).GetComponent<ChangeUICheckDisplay>();
             foreach (string f in new[] { "UI43", "UI32", "UI169" }) Set(frames, f, UnityHost.SceneObject("Canvas/Frame/" + f));

@@ -3,7 +3,8 @@
 // by the player and the tests; requests arrive as NBPT_SERVER rewrites them (http://127.0.0.1:PORT/<host>/<path>).
 // The API answers each endpoint from one JSON file, GameServer/api/<endpoint>.json next to the binaries (a new
 // player's data; an answer for one posted ID: <endpoint>#<ID>.json; a few answers change once the game has posted
-// what changes them: <endpoint>@<posted endpoint>.json, remembered in the store's api-posted.txt);
+// what changes them: <endpoint>@<posted endpoint>[@...].json, an endpoint posted with an ID also as <endpoint>#<ID>,
+// remembered in the store's api-posted.txt);
 // the tools' servers keep what the tools upload in <dataFolder>-tools and answer lists, data, counts and deletes
 // from it. Answer/Reset/Requests are the tests' own hooks; nothing in src/ calls them.
 using System;
@@ -122,13 +123,22 @@ public static class GameServer
                 // an answer for one posted ID where one ships: "<endpoint>#<posted value>.json" (the prologue's finish)
                 foreach (string v in form.Values)
                     if (v.Length > 0 && v.IndexOfAny(Path.GetInvalidFileNameChars()) < 0 && File.Exists(Path.ChangeExtension(file, null) + "#" + v + ".json")) { file = Path.ChangeExtension(file, null) + "#" + v + ".json"; break; }
-                // the server's only memory: once the game has posted P, the answer "<endpoint>@<P>.json" (P's "/" as "_")
-                // stands for this endpoint where one ships (an event joined, a story read); the latest such P counts
+                // the server's only memory: once the game has posted P (an endpoint, or "<endpoint>#<ID>" for each posted ...ID field),
+                // the answer "<endpoint>@<P>.json" (P's "/" as "_") stands for this endpoint where one ships (an event joined, a story
+                // read), "<endpoint>@<P>@<Q>.json" once both are; the one whose latest P was posted last counts, then the one naming more
                 lock (gate)
                 {
-                    foreach (string p in Enumerable.Reverse(posted))
-                        if (File.Exists(Path.ChangeExtension(file, null) + "@" + p.Replace('/', '_') + ".json")) { file = Path.ChangeExtension(file, null) + "@" + p.Replace('/', '_') + ".json"; break; }
-                    if (!posted.Contains(endpoint)) { posted.Add(endpoint); Directory.CreateDirectory(toolsFolder); File.AppendAllLines(PostedFile, new[] { endpoint }); }
+                    string stem = Path.GetFileNameWithoutExtension(file);
+                    int bestAt = -1, bestParts = 0;
+                    foreach (string f in Directory.Exists(Path.GetDirectoryName(file)) ? Directory.GetFiles(Path.GetDirectoryName(file), stem + "@*.json") : new string[0])
+                    {
+                        string[] parts = Path.GetFileNameWithoutExtension(f).Substring(stem.Length + 1).Split('@');
+                        int[] at = parts.Select(part => posted.FindIndex(p => p.Replace('/', '_') == part)).ToArray();
+                        if (at.Min() < 0 || at.Max() < bestAt || (at.Max() == bestAt && parts.Length <= bestParts)) continue;
+                        file = f; bestAt = at.Max(); bestParts = parts.Length;
+                    }
+                    foreach (string p in form.Where(f => f.Key.EndsWith("ID") && f.Value.Length > 0).Select(f => endpoint + "#" + f.Value).Prepend(endpoint))
+                        if (!posted.Contains(p)) { posted.Add(p); Directory.CreateDirectory(toolsFolder); File.AppendAllLines(PostedFile, new[] { p }); }
                 }
                 if (json == null && File.Exists(file)) json = File.ReadAllText(file);
                 if (json == null) { status = 404; json = "{\"errors\":\"not found\"}"; }

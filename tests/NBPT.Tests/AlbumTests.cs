@@ -40,62 +40,118 @@ public class AlbumTests : GameTest
         return Object.FindObjectsOfTypeAll<Text>().Where(t => t.gameObject.activeInHierarchy).First(t => t.text == title && t.gameObject.activeInHierarchy).transform.parent.GetComponent<Button>();
     }
 
-    [Xunit.Fact]
-    public void StoryAlbumListsReadStoriesSideStoriesAndTipsAndReplaysAStoryInMain()
+    /// <summary>A player past the prologue taps the title: the digest plays, the name is kept, and the story hub reads the
+    /// common route's first story (mc_1_01) in Main; back on Story, the footer's menu.</summary>
+    void ReadFirstStory()
     {
-        GameServer.Answer("user/storystatus/get", "{\"scenarioData\":[{\"storyID\":\"main_story_chara_1\",\"stages\":[{\"stageID\":\"c1_stage1\",\"stage\":1,\"scenarios\":[{\"scenarioID\":\"c1_1_01\",\"story\":1,\"read\":true},{\"scenarioID\":\"c1_1_02\",\"story\":2,\"read\":false}]}]}]}");
-        GameServer.Answer("user/stage/get", "{\"scenarios\":[{\"scenarioID\":\"c1_1_01\",\"title\":\"第1話\",\"story\":1,\"readRoute1\":true,\"readRoute2\":false},{\"scenarioID\":\"c1_1_02\",\"title\":\"第2話\",\"story\":2,\"readRoute1\":false,\"readRoute2\":false}]}");
-        GameServer.Answer("user/sidestory/get", "{\"sideStories\":[{\"sideStoryID\":\"side_gacha_01\",\"characterIDs\":[\"chara_01\"],\"title\":\"雨の日の約束\",\"category\":\"gacha\",\"have\":true,\"read\":false},{\"sideStoryID\":\"side_event_01\",\"characterIDs\":[\"chara_02\"],\"title\":\"花火の夜\",\"category\":\"event\",\"have\":false,\"read\":false}]}");
-        GameServer.Answer("user/scenario/start", "{\"scenarioID\":\"c1_1_01\",\"route1ScenarioData\":\"a\",\"route2ScenarioData\":\"b\",\"readRoute1\":true,\"readRoute2\":false}");
-        Open("ScenarioAlbum");
-        Assert.NotNull(GameObject.Find("Canvas/TAB1/GachaNew"));      // an unread side story marks its tab
-        Assert.Null(GameObject.Find("Canvas/TAB1/EventNew"));        // one not had does not
-        Click("Gacha"); UnityHost.Frames(2);
+        foreach (string key in new[] { "nbpt_first_startup", "nbpt_first_privacy_policy", "nbpt_prologue" }) PlayerPrefs.SetInt(key, 1);
+        NBPTMainSystem.SaveLoginBonusTime();
+        PlayerPrefs.Save();
+        StartGame();
+        RunUntilScene("Top");
+        Click("TapToStart");
+        PlayScenario();                                                         // the digest
+        RunUntilScene("ChangeName");
+        UnityHost.Frames(5);
+        Tap("EnterButton");
+        Tap("CloseButton");
+        RunUntilScene("Story");
+        Tap("CloseButton");
+        Tap("StartButton");
+        RunUntilScene("StorySelectRoute");
+        Tap("Normal/RouteButton");
+        PlayScenario();
+        RunUntilScene("Story");
+        RunUntil(() => GameObject.Find("IncreasedAffection(Clone)") != null, "the affection popup");
+        Command("call IncrasedAffectionManager.DestroyObject IncreasedAffection(Clone)");
+        UnityHost.Frames(30);
+        Tap("SelectCharacterButton");                                          // the heroine, then MyPage
+        RunUntilScene("SelectCharacter");
+        Tap("CloseButton");
+        Tap("Chara1");
+        Tap("YesButton");
+        RunUntilScene("MyPage");
+        ToMenu();
+    }
+
+    static void ToMenu() { Tap("Footer/MenuTab"); To("Menu"); }
+    static void To(string scene) { RunUntilScene(scene); UnityHost.Frames(30); }
+
+    /// <summary>A tap, once the screen takes input again (the game turns its EventSystem off while it loads or posts).</summary>
+    static void Tap(string name)
+    {
+        RunUntil(() => NBPTMainSystem.eventSystemObj.activeSelf && !ChangeSceneAsync.isProcessing && GameObject.Find(name) != null, name + " never came");
+        Click(name);
+    }
+
+    [Xunit.Fact]
+    public void StoryReadInPlayReplaysFromTheStoryAlbumAndComesBack()
+    {
+        ReadFirstStory();
+        Tap("ScenarioAlbumButton");
+        RunUntilScene("ScenarioAlbum");
+        UnityHost.Frames(5);
+        Button stage = Object.FindObjectsOfTypeAll<Text>().Where(t => t.gameObject.activeInHierarchy && t.text == "第1章").Select(t => t.transform.parent.GetComponent<Button>()).First(b => b.interactable);
+        stage.onClick.Invoke();                                                 // the common route's first stage
+        RunUntil(() => Show().Contains("第2話"), "the stage's stories");
+        Assert.False(Row("第2話").interactable);                                 // not read yet
+        Row("第1話").onClick.Invoke();
+        RunUntil(() => GameObject.Find("Canvas/POPUP_SelectRoute") != null, "route choice");
+        Assert.False(GameObject.Find("Canvas/POPUP_SelectRoute/HappyRouteButton").GetComponent<Button>().interactable);
+        Click("NormalRouteButton");
+        RunUntilScene("Main");
+        Assert.Equal("mc_1_01", NBPTMainSystem.scenarioStart.scenarioID);
+        Assert.Contains("「じゃあ、行こうか。」", ReturnFromMain("ScenarioAlbum"));
+        Assert.Contains("第1話", Show());                                        // back on the stage's stories
+        Click("Tips"); Click("Chara2"); UnityHost.Frames(2);
+        Assert.DoesNotContain("心のヒント1", Show());
+        Row("心のヒント2").onClick.Invoke(); UnityHost.Frames(2);
+        Assert.Contains("深呼吸をして", Show());                                  // a tip opens in the dialog
+    }
+
+    [Xunit.Fact]
+    public void SideStoriesWonAtTheGachaOrTradedShowInTheirAlbumTabsAndReplay()
+    {
+        ReadFirstStory();
+        Tap("Footer/GachaTab");
+        To("Gacha");
+        Tap("OneDrawButton");
+        RunUntil(() => Show().Contains("DrawItemListPOPUP/Scroll/Content/Enable(Clone)/Title: \"雨の日の約束\""), "no draw result");
+        Tap("DrawItemListPOPUP/CloseButton");
+        ToMenu();
+        Tap("TradeButton");
+        To("Trade");
+        Tap("TradeButton");                                                     // 蒼真's side story for 100 points
+        RunUntil(() => GameObject.Find("Canvas/TradePOPUP") != null, "no trade");
+        ToMenu();
+        Tap("ScenarioAlbumButton");
+        RunUntilScene("ScenarioAlbum");
+        UnityHost.Frames(5);
+        Assert.NotNull(GameObject.Find("Canvas/TAB1/GachaNew"));                // unread: the tabs are marked
+        Assert.NotNull(GameObject.Find("Canvas/TAB1/TradeNew"));
+        Click("Trade"); Click("All"); UnityHost.Frames(2);
+        Assert.Contains("放課後の図書室", Show());
+        Click("Event"); UnityHost.Frames(2);
+        Assert.Contains("獲得済みのストーリーはありません", Show());
+        Click("Gacha"); Click("Chara1"); UnityHost.Frames(2);
         Row("雨の日の約束").onClick.Invoke();
         RunUntilScene("Main");
         Assert.True(NBPTMainSystem.isSideStoryPlay);
         ReturnFromMain("ScenarioAlbum");                                        // Stopover reports the side story finished
         Assert.Contains(GameServer.Requests, r => r.Key == "user/sidestory/finish" && r.Value["sideStoryID"] == "side_gacha_01");
         Assert.Contains("雨の日の約束", Show());                                  // and the album comes back on the gacha tab
-        Click("Story"); UnityHost.Frames(2);
-
-        // stories: the common route (nothing read: locked) and 蒼真's route (stage 1 begun)
-        Button[] stages = Object.FindObjectsOfTypeAll<Text>().Where(t => t.gameObject.activeInHierarchy).Where(t => t.text == "第1章").Select(t => t.transform.parent.GetComponent<Button>()).ToArray();
-        Assert.Equal(new[] { false, true }, stages.Select(b => b.interactable).OrderBy(b => b).ToArray());
-        stages.First(b => b.interactable).onClick.Invoke();
-        RunUntil(() => Show().Contains("第2話"), "the stage's scenarios");
-        Assert.Contains(GameServer.Requests, r => r.Key == "user/stage/get" && r.Value["stageID"] == "c1_stage1");
-        Assert.False(Row("第2話").interactable);
-        Row("第1話").onClick.Invoke();                                          // both routes exist: the route choice pops up
-        RunUntil(() => GameObject.Find("Canvas/POPUP_SelectRoute") != null, "route choice");
-        Click("NormalRouteButton");
-        RunUntilScene("Main");
-        Assert.Equal(1, NBPTMainSystem.scenarioStart.routeChoice);
-        Assert.Equal("ScenarioAlbum", ADVManager.returnScene);
-        ReturnFromMain("ScenarioAlbum");                                        // back on the stage's scenario list
-        Assert.Contains("第1話", Show());
-
-        Click("Gacha"); Click("All"); UnityHost.Frames(2);
-        Assert.Contains("雨の日の約束", Show());
-        Click("Event"); UnityHost.Frames(2);
-        Assert.Contains("獲得済みのストーリーはありません", Show());
-        Click("Tips"); Click("Chara2"); UnityHost.Frames(2);
-        Assert.DoesNotContain("心のヒント1", Show());
-        Row("心のヒント2").onClick.Invoke(); UnityHost.Frames(2);
-        Assert.Contains("深呼吸をして", Show());                                  // a tip opens in the dialog
-        Click("CloseButton");
-
     }
 
     [Xunit.Fact]
-    public void ImageAlbumShowsEachHeroinesStillsAndOpensAnUnlockedOne()
+    public void ImageAlbumUnlocksTheStillOfAStoryReadAndOpensIt()
     {
-        GameServer.Answer("user/still/get", "{\"stills\":[{\"stillID\":\"still_01\",\"title\":\"蒼真との思い出\",\"characterID\":\"chara_01\",\"characterIDs\":[\"chara_01\"],\"imagePath\":\"still/still_01.png\",\"enable\":true},{\"stillID\":\"still_02\",\"title\":\"律との思い出\",\"characterID\":\"chara_02\",\"characterIDs\":[\"chara_02\"],\"imagePath\":\"still/still_02.png\",\"enable\":false}]}");
-        Open("ImageAlbum");
+        ReadFirstStory();                                                       // its ending shows still_01
+        Tap("ImageAlbumButton");
+        RunUntilScene("ImageAlbum");
+        UnityHost.Frames(5);
         Assert.Contains("StillFrame(Clone)/Button/Text: \"蒼真との思い出\"", Show());
         Click("Chara2"); UnityHost.Frames(2);
         Assert.Contains("StillFrameUnhave(Clone)/Button/Text: \"律との思い出\"", Show());
-        Assert.DoesNotContain("蒼真", Show());
         Click("Chara1"); UnityHost.Frames(2);
         Row("蒼真との思い出").onClick.Invoke();
         Assert.True(GameObject.Find("Canvas/CGView").activeSelf);
@@ -103,20 +159,33 @@ public class AlbumTests : GameTest
         Assert.Null(GameObject.Find("Canvas/CGView"));
     }
 
+    /// <summary>The console title's test scenario hook (CommonUI.TestScenarioButton) plays a scenario in Main from its start;
+    /// its end goes back to the title, whose Extra panel opens the rooms.</summary>
+    static void PlayOnTitleAndOpen(string scenario, string room)
+    {
+        Command("scene Title"); UnityHost.Frames(30);
+        Command("call CommonUI.TestScenarioButton " + scenario);
+        Command("scene Main");
+        PlayScenario();
+        RunUntilScene("Title"); UnityHost.Frames(30);
+        Click("Extra"); UnityHost.Frames(3);
+        Click(room);
+        RunUntilScene(room); UnityHost.Frames(40);
+    }
+
     [Xunit.Fact]
-    public void CGGalleryShowsUnlockedStillsPagesThroughThemAndReplaysAStillSceneBackToTheGallery()
+    public void CGGalleryShowsTheStillsSeenPagesThroughThemAndReplaysAStillSceneBackToTheGallery()
     {
         StartGame();
-        ADVManager.AlreadyRead_CG["still_01"] = 1; ADVManager.AlreadyRead_CG["still_03"] = 1; // as Main records a still it shows
-        SceneManager.LoadScene("CGmode"); UnityHost.Frames(40);
-        Assert.Contains("Canvas/Show/Count: \"2\"", Show());
-        Image locked = GameObject.Find("Buttons/still_02").GetComponent<Image>(), open = GameObject.Find("Buttons/still_01").GetComponent<Image>();
-        Assert.NotSame(locked.sprite, open.sprite);                              // the locked one shows noImage
-
-        Click("still_02"); UnityHost.Frame();
+        RunUntilScene("PrivacyPolicy");
+        PlayOnTitleAndOpen("c3_2_02", "CGmode");                                // its [ev file=still_03] records the still
+        Assert.Contains("Canvas/Show/Count: \"1\"", Show());
+        Image locked = GameObject.Find("Buttons/still_01").GetComponent<Image>();
+        Click("still_01"); UnityHost.Frame();
         Assert.Null(GameObject.Find("Canvas/CGView"));                           // locked: no viewer
-        Command("key T"); UnityHost.Frame();                                     // next page: 律 (one still)
+        Command("key T"); UnityHost.Frame();                                     // next page: still_03
         Assert.NotNull(GameObject.Find("Page2"));
+        Assert.NotSame(locked.sprite, GameObject.Find("Buttons/still_03").GetComponent<Image>().sprite);   // the locked one shows noImage
         Click("still_03"); UnityHost.Frames(40);
         Assert.NotNull(GameObject.Find("Canvas/CGView"));
         Command("key T"); UnityHost.Frames(40);                                  // next still wraps within this page's one still
@@ -131,7 +200,7 @@ public class AlbumTests : GameTest
         Assert.Contains("「きれいだろう？」", shown);
         Assert.DoesNotContain("見せたいもの", shown);
         Assert.DoesNotContain("また来よう", shown);
-        Assert.Contains("Canvas/Show/Count: \"2\"", Show());
+        Assert.Contains("Canvas/Show/Count: \"1\"", Show());
         ADVManager.isNormalPlay = true;
     }
 
@@ -139,8 +208,8 @@ public class AlbumTests : GameTest
     public void SceneReplayRoomListsEachHeroinesReadScenesAndReplaysOneInMain()
     {
         StartGame();
-        ADVManager.AlreadyRead_Scenario["replay_c2_2_02"] = 1;                 // as Main's @replayflag records it
-        SceneManager.LoadScene("SceneReplayRoom"); UnityHost.Frames(2);
+        RunUntilScene("PrivacyPolicy");
+        PlayOnTitleAndOpen("c2_2_02", "SceneReplayRoom");                       // its @replayflag unlocks the scene
         Assert.Contains("bt01/Text: \"？？？？？？？？？？？？？\"", Show());
         Click("CharaR"); UnityHost.Frame();
         Assert.NotNull(GameObject.Find("Canvas/Show/Chara2"));
