@@ -29,6 +29,59 @@ public class EventTests : GameTest
         To(joined && route == null ? "EventRoute" : "Event");
     }
 
+    /// <summary>A player past the prologue taps the title, reads the digest, keeps the name, reads the first story, picks 蒼真 and
+    /// reaches MyPage; the
+    /// footer's EventButton opens the event list, where the player joins and reads the event's prologue: the route choice.</summary>
+    void JoinFromTheStart()
+    {
+        foreach (string key in new[] { "nbpt_first_startup", "nbpt_first_privacy_policy", "nbpt_prologue" }) PlayerPrefs.SetInt(key, 1);
+        NBPTMainSystem.SaveLoginBonusTime();
+        PlayerPrefs.Save();
+        StartGame();
+        RunUntilScene("Top");
+        Click("TapToStart");
+        PlayScenario();                                        // the digest
+        To("ChangeName");
+        Tap("EnterButton");
+        Tap("CloseButton");
+        To("Story");
+        Tap("CloseButton");
+        Tap("StartButton");                                    // the common route's first story
+        To("StorySelectRoute");
+        Tap("Normal/RouteButton");
+        PlayScenario();
+        To("Story");
+        Tap("SelectCharacterButton");
+        To("SelectCharacter");
+        Tap("CloseButton");
+        Tap("Chara1");
+        Tap("YesButton");
+        To("MyPage");
+        Tap("Footer/EventButton");
+        To("Event");
+        Tap("JoinButton");
+        PlayScenario();
+        To("EventRoute");
+    }
+
+    /// <summary>A tap, once the screen takes input again (the game turns its EventSystem off while it loads or posts).</summary>
+    static void Tap(string name)
+    {
+        RunUntil(() => NBPTMainSystem.eventSystemObj.activeSelf && !ChangeSceneAsync.isProcessing && GameObject.Find(name) != null, name + " never came");
+        Click(name);
+    }
+
+    /// <summary>EventMain's next story behind its story points: refilled with a gem, then read.</summary>
+    static void ReadNextStory()
+    {
+        Tap("StoryButton");
+        To("EventAffection");
+        Tap("ReplenishButton");
+        Refill("IncrasedEventAffectionManager");
+        Tap("ClearButton");
+        PlayScenario();
+    }
+
     /// <summary>The server has the player in the event (its answers are a new player's).</summary>
     static void Joined() { GameServer.Answer("event/get", Api("event/get").Replace("\"status\": 0", "\"status\": 1")); }
     static void To(string scene) { RunUntilScene(scene); UnityHost.Frames(3); }
@@ -79,9 +132,9 @@ public class EventTests : GameTest
     }
 
     [Xunit.Fact]
-    public void RouteChoiceOfAHeroineLeadsToEventMain()
+    public void RouteChoiceOfAHeroineLeadsToEventMainAndHerFirstStory()
     {
-        Start(true);
+        JoinFromTheStart();
         Assert.Contains("クリア状況", Show());
         Click("Tab2");
         UnityHost.Frames(2);
@@ -89,6 +142,10 @@ public class EventTests : GameTest
         To("EventMain");
         Assert.Equal("event01_chara_02", PlayerPrefs.GetString("nbpt_event_route_id"));
         Assert.Contains("Canvas/HeadLine: \"東雲律ルート　祭りの始まり\"", Show());
+        ReadNextStory();
+        Assert.Equal("event01_chara_02_1_01", NBPTMainSystem.eventScenarioEnd_Post.scenarioID);
+        To("EventMain");
+        Assert.Empty(UnityHost.Exceptions);
     }
 
     [Xunit.Fact]
@@ -195,22 +252,15 @@ public class EventTests : GameTest
     [Xunit.Fact]
     public void EndingRouteChoiceAndTheEndingsRewards()
     {
-        string ends = "[{'eventScenarioID':'event01_chara_01_happy_01','route1RequiredMissionPoint':0,'route1RequiredStoryPoint':10,'stage':100},"
-            + "{'eventScenarioID':'event01_chara_01_normal_01','route1RequiredMissionPoint':0,'route1RequiredStoryPoint':10,'stage':200}]";
-        GameServer.Answer("event/status", Status(ends, 10));
-        Start(true, "event01_chara_01");
-        Click("JoiningButton");
+        JoinFromTheStart();
+        Click("DecideButton");                                 // 蒼真's route
         To("EventMain");
-        Click("StoryButton");
+        ReadNextStory();                                       // its last story: the endings are offered
         To("EventEndRoute");
         Assert.Contains("NeedPoint/Text: \"必要ポイント　0\"", Show());
         Click("Tab2"); // the normal ending
         UnityHost.Frames(2);
         Click("DecideButton");
-        GameServer.Answer("event/status", Status(null, 10));
-        GameServer.Answer("event/scenario/end", Api("event/scenario/end").Replace("\"clearPresentID\": \"\"", "\"clearPresentID\": \"end_present\"").Replace("\"specialPresentIDs\": []", "\"specialPresentIDs\": [\"diamond\"]"));
-        GameServer.Answer("user/present/get", "{'presents':[{'presentID':'end_present','presentTitle':'ノーマルエンド報酬','presentDescription':'蒼真のスチル','presentImagePath':'present/still.png','items':[]},"
-            .Replace('\'', '"') + Api("user/present/get").Substring(Api("user/present/get").IndexOf('[') + 1));
         PlayScenario();
         Assert.Equal("event01_chara_01_normal_01", NBPTMainSystem.eventScenarioEnd_Post.scenarioID);
         To("EventEndingAfter");

@@ -48,6 +48,23 @@ public class PadTests : GameTest
     }
 
     [Xunit.Fact]
+    public void ExtraOpensByPadOnItsFirstItemAndLeadsToTheRooms()
+    {
+        Title();
+        Keys("Ddown", "Ddown", "Ddown", "Submit");             // NewGame, Config, Extra: the panel opens
+        Assert.Equal("CharaList", Selected.name);              // on its first item
+        Keys("Ddown", "Ddown", "Ddown");                       // CGmode, SceneReplayRoom, MusicRoom
+        Assert.Equal("MusicRoom", Selected.name);
+        Keys("Submit");
+        RunUntilScene("MusicRoom");
+        Command("scene Title"); UnityHost.Frames(30);
+        Click("Extra"); UnityHost.Frames(3);
+        Assert.Equal("MusicRoom", Selected.name);              // EXTRA keeps each room's return focus
+        Click("MovieRoom");
+        RunUntilScene("MovieRoom");
+    }
+
+    [Xunit.Fact]
     public void NameEntryGridTypesDeletesAndDecides()
     {
         Title();
