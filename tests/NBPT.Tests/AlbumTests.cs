@@ -40,16 +40,18 @@ public class AlbumTests : GameTest
         return Object.FindObjectsOfTypeAll<Text>().Where(t => t.gameObject.activeInHierarchy).First(t => t.text == title && t.gameObject.activeInHierarchy).transform.parent.GetComponent<Button>();
     }
 
-    /// <summary>A player past the prologue taps the title: the digest plays, the name is kept, and the story hub reads the
-    /// common route's first story (mc_1_01) in Main; back on Story, the footer's menu.</summary>
+    /// <summary>A new player's start: the prologue, the heroine (蒼真), the digest, the name kept, then the story hub reads 蒼真's
+    /// first story (c1_1_01) in Main; the heroine confirmed again, MyPage, and the footer's menu.</summary>
     void ReadFirstStory()
     {
-        foreach (string key in new[] { "nbpt_first_startup", "nbpt_first_privacy_policy", "nbpt_prologue" }) PlayerPrefs.SetInt(key, 1);
         NBPTMainSystem.SaveLoginBonusTime();
-        PlayerPrefs.Save();
         StartGame();
-        RunUntilScene("Top");
-        Click("TapToStart");
+        RunUntilScene("PrivacyPolicy");
+        Tap("AgreeButton");
+        PlayScenario();                                                         // the prologue
+        RunUntilScene("SelectCharacter");
+        Tap("CloseButton");                                                     // the first-time note
+        PickSoma();
         PlayScenario();                                                         // the digest
         RunUntilScene("ChangeName");
         UnityHost.Frames(5);
@@ -58,24 +60,22 @@ public class AlbumTests : GameTest
         RunUntilScene("Story");
         Tap("CloseButton");
         Tap("StartButton");
+        Tap("YesButton");                                                       // "read it again?": the server counts the common route read
         RunUntilScene("StorySelectRoute");
         Tap("Normal/RouteButton");
+        Tap("YesButton");
         PlayScenario();
         RunUntilScene("Story");
         RunUntil(() => GameObject.Find("IncreasedAffection(Clone)") != null, "the affection popup");
         Command("call IncrasedAffectionManager.DestroyObject IncreasedAffection(Clone)");
-        UnityHost.Frames(30);
-        Tap("SelectCharacterButton");                                          // the heroine, then MyPage
-        RunUntilScene("SelectCharacter");
-        Tap("CloseButton");
-        Tap("Chara1");
-        Tap("YesButton");
+        Tap("SelectCharacterButton");
+        PickSoma();
         RunUntilScene("MyPage");
+        UnityHost.Frames(30);
         ToMenu();
     }
 
-    static void ToMenu() { Tap("Footer/MenuTab"); To("Menu"); }
-    static void To(string scene) { RunUntilScene(scene); UnityHost.Frames(30); }
+    static void PickSoma() { RunUntilScene("SelectCharacter"); Tap("SelectCharacter/Chara1"); Tap("YesButton"); }
 
     /// <summary>A tap, once the screen takes input again (the game turns its EventSystem off while it loads or posts).</summary>
     static void Tap(string name)
@@ -84,6 +84,9 @@ public class AlbumTests : GameTest
         Click(name);
     }
 
+    static void ToMenu() { Tap("Footer/MenuTab"); To("Menu"); }
+    static void To(string scene) { RunUntilScene(scene); UnityHost.Frames(30); }
+
     [Xunit.Fact]
     public void StoryReadInPlayReplaysFromTheStoryAlbumAndComesBack()
     {
@@ -91,16 +94,18 @@ public class AlbumTests : GameTest
         Tap("ScenarioAlbumButton");
         RunUntilScene("ScenarioAlbum");
         UnityHost.Frames(5);
-        Button stage = Object.FindObjectsOfTypeAll<Text>().Where(t => t.gameObject.activeInHierarchy && t.text == "第1章").Select(t => t.transform.parent.GetComponent<Button>()).First(b => b.interactable);
-        stage.onClick.Invoke();                                                 // the common route's first stage
-        RunUntil(() => Show().Contains("第2話"), "the stage's stories");
+        Click("UnReadButton"); UnityHost.Frames(2);                            // unread only: 蒼真's first stage, begun
+        Row("第1章").onClick.Invoke();
+        RunUntil(() => Show().Contains("第2話") && !Show().Contains("第1話"), "the stage's unread stories");
+        Click("UnReadButton");                                                  // all of them
+        RunUntil(() => Show().Contains("第1話"), "the stage's stories");
         Assert.False(Row("第2話").interactable);                                 // not read yet
         Row("第1話").onClick.Invoke();
         RunUntil(() => GameObject.Find("Canvas/POPUP_SelectRoute") != null, "route choice");
         Assert.False(GameObject.Find("Canvas/POPUP_SelectRoute/HappyRouteButton").GetComponent<Button>().interactable);
         Click("NormalRouteButton");
         RunUntilScene("Main");
-        Assert.Equal("mc_1_01", NBPTMainSystem.scenarioStart.scenarioID);
+        Assert.Equal("c1_1_01", NBPTMainSystem.scenarioStart.scenarioID);
         Assert.Contains("「じゃあ、行こうか。」", ReturnFromMain("ScenarioAlbum"));
         Assert.Contains("第1話", Show());                                        // back on the stage's stories
         Click("Tips"); Click("Chara2"); UnityHost.Frames(2);
