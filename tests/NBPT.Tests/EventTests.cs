@@ -30,8 +30,8 @@ public class EventTests : GameTest
     }
 
     /// <summary>A player past the prologue taps the title, reads the digest, keeps the name, reads the first story, picks 蒼真 and
-    /// reaches MyPage; the
-    /// footer's EventButton opens the event list, where the player joins and reads the event's prologue: the route choice.</summary>
+    /// reaches MyPage; the footer's EventButton opens the event list, where the player joins and reads the event's prologue: the
+    /// route choice.</summary>
     void JoinFromTheStart()
     {
         foreach (string key in new[] { "nbpt_first_startup", "nbpt_first_privacy_policy", "nbpt_prologue" }) PlayerPrefs.SetInt(key, 1);
