@@ -193,7 +193,7 @@ public class AlbumTests : GameTest
         Assert.NotSame(locked.sprite, GameObject.Find("Buttons/still_03").GetComponent<Image>().sprite);   // the locked one shows noImage
         Click("still_03"); UnityHost.Frames(40);
         Assert.NotNull(GameObject.Find("Canvas/CGView"));
-        Command("key T"); UnityHost.Frames(40);                                  // next still wraps within this page's one still
+        Command("key T"); UnityHost.Frames(40);                                  // next still: still_04 is locked, so back to still_03
         Assert.Empty(UnityHost.Exceptions);
 
         Command("key A");                                                       // replay the still's scene
