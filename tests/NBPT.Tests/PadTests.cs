@@ -89,6 +89,12 @@ public class PadTests : GameTest
         Assert.Equal("らんか", ADVManager.playername);
         RunUntilScene("RouteSelect");                          // the route choice: SelectCharacter's first-time note
         RunUntil(() => Show().Contains("次の画面でストーリーを進めたいキャラクターを選んでください。"), "no route choice");
+        Click("CloseButton");
+        UnityHost.Frames(60);
+        Click("Canvas/SelectCharacter/Chara1");                // Stopover fetched character/get on the way
+        RunUntil(() => Show().Contains("桐生 蒼真でよろしいですか？"), "no route dialog");
+        Click("YesButton");
+        RunUntilScene("Story");
     }
 
     [Xunit.Fact]

@@ -337,6 +337,10 @@ public class Stopover : MonoBehaviour
                     nextScene = "EventEndRoute";
                 }
                 break;
+            case "RouteSelect":
+                co = MyWebRequest.Post("character/get", MyWebRequest.ErrorDialogType.OK_RETRY);
+                yield return StartCoroutine(co);
+                break;
             case "Story":
                 if(NBPTMainSystem.isSideStoryPlay)
                 {
