@@ -197,6 +197,7 @@ public class CreateStoryManager : MonoBehaviour
         {
             ADVManager.BoolDic["StoryManager"] = false;
         }
+        NBPTMainSystem.scenarioStart = null;
 
         GetScenarioList();
     }

@@ -44,6 +44,15 @@ public abstract class GameTest : IDisposable
     /// <summary>Starts the game as `dotnet run --project player` does (a restart keeps the data folder).</summary>
     protected void StartGame() { Program.Start(dataFolder); }
 
+    /// <summary>The app started again on the same device (data folder kept).</summary>
+    protected void Restart()
+    {
+        UnityHost.Reset(dataFolder);
+        GameServer.Reset();
+        SceneTable.Register();
+        StartGame();
+    }
+
     /// <summary>A scene built as the scene table builds one, loaded and run for a frame.</summary>
     protected void LoadScene(string name, Action build)
     {

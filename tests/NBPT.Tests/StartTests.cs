@@ -13,15 +13,6 @@ public class StartTests : GameTest
 {
     public StartTests() { FakeStore.Reset(); }
 
-    /// <summary>The app started again on the same device (data folder kept).</summary>
-    void Restart()
-    {
-        UnityHost.Reset(dataFolder);
-        GameServer.Reset();
-        SceneTable.Register();
-        StartGame();
-    }
-
     static bool Posted(string endpoint, string field = null, string value = null)
     {
         return GameServer.Requests.Any(r => r.Key == endpoint && (field == null || r.Value.TryGetValue(field, out string v) && v == value));

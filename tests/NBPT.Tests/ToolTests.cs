@@ -13,10 +13,12 @@ public class ToolTests : GameTest
 {
     string Store { get { return dataFolder + "-tools"; } }
 
-    /// <summary>The game started, then the tool's entry scene opened (the studio opens its tools directly).</summary>
-    void Open(string scene)
+    /// <summary>The game started, then the tool's entry scene opened (the studio opens its tools directly).
+    /// On a later start the player is registered and the prologue still pending: Loading starts it in Main.</summary>
+    void Open(string scene, bool laterStart = false)
     {
         StartGame();
+        if (laterStart) { RunUntilScene("PrivacyPolicy"); Restart(); RunUntilScene("Main"); }
         UnityHost.Frame();
         Command("scene " + scene);
     }
@@ -65,7 +67,7 @@ public class ToolTests : GameTest
     [Xunit.Fact]
     public void StoryPreviewPlaysInMainAndTheToolComesBackWithItsInputs()
     {
-        Open("StoryManager");
+        Open("StoryManager", laterStart: true);
         Type("inputfield_honbun01", "おはよう。");
         Pick("dropdown_honbun01Select", "Item 1: 選択肢あり");
         Type("inputfield_honbun01Select01", "一緒に行こう。");
@@ -87,7 +89,7 @@ public class ToolTests : GameTest
     [Xunit.Fact]
     public void EventToolsKeepEventsTheirRoutesAndRouteScenarios()
     {
-        Open("EventList");
+        Open("EventList", laterStart: true);
         Tap("NewButton", "EventManager");
         Type("inputfield_Managementid", "ev_summer");
         Type("inputfield_eventName", "夏祭り");

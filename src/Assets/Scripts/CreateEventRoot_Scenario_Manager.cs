@@ -154,6 +154,7 @@ public class CreateEventRoot_Scenario_Manager : MonoBehaviour
         if (!isGetValue) {
             ADVManager.BoolDic ["EventRoot_Scenario_Manager"] = false;
         }
+        NBPTMainSystem.scenarioStart = null;
 
         GetScenarioList ();
     }
