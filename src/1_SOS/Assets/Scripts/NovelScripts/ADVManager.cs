@@ -259,7 +259,10 @@ public partial class ADVManager : MonoBehaviour
 								{
 									if (j == 0)
 									{
-										extrapartschange.parts2[j] = tmp.Split(',')[1];
+										if (tmp.Split(',').Length > 1)
+										{
+											extrapartschange.parts2[j] = tmp.Split(',')[1];
+										}
 									}
 									else
 									{
