@@ -312,6 +312,10 @@ public class CreateStoryManager : MonoBehaviour
         {
             yield break;
         }
+        if (tex == null)
+        {
+            yield break;
+        }
         isProcessing = true;
         string fileName = "test.png";
 
@@ -442,6 +446,8 @@ public class CreateStoryManager : MonoBehaviour
                 if (request.isHttpError)
                 {
                     Debug.Log(request.error);
+                    isProcessing = false;
+                    yield break;
                 }
                 else
                 {
