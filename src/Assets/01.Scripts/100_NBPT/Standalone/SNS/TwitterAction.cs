@@ -195,6 +195,7 @@ public class TwitterAction : MonoBehaviour {
 		PlayerPrefs.SetInt ("nbpt_share_incentive_recieve", 1);
 		PlayerPrefs.Save();
 
+		form = new WWWForm ();
 		form.AddField("presentID", NBPTMainSystem.presentAdd.presentID);
 		form.AddField("lang",      Config.GetLanguage().Split('_')[1]);
 		coroutine = MyWebRequest.Post("user/present/get", MyWebRequest.ErrorDialogType.OK_RETRY, form);
