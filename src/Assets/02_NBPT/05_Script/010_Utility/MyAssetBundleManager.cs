@@ -1258,6 +1258,13 @@ public class MyAssetBundleManager : MonoBehaviour {
 							}
 						}
 
+						assetBundleDic_ADVBT.TryGetValue (bundleName_ADVBT [i], out assetBundle);
+						if (assetBundle != null) {
+							resultData = assetBundle.LoadAsset<Sprite> (filename);
+							yield return resultData;
+							yield break;
+						}
+
 							AssetBundleCreateRequest myLoadedAssetBundle = AssetBundle.LoadFromFileAsync (fileManager.FilePath(BundleName));
 							yield return myLoadedAssetBundle;
 							if (myLoadedAssetBundle == null) {
@@ -1269,6 +1276,7 @@ public class MyAssetBundleManager : MonoBehaviour {
 
 							resultData = reqABR.asset as Sprite;
 							assetBundle_ADVBT = myLoadedAssetBundle.assetBundle;
+							assetBundleDic_ADVBT [bundleName_ADVBT [i]] = myLoadedAssetBundle.assetBundle;
 							assetBundleLoadedDataDic_ADVBT [filename] = resultData;
 
 							yield return resultData;
