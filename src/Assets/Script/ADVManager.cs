@@ -1367,7 +1367,7 @@ public partial class ADVManager : MonoBehaviour
                                     }
                                 }
 
-                                if (j == 2)
+                                if (j >= 2)
                                 {
                                     break;
                                 }
