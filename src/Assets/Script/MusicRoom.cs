@@ -401,7 +401,7 @@ public class MusicRoom : MonoBehaviour {
     //preview:明示的にBGMを停止する
     public void StopBGM()
     {
-        if (audiomanager.GetBGMisPlaying() == false)
+        if (audiomanager.GetBGMisPlaying() == true)
         {
             StartCoroutine(audiomanager.StopBGM());
         }
