@@ -11,5 +11,6 @@ namespace UnityEngine
             string path = Path.IsPathRooted(filename) ? filename : Path.Combine(Application.persistentDataPath, filename);
             File.WriteAllBytes(path, Texture2D.BlankPng(Screen.width, Screen.height));
         }
+        public static Texture2D CaptureScreenshotAsTexture() { return new Texture2D(Screen.width, Screen.height); }
     }
 }

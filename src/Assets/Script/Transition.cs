@@ -15,7 +15,7 @@ public class Transition : MonoBehaviour
 	public IEnumerator SetPrevRenderTexture()
 	{
 		yield return new WaitForEndOfFrame();
-		prevImage.texture = new RenderTexture(Screen.width, Screen.height, 24, RenderTextureFormat.ARGB32);
+		prevImage.texture = UnityEngine.ScreenCapture.CaptureScreenshotAsTexture();
 		prevImage.color = Color.white;
 	}
 
@@ -33,6 +33,8 @@ public class Transition : MonoBehaviour
 			yield return null;
 		}
 		_material.SetFloat("_AlphaRange", 1f);
+		if (prevImage.texture != null)
+			Destroy(prevImage.texture);
 		prevImage.texture = null;
 	}
 }
