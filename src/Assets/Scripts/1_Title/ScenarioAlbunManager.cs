@@ -172,6 +172,8 @@ public class ScenarioAlbunManager : MonoBehaviour {
 	//ScenarioList初期化
 	public void InitScenarioList() {
 
+		this.isScenarioSelect = false;
+
 		NBPTMainSystem.eventSystemObj.SetActive (false);
 
 		//最初に全部削除
@@ -653,9 +655,7 @@ public class ScenarioAlbunManager : MonoBehaviour {
 			yield break;
 		}
 
-		if (this.stage_tmp != null) {
-			ScenarioAlbunManager.stage_static = this.stage_tmp;
-		}
+		ScenarioAlbunManager.stage_static = null;
 
 		NBPTMainSystem.isSideStoryPlay = true;
 		ScenarioAlbunManager.retTab1No = TAB1.tabNo;
