@@ -133,10 +133,14 @@ public class GetTexture2DorSprite
         if ( !request.isHttpError && !request.isNetworkError )
         {
             texture = new Texture2D ( 2 , 2 , TextureFormat.RGBA32 , false );
-            texture.LoadImage ( request.downloadHandler.data );
+            if ( !texture.LoadImage ( request.downloadHandler.data ) )
+            {
+                Object.Destroy ( texture );
+                texture = null;
+            }
         }
 
-        if(Path.GetExtension(url)==null || Path.GetExtension(url)==string.Empty)
+        if(texture == null && (Path.GetExtension(url)==null || Path.GetExtension(url)==string.Empty))
         {
             texture = Texture2DFromWebRequest(url+".png");
             if (texture == null)
