@@ -630,7 +630,7 @@ public class AudioManager : MonoBehaviour
     public IEnumerator PlayVoice(int channel = 0)
     {
         voiceArray[channel].Play();
-        while (voiceArray[channel].time == 0)
+        while (voiceArray[channel].time == 0 && voiceArray[channel].isPlaying)
         {
             yield return null;
         }
@@ -735,7 +735,7 @@ public class AudioManager : MonoBehaviour
         voiceArray[channel].outputAudioMixerGroup = Mixer.FindMatchingGroups(group)[0];
         voiceArray[channel].Play();
         voicename = voicedata;
-        while (voiceArray[channel].time == 0)
+        while (voiceArray[channel].time == 0 && voiceArray[channel].isPlaying)
         {
             yield return null;
         }
@@ -986,6 +986,8 @@ public class AudioManager : MonoBehaviour
                 bgm.Stop();
 
                 bgm.clip = null;
+
+                playingBGMName = string.Empty;
 
                 yield break;
 
