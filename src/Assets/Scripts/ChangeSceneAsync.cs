@@ -267,6 +267,14 @@ public class ChangeSceneAsync : MonoBehaviour {
                             coroutine = MyWebRequest.Post("user/loginbonus/add", MyWebRequest.ErrorDialogType.YESNO, wf);
                             yield return StartCoroutine(coroutine);
 
+                            //JSONからのゲットに失敗したらfalse
+                            if ((bool)coroutine.Current == false)
+                            {
+                                isProcessing = false;
+                                NBPTMainSystem.eventSystemObj.SetActive(true);
+                                yield break;
+                            }
+
                             //ここでプレゼントボックスの受け取り処理をする
                             wf = new WWWForm();
 
