@@ -315,6 +315,8 @@ public class CreateEventRoot_Scenario_Manager : MonoBehaviour
         // エラーチェック
         if (request.isHttpError) {
             Debug.Log (request.error);
+            isProcessing = false;
+            yield break;
         } else {
             Debug.Log (request.responseCode);
             Debug.Log (request.downloadHandler.text);
