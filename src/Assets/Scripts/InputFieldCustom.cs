@@ -31,6 +31,15 @@ public class InputFieldCustom : InputField {
 			coroutineList.Clear();
 		}
 	}
+	protected override void OnEnable()
+	{
+		base.OnEnable();
+		for(int i = 0; i < coroutineList.Count; i++)
+		{
+			StartCoroutine(coroutineList[i]);
+		}
+		coroutineList.Clear();
+	}
 	protected override void LateUpdate()
 	{
 		base.LateUpdate();
