@@ -171,7 +171,7 @@ public class MailManager : MonoBehaviour
                 
                 int hour = int.Parse(NBPTMainSystem.presentGet.presents[index].receivedDate.Split(' ')[1].Split(':')[0]);
                 int min = int.Parse(NBPTMainSystem.presentGet.presents[index].receivedDate.Split(' ')[1].Split(':')[1]);
-                int sec = (int)float.Parse(NBPTMainSystem.presentGet.presents[index].receivedDate.Split(' ')[1].Split(':')[2]);
+                int sec = (int)float.Parse(NBPTMainSystem.presentGet.presents[index].receivedDate.Split(' ')[1].Split(':')[2], System.Globalization.CultureInfo.InvariantCulture);
 
                 mailItemScript.titleText.text = new System.DateTime(year, month, day, hour, min, sec, System.DateTimeKind.Utc).ToLocalTime()
                     .ToString("yyyy-MM-dd HH:mm:ss");
@@ -184,7 +184,7 @@ public class MailManager : MonoBehaviour
 
                 int hour = int.Parse(NBPTMainSystem.presentGet.presents[index].presentDate.Split(' ')[1].Split(':')[0]);
                 int min = int.Parse(NBPTMainSystem.presentGet.presents[index].presentDate.Split(' ')[1].Split(':')[1]);
-                int sec = (int)float.Parse(NBPTMainSystem.presentGet.presents[index].presentDate.Split(' ')[1].Split(':')[2]);
+                int sec = (int)float.Parse(NBPTMainSystem.presentGet.presents[index].presentDate.Split(' ')[1].Split(':')[2], System.Globalization.CultureInfo.InvariantCulture);
                 
                 //タイムゾーンを指定したDateTimeを生成
                 System.DateTime dt1 = new System.DateTime(year, month, day, hour, min, sec, System.DateTimeKind.Utc);
