@@ -104,8 +104,10 @@ public class ToolTests : GameTest
         Tap("eventListObject_0/button_route", "EventRoute_List");
         Tap("NewButton", "EventRoute_Manager");
         Type("inputfield_Managementid", "route_a");
+        Type("inputfield_titleName", "花火ルート");
         Tap("SaveButton", "EventRoute_List");
         Assert.Equal("route_a", Text("eventroot_ListObject_0/text_managementID"));
+        Assert.Equal("花火ルート", Text("eventroot_ListObject_0/text_name")); // the route's inputs are saved, not only its ids
         Assert.True(File.Exists(Path.Combine(Store, "EventRoute_Registration", "EventRegistration_1.json", "EventRoute_Registration_1.json")));
 
         Tap("eventroot_ListObject_0/button_scenario", "EventRoute_Scenario_List");

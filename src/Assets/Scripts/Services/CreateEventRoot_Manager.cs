@@ -139,6 +139,15 @@ public class CreateEventRoot_Manager : MonoBehaviour
         }
 
         data.management_id        = inputfield_Managementid.text;
+        data.type                 = dropdown_type.value;
+        data.titleName            = inputfield_titleName.text;
+        int.TryParse(inputfield_root01_needPoint.text, out data.root01_needPoint);
+        int.TryParse(inputfield_root02_needPoint.text, out data.root02_needPoint);
+        int.TryParse(inputfield_root03_needPoint.text, out data.root03_needPoint);
+        data.root01_rootid        = inputfield_root01_rootid.text;
+        data.root02_rootid        = inputfield_root02_rootid.text;
+        data.root03_rootid        = inputfield_root03_rootid.text;
+        data.clear_Result         = inputfield_clear_Result.text;
 
         string fileName = "EventRoute_Registration_"+ data.id + ".json";
         string jsonString = JsonMapper.ToJson(data);
