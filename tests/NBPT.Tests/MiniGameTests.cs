@@ -98,6 +98,8 @@ public class MiniGameTests : ShopGame
         UnityHost.Frames(5);
         Assert.Contains("Question: \"あなたの仕事について\\n非常にたくさんの仕事をしなければならない\"", Show());
         Click("Answer3");
+        Click("NextButton");
+        Click("BackButton"); // going back to the first question keeps its answer
         for (int i = 0; i < 8; i++) Click("NextButton");
         RunUntilScene("StressCheckResult");
         Assert.Contains("3", Posted("user/check/finish", "answerA"));

@@ -69,7 +69,8 @@ public class StressCheckMain : MonoBehaviour
     /// </summary>
     private void TextUpdate()
     {
-        Answer(0);
+        int[] answers = CurrentAnswers();
+        if (answers != null && answers[index] == 0) Answer(0);
 
         switch (index_category)
         {
@@ -99,6 +100,18 @@ public class StressCheckMain : MonoBehaviour
                 questionText.text += NBPTMainSystem.checkStart.questionD[index].item;
                 ButtonUpdate(NBPTMainSystem.checkStart.questionD[index].selections);
                 break;
+        }
+    }
+
+    private int[] CurrentAnswers()
+    {
+        switch (index_category)
+        {
+            case 0: return checkFinish_Post.answerA;
+            case 1: return checkFinish_Post.answerB;
+            case 2: return checkFinish_Post.answerC;
+            case 3: return checkFinish_Post.answerD;
+            default: return null;
         }
     }
 
@@ -222,7 +235,7 @@ public class StressCheckMain : MonoBehaviour
 
         index--;
 
-        if (index < 0)
+        while (index < 0)
         {
             index = 0;
             index_category--;
@@ -249,6 +262,12 @@ public class StressCheckMain : MonoBehaviour
                         break;
                 }
             }
+        }
+
+        while (CheckNextCategory())
+        {
+            index = 0;
+            index_category++;
         }
 
         TextUpdate();
