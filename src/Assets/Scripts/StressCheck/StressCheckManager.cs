@@ -269,7 +269,7 @@ public class StressCheckManager : MonoBehaviour
 
                 int tmpH = int.Parse(NBPTMainSystem.checkGet.history[i].date.Split(' ')[1].Split(':')[0]);
                 int tmpMin = int.Parse(NBPTMainSystem.checkGet.history[i].date.Split(' ')[1].Split(':')[1]);
-                int tmpSec = (int)float.Parse(NBPTMainSystem.checkGet.history[i].date.Split(' ')[1].Split(':')[2]);
+                int tmpSec = (int)float.Parse(NBPTMainSystem.checkGet.history[i].date.Split(' ')[1].Split(':')[2], System.Globalization.CultureInfo.InvariantCulture);
 
                 System.DateTime tmp = new System.DateTime(tmpY, tmpM, tmpD, tmpH, tmpMin, tmpSec);
 
