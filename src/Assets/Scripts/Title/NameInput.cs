@@ -535,9 +535,9 @@ public class NameInput : MonoBehaviour
             text[i].text = name.Substring(i, 1);
         }
         // 空文字を削除
-        if (text.Length > name.Length)
+        for (int i = name.Length; i < text.Length; i++)
         {
-            text[name.Length].text = "";
+            text[i].text = "";
         }
         // 下線を変更
         for (int i = 0; i < underbar.Length; i++)
