@@ -77,6 +77,12 @@ public class NameInputCursor : MonoBehaviour
                 {
                     moveVector.y = -1f;
                 }
+                float axisX = Input.GetAxisRaw(m_HorizontalAxis);
+                if (axisX != 0)
+                    moveVector.x = Mathf.Sign(axisX);
+                float axisY = Input.GetAxisRaw(m_VerticalAxis);
+                if (axisY != 0)
+                    moveVector.y = Mathf.Sign(axisY);
                 if (Input.GetButtonDown(m_HorizontalAxis))
                 {
                     if (moveVector.x < 0)
