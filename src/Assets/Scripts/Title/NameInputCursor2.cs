@@ -94,6 +94,7 @@ public class NameInputCursor2 : MonoBehaviour
                 }
                 if (Input.GetButtonDown(m_HorizontalAxis))
                 {
+                    moveVector.x = Input.GetAxisRaw(m_HorizontalAxis);
                     if (moveVector.x < 0)
                         moveVector.x = -1f;
                     if (moveVector.x > 0)
@@ -101,6 +102,7 @@ public class NameInputCursor2 : MonoBehaviour
                 }
                 if (Input.GetButtonDown(m_VerticalAxis))
                 {
+                    moveVector.y = Input.GetAxisRaw(m_VerticalAxis);
                     if (moveVector.y < 0)
                         moveVector.y = -1f;
                     if (moveVector.y > 0)
