@@ -16,11 +16,15 @@ public class ruby_text : UIBehaviour, IMeshModifier
 	private GameObject []ruby_txt = new GameObject[10];
 	private ruby_data[]ruby_d = new ruby_data[10];
 	private Vector2[] mojipos = new Vector2[400];
+	private string src_text, cut_text;
 
 	public void OnEnable(){
 		base.OnEnable ();
 		ruby_alot = 0;
-		GetComponent<Text>().text = cut_ruby(GetComponent<Text>().text);
+		string cur_text = GetComponent<Text>().text;
+		if (cur_text != cut_text) src_text = cur_text;
+		cut_text = cut_ruby(src_text);
+		GetComponent<Text>().text = cut_text;
 		
 		for (int i = 0; i < ruby_alot; i++) {
 			ruby_txt[i] = Instantiate(ruby_prefab);
