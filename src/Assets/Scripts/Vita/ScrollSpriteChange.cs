@@ -127,6 +127,8 @@ public class ScrollSpriteChange : MonoBehaviour ,IEndDragHandler, IDragHandler, 
 				StartCoroutine(SpriteChangeAnimation(add));
 			} else {
 				SpriteChange(add);
+				changed = false;
+				autoChangeStart = false;
 			}
 		}
 	}
