@@ -155,8 +155,8 @@ public class TradeManager : MonoBehaviour
         }
         else
         {
-            needPointText.text = itemDataList[no].pointPrice.Value.ToString() + "個";
-            currentText.text = NBPTMainSystem.userStatus.point.Value.ToString() + "個";
+            needPointText.text = itemDataList[no].pointPrice.GetValueOrDefault().ToString() + "個";
+            currentText.text = NBPTMainSystem.userStatus.point.GetValueOrDefault().ToString() + "個";
         }
     }
 
