@@ -309,7 +309,7 @@ public class FileManager : MonoBehaviour
 		loadDelegate.Invoke (url, www);
 		Debug.LogFormat("Finish Download: {0}", url);
 
-		if (cache && !url.Contains (URI)) {
+		if (cache && !url.Contains (URI) && string.IsNullOrEmpty (www.error)) {
 			var targetpath = FilePath (url);
             File.WriteAllBytes(targetpath, www.bytes);
 			Debug.LogFormat("Finish download: \n{0} \n{1}", url, targetpath);
@@ -347,15 +347,17 @@ public class FileManager : MonoBehaviour
             {
 				if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != "DownloadLite"){
 					www.Dispose ();
+					yield break;
 				}
 			}
             progressDelegate(url, Mathf.Ceil(www.progress * 100), false);
             yield return null;
 		}
-        while (!string.IsNullOrEmpty(www.error))
+        if (!string.IsNullOrEmpty(www.error))
         {
             progressDelegate(url, 99, true);
-            yield return null;
+            www.Dispose ();
+            yield break;
         }
         while (www.size != www.bytesDownloaded)
         {
