@@ -360,7 +360,7 @@ public class CGmode : MonoBehaviour
 						buttonNo--;
 						if (buttonNo < 0)
 						{
-							buttonNo = P1files.Length - 1;
+							buttonNo = new string[][] { P1files, P2files, P3files, P4files, P5files, P6files }[pageNo].Length - 1;
 						}
 						StopAllCoroutines();
 						switch (pageNo)
@@ -400,7 +400,7 @@ public class CGmode : MonoBehaviour
 					else if (Input.GetButtonDown("Right Shoulder") || Input.GetKeyDown(KeyCode.T))
 					{
 						buttonNo++;
-						if (buttonNo >= P1files.Length)
+						if (buttonNo >= new string[][] { P1files, P2files, P3files, P4files, P5files, P6files }[pageNo].Length)
 						{
 							buttonNo = 0;
 						}
