@@ -96,22 +96,29 @@ public class EventEndRoute : MonoBehaviour
                     switch (stage)
                     {
                         case 100:
+                            if (getEventStoryEnds[j].endType == "happy")
+                            {
+                                thumnailScript.SetThumnailImage(System.IO.Path.GetFileNameWithoutExtension(getEventStoryEnds[j].endID));
+                            }
                             if (getEventStoryEnds[j].endType == "happy" && getEventStoryEnds[j].cleared == false)
                             {
                                 bFlg = false;
                             }
                             break;
                         case 200:
+                            if (getEventStoryEnds[j].endType == "normal")
+                            {
+                                thumnailScript.SetThumnailImage(System.IO.Path.GetFileNameWithoutExtension(getEventStoryEnds[j].endID));
+                            }
                             if (getEventStoryEnds[j].endType == "normal" && getEventStoryEnds[j].cleared == false)
                             {
                                 bFlg = false;
                             }
                             break;
                         default:
+                            thumnailScript.SetThumnailImage(System.IO.Path.GetFileNameWithoutExtension(getEventStoryEnds[j].endID));
                             break;
                     }
-                     
-                    thumnailScript.SetThumnailImage(System.IO.Path.GetFileNameWithoutExtension(getEventStoryEnds[j].endID));
 
                     if (bFlg == false)
                     {
