@@ -87,6 +87,15 @@ public class ToolTests : GameTest
     }
 
     [Xunit.Fact]
+    public void APreviewedEffectWithItsTimeInQuotesPlaysOn()
+    {
+        Open("StoryManager", laterStart: true);
+        Type("inputfield_honbun01", "[ef file=\"white\" time=\"500\" wait=\"false\"]\nおはよう。"); // the form GetNameEqual's comment shows
+        Tap("PreviewButton", "Main");
+        Assert.Contains("おはよう。", PlayScenario());
+    }
+
+    [Xunit.Fact]
     public void EventToolsKeepEventsTheirRoutesAndRouteScenarios()
     {
         Open("EventList", laterStart: true);

@@ -400,8 +400,7 @@ public partial class ADVManager : MonoBehaviour {
 						tmpstr = words [0];
 						words = tmpstr.Split (delimiterChars4);
 						tmpstr = words [0];
-						words = tmpstr.Split (delimiterChars2);
-						tmpstr = words [0];
+						tmpstr = tmpstr.Trim (delimiterChars2);
 						if (tmpstr != macro) {
 							continue;
 						}
@@ -521,7 +520,7 @@ public partial class ADVManager : MonoBehaviour {
 					words = tmpstr.Split (' ');
 					tmpstr = words [0];
 				}
-				tmpstr = tmpstr.Replace ("]", string.Empty);
+				tmpstr = tmpstr.Replace ("]", string.Empty).Replace ("\"", string.Empty);
 				time = (int)(Application.targetFrameRate * (float.Parse (tmpstr) / 1000));
 			}
 
