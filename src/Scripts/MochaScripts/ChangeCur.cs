@@ -17,7 +17,7 @@ public class ChangeCur : MonoBehaviour {
 
 	public int	firstfocus ;
 
-	private int	focus ;
+	private int	focus = -1 ;
 	private int prev_focus;
 
 	private int time;
