@@ -403,7 +403,8 @@ public class MyWebRequest : MonoBehaviour
             catch
             {
                 NBPTMainSystem.eventSystemObj.SetActive(true);
-                return false;
+                NBPTMainSystem.apiError = new NBPTMainSystem.APIError();
+                return true;
             }
 
             switch (url)

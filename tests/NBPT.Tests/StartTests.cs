@@ -89,6 +89,11 @@ public class StartTests : GameTest
         GameServer.Reset();
         Click("OkButton");
         RunUntil(() => Posted("user/status"), "no retry");
+
+        // so does an error whose body is not JSON
+        Restart();
+        GameServer.Answer("user/status", "<html>Bad Gateway</html>", 502);
+        RunUntil(() => Show().Contains("ゲームの進行には通信が必要です"), "no dialog for an error page");
     }
 
     [Xunit.Fact]
