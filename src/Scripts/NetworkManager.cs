@@ -43,7 +43,7 @@ public class NetworkManager : MonoBehaviour {
 	[DllImport ("adhoc")]
 	static extern int PrxAdhocMatchingDelete(int id);
 	[DllImport ("adhoc")]
-	static extern int PrxGetAdhocServers(out int[] servers,int maxservers);
+	static extern int PrxGetAdhocServers([Out] int[] servers,int maxservers);
 	[DllImport ("adhoc")]
 	static extern int PrxAdhocMatchingSelectTarget(int id,int AdhocServerIP,int optdatasize,byte[] optdata);
 	[DllImport ("adhoc")]
@@ -88,6 +88,7 @@ public class NetworkManager : MonoBehaviour {
    //make this static so it can be accessed from the AdHocPluginEvent 
    private static bool adHocNetworkingEnabled = true;//true = adhoc, false = wifi
    private static bool adhocCallbackCompleted = false;//used to coordinate callback functions
+   private static adhocEventCallbackType adhocEventCallback;//kept so the delegate stays alive for native code
  
  
    void Start () {
@@ -100,7 +101,8 @@ public class NetworkManager : MonoBehaviour {
 		//the events from the plugin are a very important part of finding 
 		//available servers as they allow the matching making objects to begin
 		//to update themselves
-   		RegisterAdhocEventCallback(AdHocPluginEventCallback);
+   		adhocEventCallback = AdHocPluginEventCallback;
+   		RegisterAdhocEventCallback(adhocEventCallback);
       
 		btnX = Screen.width * 0.05f;
 		btnY = Screen.width * 0.05f;
@@ -295,10 +297,10 @@ public class NetworkManager : MonoBehaviour {
 						refreshing = false;
 						Console.WriteLine("Found " + MasterServer.PollHostList().Length + " Games");
 					}
-				}else
+				}else if (clientStarted)
 				{
 					//get all adhoc servers that we know of
-					PrxGetAdhocServers(out AdhocServers,16);//16max for servers
+					PrxGetAdhocServers(AdhocServers,16);//16max for servers
 
 					refreshing = false;
 
