@@ -37,6 +37,7 @@ public class ResourcesUpLoad : MonoBehaviour
         isProcessing = true;
 
         bool update = false;
+        byte[] createTimeData = null;
 
         //サーバーのResourcesが変更されているかの確認      
         UnityWebRequest request = UnityWebRequest.Get("http://resource-server.example/sharefile/Test/php/GetResourcesCreateTime.php");
@@ -69,7 +70,7 @@ public class ResourcesUpLoad : MonoBehaviour
 
                 //uptate用フラグ
                 //ファイルに書き込み
-                File.WriteAllBytes(Application.persistentDataPath + "/" + System.IO.Path.GetFileName("GetResourcesCreateTime.dat"), request.downloadHandler.data);
+                createTimeData = request.downloadHandler.data;
                 update = true;
             }
             else
@@ -82,7 +83,7 @@ public class ResourcesUpLoad : MonoBehaviour
             //保存ファイルがないので更新する
 
             //ファイルに書き込み
-            File.WriteAllBytes(Application.persistentDataPath + "/" + System.IO.Path.GetFileName("GetResourcesCreateTime.dat"), request.downloadHandler.data);
+            createTimeData = request.downloadHandler.data;
             update = true;
         }
 
@@ -141,7 +142,6 @@ public class ResourcesUpLoad : MonoBehaviour
             }
             else
             {
-                File.WriteAllBytes(Application.persistentDataPath + "/" + System.IO.Path.GetFileName("GetResourcesDate.dat"), dateBytes);
                 for (int i = 0; i < filenamesArray.Length; i++)
                 {
                     filenames.Add(filenamesArray[i]);
@@ -159,6 +159,7 @@ public class ResourcesUpLoad : MonoBehaviour
             num.gameObject.SetActive(true);
 
             isProcessing = false;
+            bool downloadFailed = false;
 
             for (int i = 0; i < filenames.Count; i++)
             {
@@ -187,11 +188,28 @@ public class ResourcesUpLoad : MonoBehaviour
                     yield return null;
                 }
 
-                File.WriteAllBytes(Application.persistentDataPath + "/" + System.IO.Path.GetFileName(filenames[i]), request.downloadHandler.data);
+                if (request.isNetworkError || request.isHttpError)
+                {
+                    UnityEngine.Debug.Log(request.error);
+                    downloadFailed = true;
+                }
+                else
+                {
+                    File.WriteAllBytes(Application.persistentDataPath + "/" + System.IO.Path.GetFileName(filenames[i]), request.downloadHandler.data);
+                }
 
                 isProcessing = false;
             }
 
+
+            if (!downloadFailed)
+            {
+                if (!File.Exists(Application.persistentDataPath + "/" + System.IO.Path.GetFileName("GetResourcesDate.dat")))
+                {
+                    File.WriteAllBytes(Application.persistentDataPath + "/" + System.IO.Path.GetFileName("GetResourcesDate.dat"), dateBytes);
+                }
+                File.WriteAllBytes(Application.persistentDataPath + "/" + System.IO.Path.GetFileName("GetResourcesCreateTime.dat"), createTimeData);
+            }
 
             filenametext.gameObject.SetActive(false);
             progress.gameObject.SetActive(false);
