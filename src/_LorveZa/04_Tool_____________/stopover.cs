@@ -345,7 +345,7 @@ public class Stopover : MonoBehaviour
                 if(NBPTMainSystem.isSideStoryPlay)
                 {
                     form = new WWWForm();
-                    form.AddField("scenarioID", NBPTMainSystem.sideStoryFinish_Post.sideStoryID);
+                    form.AddField("sideStoryID", NBPTMainSystem.sideStoryFinish_Post.sideStoryID);
                     form.AddField("lang", Config.GetLanguage().Split('_')[1]);
                     Debug.Log("lang : " + Config.GetLanguage().Split('_')[1]);
                     co = MyWebRequest.Post("user/sidestory/finish", MyWebRequest.ErrorDialogType.OK_RETRY, form);
@@ -434,6 +434,7 @@ public class Stopover : MonoBehaviour
 
         if (!(bool)co.Current)
         {
+            NBPTMainSystem.eventSystemObj.SetActive(true);
             yield break;
         }
 
