@@ -114,6 +114,7 @@ public class AlphaMotion : MonoBehaviour
         if (animationend && endDisable)
         {
             enabled = false;
+            return;
         }
         if (delay <= delayframecount && framecount != 0)
         {
