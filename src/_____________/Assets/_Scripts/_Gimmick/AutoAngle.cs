@@ -126,7 +126,10 @@ public class AutoAngle : MonoBehaviour
 
     void OnDisable()
     {
-        changeangleend = false;
+        if (!noStartAngle)
+        {
+            changeangleend = false;
+        }
     }
 
     void OnEnable()
@@ -269,6 +272,7 @@ public class AutoAngle : MonoBehaviour
     {
         changeangleend = false;
         transform.localEulerAngles = vec;
+        Vector3 initangle = transform.localEulerAngles;
         framecount = 0;
         if (transform.localEulerAngles.x > endanglex)
         {
