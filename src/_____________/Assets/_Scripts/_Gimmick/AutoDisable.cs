@@ -40,6 +40,8 @@ public class AutoDisable : MonoBehaviour
     {
         if (framecount >= (time / 1000.0f * Application.targetFrameRate))
         {
+            framecount = 0;
+            countstart = false;
             this.gameObject.SetActive(false);
         }
         if (countstart)
