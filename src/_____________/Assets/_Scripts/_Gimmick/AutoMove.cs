@@ -205,7 +205,7 @@ public class AutoMove : MonoBehaviour
         }
         else
         {
-            if (loopDelayCount >= loopDelayTiming)
+            if (isLoopDelay && loopDelayCount >= loopDelayTiming)
             {
                 isLoopDelaying = true;
             }
@@ -368,11 +368,11 @@ public class AutoMove : MonoBehaviour
             {
                 if (calculationFrameRate)
                 {
-                    transform.SetLocalPosition(Mathf.SmoothDamp(endposx, transform.localPosition.x, ref xVelocity, 0.25f * time / 60f), Mathf.SmoothDamp(endposy, transform.localPosition.y, ref yVelocity, 0.25f * time / 60f), transform.localPosition.z);
+                    transform.SetLocalPosition(Mathf.SmoothDamp(transform.localPosition.x, initpos.x, ref xVelocity, 0.25f * time / 60f), Mathf.SmoothDamp(transform.localPosition.y, initpos.y, ref yVelocity, 0.25f * time / 60f), transform.localPosition.z);
                 }
                 else
                 {
-                    transform.SetLocalPosition(Mathf.SmoothDamp(endposx, transform.localPosition.x, ref xVelocity, 0.25f * time / 1000f), Mathf.SmoothDamp(endposy, transform.localPosition.y, ref yVelocity, 0.25f * time / 1000f), transform.localPosition.z);
+                    transform.SetLocalPosition(Mathf.SmoothDamp(transform.localPosition.x, initpos.x, ref xVelocity, 0.25f * time / 1000f), Mathf.SmoothDamp(transform.localPosition.y, initpos.y, ref yVelocity, 0.25f * time / 1000f), transform.localPosition.z);
                 }
             }
             else
