@@ -136,7 +136,29 @@ public class CreateStillManager : MonoBehaviour {
         UnityWebRequest www = UnityWebRequest.Post("http://tool-server.example/sharefile/Test/php/GetStillRegistrationData.php", form);
         yield return www.Send();
 
-        StillRegistrationData sr_data = JsonMapper.ToObject<StillRegistrationData>(www.downloadHandler.text);
+        if (www.isNetworkError || www.isHttpError)
+        {
+            Debug.Log(www.error);
+            isProcessing = false;
+            yield break;
+        }
+
+        StillRegistrationData sr_data = null;
+        bool parseFailed = false;
+        try
+        {
+            sr_data = JsonMapper.ToObject<StillRegistrationData>(www.downloadHandler.text);
+        }
+        catch (System.Exception e)
+        {
+            Debug.Log(e.Message);
+            parseFailed = true;
+        }
+        if (parseFailed)
+        {
+            isProcessing = false;
+            yield break;
+        }
 
         //削除
         stillRegistrationList.Clear();
@@ -248,10 +270,12 @@ public class CreateStillManager : MonoBehaviour {
     }
     public void InitStillRegistration()
     {
-        foreach (Transform child in Content.transform)
+        for (int i = Content.transform.childCount - 1; i >= 0; i--)
         {
+            Transform child = Content.transform.GetChild(i);
             if (child.GetComponent<CreateStillRegistration>() != null)
             {
+                child.SetParent(null, false);
                 Destroy(child.gameObject);
             }
         }
