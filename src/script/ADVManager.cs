@@ -183,6 +183,7 @@ public partial class ADVManager : MonoBehaviour
 							PreLoadCharaStateDic.Add(CharaList[i], new string[0]);
 						}
 
+						facePreloadOnly = false;
 						List<List<string>> _list = CharaDic [CharaList [i]];
 						List<string> dresslist = _list [0];
 						List<string> dirlist = _list [1];
@@ -239,7 +240,7 @@ public partial class ADVManager : MonoBehaviour
 						}
 						else if(face != PreLoadCharaStateDic[CharaList[i]][2])
 						{
-							PreLoadCharaStateDic[CharaList[i]][2] = face;
+							PreLoadCharaStateDic[CharaList[i]] = new string[3]{dress, dir, face};
 							facePreloadOnly = true;
 						}
 						else if(cache == false)
