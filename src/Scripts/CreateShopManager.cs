@@ -194,6 +194,8 @@ public class CreateShopManager : MonoBehaviour
         if (request.isHttpError)
         {
             Debug.Log(request.error);
+            isProcessing = false;
+            yield break;
         }
         else
         {

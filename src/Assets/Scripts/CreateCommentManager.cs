@@ -131,6 +131,8 @@ public class CommentDataCreateManager : MonoBehaviour {
 
 		if (request.isHttpError) {
 			Debug.Log (request.error);
+			isProcessing = false;
+			yield break;
 		} else {
 			Debug.Log (request.responseCode);
 			Debug.Log (request.downloadHandler.text);

@@ -138,6 +138,8 @@ public class CreateEventManager : MonoBehaviour
         if (www.isHttpError)
         {
             Debug.Log(www.error);
+            isProcessing = false;
+            yield break;
         }
         else
         {

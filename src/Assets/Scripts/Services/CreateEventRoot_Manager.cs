@@ -165,6 +165,8 @@ public class CreateEventRoot_Manager : MonoBehaviour
 
         if (wwwApiDeclarations.isHttpError) {
             Debug.Log(wwwApiDeclarations.error);
+            isProcessing = false;
+            yield break;
         } else {
             Debug.Log(wwwApiDeclarations.responseCode);
             Debug.Log(wwwApiDeclarations.downloadHandler.text);

@@ -135,6 +135,8 @@ public class ItemManager : MonoBehaviour
         if (www.isHttpError)
         {
             Debug.Log(www.error);
+            isProcessing = false;
+            yield break;
         }
         else
         {
