@@ -121,7 +121,7 @@ public partial class ADVManager : MonoBehaviour
         _str = s_time.Split(' ');
         s_time = _str[0];
       }
-      s_time = s_time.Replace("]", string.Empty);
+      s_time = s_time.Replace("]", string.Empty).Replace("\"", string.Empty);
 
       _time = (int)(Application.targetFrameRate * (float.Parse(s_time) / 1000));
     }
