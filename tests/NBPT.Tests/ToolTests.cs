@@ -92,6 +92,8 @@ public class ToolTests : GameTest
         Open("StoryManager", laterStart: true);
         Type("inputfield_honbun01", "[ef file=\"white\" time=\"500\" wait=\"false\"]\nおはよう。"); // the form GetNameEqual's comment shows
         Tap("PreviewButton", "Main");
+        RunUntil(() => Show().Contains("おはよう。"), "the line after the effect");
+        Assert.Equal("white", GameObject.Find("Canvas/BG/efimage").GetComponent<Image>().sprite?.name); // the effect's image is loaded by its name
         Assert.Contains("おはよう。", PlayScenario());
     }
 

@@ -567,6 +567,9 @@ public partial class ADVManager : MonoBehaviour {
 			}
 			//エフェクトを表示
 			else {
+				Texture2D_Sprite texture_sprite_ef=GetTexture2D_Sprite_CG (str);
+				texture=texture_sprite_ef.texture;
+				sprite=texture_sprite_ef.sprite;
 				efimage_prev.enabled = true;
 				efimage_prev.sprite = efimage.sprite;
 				efimage_prev.color = efimage.color;
