@@ -145,6 +145,23 @@ public class AlbumTests : GameTest
         ReturnFromMain("ScenarioAlbum");                                        // Stopover reports the side story finished
         Assert.Contains(GameServer.Requests, r => r.Key == "user/sidestory/finish" && r.Value["sideStoryID"] == "side_gacha_01");
         Assert.Contains("雨の日の約束", Show());                                  // and the album comes back on the gacha tab
+        Click("Trade"); Click("All"); UnityHost.Frames(2);
+        Row("放課後の図書室").onClick.Invoke();                                   // a side story with a second route
+        RunUntil(() => GameObject.Find("Canvas/POPUP_SelectRoute") != null, "route choice");
+        Assert.True(GameObject.Find("Canvas/POPUP_SelectRoute/HappyRouteButton").GetComponent<Button>().interactable);
+        Click("HappyRouteButton");
+        Assert.Contains("「この本、一緒に読もうか。」", ReturnFromMain("ScenarioAlbum"));
+        Assert.Contains("放課後の図書室", Show());                                // back on the trade tab
+        Click("Story"); Click("Chara1"); UnityHost.Frames(2);
+        Click("UnReadButton"); UnityHost.Frames(2);
+        Row("第1章").onClick.Invoke();                                           // 蒼真's first stage, as above
+        RunUntil(() => Show().Contains("第2話"), "the stage's unread stories");
+        Click("UnReadButton");
+        RunUntil(() => Show().Contains("第1話"), "the stage's stories");
+        Row("第1話").onClick.Invoke();
+        RunUntil(() => GameObject.Find("Canvas/POPUP_SelectRoute") != null, "route choice");
+        Click("NormalRouteButton");
+        Assert.Contains("「じゃあ、行こうか。」", ReturnFromMain("ScenarioAlbum")); // a main story after a side story plays itself
     }
 
     [Xunit.Fact]

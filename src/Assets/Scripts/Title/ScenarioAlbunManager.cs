@@ -534,6 +534,7 @@ public class ScenarioAlbunManager : MonoBehaviour {
 			NBPTMainSystem.eventSystemObj.SetActive (true);
 			yield break;
 		}
+		NBPTMainSystem.isSideStoryPlay = false;
 
 
 		if (scenarioStart.route2ScenarioData != null && scenarioStart.route2ScenarioData != string.Empty) {
@@ -555,8 +556,8 @@ public class ScenarioAlbunManager : MonoBehaviour {
 
 	//ルート２があった場合、「通常ルート」「選択したルート」ボタン出現
 	private void ShowPOPUP_SelectRoute() {
-		normalRouteButton.interactable = scenarioStart.readRoute1;
-		happyRouteButton.interactable = scenarioStart.readRoute2;
+		normalRouteButton.interactable = NBPTMainSystem.isSideStoryPlay || scenarioStart.readRoute1;
+		happyRouteButton.interactable = NBPTMainSystem.isSideStoryPlay || scenarioStart.readRoute2;
 		POPUP_SelectRoute.SetActive (true);
 	}
 
@@ -565,9 +566,13 @@ public class ScenarioAlbunManager : MonoBehaviour {
 		//route1:通常ルート
 		//route2:選択したルート
 		NBPTMainSystem.eventSystemObj.SetActive (false);
-		scenarioStart.routeChoice = route;
+		if (NBPTMainSystem.isSideStoryPlay) {
+			sideStoryStart.routeChoice = route;
+		} else {
+			scenarioStart.routeChoice = route;
+		}
 
-		if (this.stage_tmp != null) {
+		if (this.stage_tmp != null && !NBPTMainSystem.isSideStoryPlay) {
 			ScenarioAlbunManager.stage_static = this.stage_tmp;
 		}
 		ScenarioAlbunManager.verticalNormalizedPosition_scenarios = scenarioScrollRect.verticalNormalizedPosition;
@@ -648,18 +653,18 @@ public class ScenarioAlbunManager : MonoBehaviour {
 			yield break;
 		}
 
+		ScenarioAlbunManager.stage_static = null;
+
+		NBPTMainSystem.isSideStoryPlay = true;
+		ScenarioAlbunManager.retTab1No = TAB1.tabNo;
+		ScenarioAlbunManager.retTab2No = TAB2.tabNo;
+
 		if (sideStoryStart.route2ScenarioData != null && sideStoryStart.route2ScenarioData != string.Empty) {
 			//ルート2があるならポップアップ表示
 			NBPTMainSystem.eventSystemObj.SetActive (true);
 			ShowPOPUP_SelectRoute ();
 			yield break;
 		}
-
-		ScenarioAlbunManager.stage_static = null;
-
-		NBPTMainSystem.isSideStoryPlay = true;
-		ScenarioAlbunManager.retTab1No = TAB1.tabNo;
-		ScenarioAlbunManager.retTab2No = TAB2.tabNo;
 
 		ScenarioAlbunManager.verticalNormalizedPosition_scenarios = scenarioScrollRect.verticalNormalizedPosition;
 
