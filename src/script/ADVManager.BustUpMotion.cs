@@ -695,6 +695,16 @@ public partial class ADVManager : MonoBehaviour
 						break;
 					}
 				}
+				else //立ち絵の拡張子が.prefabじゃないならば、先読みと同じく共通の体と顔のプレハブに画像をセットして生成
+				{
+					GameObject _baseobj = (GameObject)Resources.Load ("chara/common");
+					Image image = _baseobj.transform.Find ("base").GetComponent<Image> ();
+					image.sprite = Resources.Load<Sprite> ("base/" + Path.GetFileNameWithoutExtension (imagefile));
+					image.SetNativeSize ();
+					GameObject[] objarr = BustUpShowCreateObjectFunc (i, (int)startposx, (int)startposy, face, cheek, islayer, layer, frontlayer, backlayer, _baseobj, (GameObject)Resources.Load ("chara/common_face"), false);
+					obj = objarr [0];
+					faceobj = objarr [1];
+				}
 
 				//キャラを動かしていく
 				if (obj != null)

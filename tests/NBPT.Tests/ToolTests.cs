@@ -98,6 +98,35 @@ public class ToolTests : GameTest
     }
 
     [Xunit.Fact]
+    public void ACharacterWhoseImageIsNoPrefabShowsWhenSkippedTo()
+    {
+        string root = dataFolder + "-resources";                               // the shipped data and an outfit drawn as a plain image
+        foreach (string f in Directory.GetFiles(Resources.Root, "*", SearchOption.AllDirectories))
+        {
+            string to = Path.Combine(root, Path.GetRelativePath(Resources.Root, f));
+            Directory.CreateDirectory(Path.GetDirectoryName(to));
+            File.Copy(f, to);
+        }
+        File.AppendAllText(Path.Combine(root, "chara", "chara_info.txt"), "dress\t体操着\t正面\tfile=\"souma_taisou.png\"\n");
+        string shipped = Resources.Root;
+        Resources.Root = root;
+        try
+        {
+            Open("StoryManager", laterStart: true);
+            Type("inputfield_honbun01", "一行目。\n\n二行目。\n\n[蒼真 体操着 正面 笑顔 出]\n\n【蒼真】\n「はい。」\n\n三行目。\n");
+            Tap("PreviewButton", "Main");
+            PlayScenario();                                                     // read once, so that skip goes through it
+            RunUntilScene("StoryManager");
+            Tap("PreviewButton", "Main");
+            RunUntil(() => Show().Contains("一行目"), "the first line");
+            Click("Canvas/Menu/SkipButton");
+            RunUntil(() => Show().Contains("三行目"), "skipped to the last line");
+            Assert.Equal("souma_taisou", GameObject.Find("Canvas/CharaLayer/chara0/base").GetComponent<Image>().sprite.name);
+        }
+        finally { Resources.Root = shipped; Directory.Delete(root, true); }
+    }
+
+    [Xunit.Fact]
     public void EventToolsKeepEventsTheirRoutesAndRouteScenarios()
     {
         Open("EventList", laterStart: true);
