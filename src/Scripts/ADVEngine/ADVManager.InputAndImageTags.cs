@@ -555,7 +555,7 @@ public partial class ADVManager : MonoBehaviour {
 							efimage.color = new Color(1,1,1,0);
 							break;
 						}
-						efimage.color = new Color(1,1,1,efimage.color.a-(1f/time));
+						efimage.color = new Color(efimage.color.r,efimage.color.g,efimage.color.b,efimage.color.a-(1f/time));
 						count++;
 						yield return null;
 					}
@@ -567,14 +567,17 @@ public partial class ADVManager : MonoBehaviour {
 			}
 			//エフェクトを表示
 			else {
-				Texture2D_Sprite texture_sprite_ef=GetTexture2D_Sprite_CG (str);
-				texture=texture_sprite_ef.texture;
-				sprite=texture_sprite_ef.sprite;
 				efimage_prev.enabled = true;
 				efimage_prev.sprite = efimage.sprite;
 				efimage_prev.color = efimage.color;
 				efimage_prev.SetNativeSize ();
-				efimage.color = new Color (1, 1, 1, 0);
+				//画像の場合(カラーの場合はセットしたカラーのまま表示する)
+				if (str.IndexOf ("color") == -1 || str.IndexOf ("width") == -1 || str.IndexOf ("height") == -1) {
+					Texture2D_Sprite texture_sprite_ef=GetTexture2D_Sprite_CG (str);
+					texture=texture_sprite_ef.texture;
+					sprite=texture_sprite_ef.sprite;
+					efimage.color = new Color (1, 1, 1, 0);
+				}
 				if (texture != null) {
 					efimage.sprite = Sprite.Create(texture, new Rect(0.0f, 0.0f, texture.width, texture.height), Vector2.zero);
 				} else if (sprite != null) {
@@ -584,15 +587,15 @@ public partial class ADVManager : MonoBehaviour {
 				if(!universal){
 					while(count<time){
 						if(enterkey||skip||_config){
-							efimage.color = new Color(1,1,1,1);
+							efimage.color = new Color(efimage.color.r,efimage.color.g,efimage.color.b,1);
 							break;
 						}
-						efimage.color = new Color(1,1,1,efimage.color.a+(1f/time));
+						efimage.color = new Color(efimage.color.r,efimage.color.g,efimage.color.b,efimage.color.a+(1f/time));
 						count++;
 						yield return null;
 					}
 				}
-				efimage.color = new Color(1,1,1,1);
+				efimage.color = new Color(efimage.color.r,efimage.color.g,efimage.color.b,1);
 				efimage_prev.sprite=null;
 				efimage_prev.enabled = false;
 			}
