@@ -464,7 +464,7 @@ public partial class ADVManager : MonoBehaviour
 				strArray = str.Split (' ');
 				str = strArray [0];
 			}
-			str = str.Replace ("]", string.Empty);
+			str = str.Replace ("]", string.Empty).Replace ("\"", string.Empty);
 			_time = (int)((float)(Application.targetFrameRate) * (float.Parse (str) / 1000f));
 		}
 
@@ -542,7 +542,7 @@ public partial class ADVManager : MonoBehaviour
 				strArray = str.Split (' ');
 				str = strArray [0];
 			}
-			str = str.Replace ("]", string.Empty);
+			str = str.Replace ("]", string.Empty).Replace ("\"", string.Empty);
 			_time = (int)((float)(Application.targetFrameRate) * (float.Parse (str) / 1000f));
 		}
 
@@ -559,7 +559,7 @@ public partial class ADVManager : MonoBehaviour
 				strArray = str.Split (' ');
 				str = strArray [0];
 			}
-			str = str.Replace ("]", string.Empty);
+			str = str.Replace ("]", string.Empty).Replace ("\"", string.Empty);
 			accel = (int)float.Parse (str);
 		}
 

@@ -90,16 +90,19 @@ public class ToolTests : GameTest
     public void APreviewedEffectWithItsTimeInQuotesPlaysOn()
     {
         Open("StoryManager", laterStart: true);
-        Type("inputfield_honbun01", "[ef file=\"white\" time=\"500\" wait=\"false\"]\nおはよう。\n\n[ef file=color,0x000000,width,960,height,540]\nおやすみ。"); // the form GetNameEqual's comment shows
+        Type("inputfield_honbun01", "[ef file=\"white\" time=\"500\" wait=\"false\"]\nおはよう。\n\n[蒼真 制服 正面 笑顔 出]\n「ん？」\n\n[蒼真 ガクガク time=\"500\"]\n[ef file=color,0x000000,width,960,height,540]\nおやすみ。"); // the form GetNameEqual's comment shows
         Tap("PreviewButton", "Main");
         RunUntil(() => Show().Contains("おはよう。"), "the line after the effect");
         Image effect = GameObject.Find("Canvas/BG/efimage").GetComponent<Image>();
         Assert.Equal("white", effect.sprite?.name);                            // the effect's image is loaded by its name
         Command("click TapButton");
-        RunUntil(() => Show().Contains("おやすみ。"), "the line after the colour");
+        RunUntil(() => Show().Contains("「ん？」"), "the character's line");
+        Command("click TapButton");
+        RunUntil(() => Show().Contains("おやすみ。"), "the line after the shake and the colour");
         UnityHost.Frames(40);
         Assert.Equal(new Color(0, 0, 0, 1), effect.color);                      // a colour effect fades in in its colour
         Assert.Contains("おやすみ。", PlayScenario());
+        Assert.Empty(UnityHost.Exceptions);                                     // the character's shake read its time in quotes too
     }
 
     [Xunit.Fact]
